@@ -5,14 +5,9 @@ namespace App {
     using System.Drawing.Design;
     using System.ComponentModel;
     using RenbeTra.SmartPropertyGrid;
+    using PropertyGrid = RenbeTra.SmartPropertyGrid.PropertyGrid;
 
-    [ToolboxItem(false)]
-    partial class PropertyGridControl : Control, IPropertyGridHost, IClipboardEditor, IEditableSurface {
-        private PropertyGrid propertyGrid;
-        private ImageList imageList;
-
-        public PropertyGrid.DisplayModes DisplayMode { get; set; }
-
+    partial class PropertyGridControl : Control, IKeyboardHookHandler, IMouseHookHandler, IMessageHookHandler {
         /// <summary>
         /// Links another target object to a property whose value is a PropertyValueIndirect; any
         /// other value kind is rejected with an ArgumentException before anything is touched.
@@ -34,7 +29,7 @@ namespace App {
             Property property = new Property(id, displayName);
             property.Comment = comment;
             property.ParentGrid = propertyGrid;
-            property.ValueInternal = new PropertyValueManaged(propertyGrid, id, valueType, value, attributes);
+            property.InternalValue = new PropertyValueManaged(propertyGrid, id, valueType, value, attributes);
             PropertyEnumerator propEnum = AddChildProperty(parentEnum, property);
             // The new property starts disabled when HasEnabledAncestor returns true. This step
             // needs propEnum, so it must come after the property is inserted into the tree.
@@ -58,7 +53,7 @@ namespace App {
             Property property = new Property(id, displayName);
             property.Comment = comment;
             property.ParentGrid = propertyGrid;
-            property.ValueInternal = new PropertyValueManaged(propertyGrid, id, valueType, value, attributes);
+            property.InternalValue = new PropertyValueManaged(propertyGrid, id, valueType, value, attributes);
             PropertyEnumerator propEnum = AddPropertyUnder(targetEnum, property);
             if (HasEnabledAncestor(propEnum)) {
                 property.SetEnabledState(propEnum, false, true, true);
@@ -172,7 +167,7 @@ namespace App {
         /// </summary>
         public bool HasVisibleChildren(PropertyEnumerator propEnum) {
             if (propertyGrid.LazyLoading)
-                if (propEnum.Property.LazyLoadState == RenbeTra.SmartPropertyGrid.Property.LazyLoadStates.ChildrenNotLoaded) {
+                if (propEnum.Property.ChildrenState == RenbeTra.SmartPropertyGrid.Property.ChildrenStates.Deferred) {
                     return true;
                 }
             // Checks only direct children, stopping at the first visible one; an empty list

@@ -6,17 +6,17 @@ namespace App {
     using RenbeTra.SmartPropertyGrid;
     /// <summary>
     /// Installs a thread-local window-message hook so messages for the grid's controls can be
-    /// intercepted and handed to an IClipboardEditor before the target window sees them.
+    /// intercepted and handed to an IMessageHookHandler before the target window sees them.
     /// </summary>
     internal class ControlMessageHook {
-        private IClipboardEditor handler;
+        private IMessageHookHandler handler;
         private Control control;
         private bool hookBlocked;
         private GCHandle hookProcHandle;
         private bool isProcessing;
         internal int ownerThreadId;
         private IntPtr hookHandle = IntPtr.Zero;
-        public ControlMessageHook(Control control, IClipboardEditor handler) {
+        public ControlMessageHook(Control control, IMessageHookHandler handler) {
             this.control = control;
             this.handler = handler;
         }
@@ -76,7 +76,7 @@ namespace App {
                 }
                 try {
                     isProcessing = true;
-                    if (handler.c4d3102bf939e1695d962c08006753823(Control.FromHandle(hwnd), message, wParam, 
+                    if (handler.OnMessageHooked(Control.FromHandle(hwnd), message, wParam, 
                     lParam)) {
                         return true;
                     }

@@ -46,7 +46,7 @@ namespace App
 
       inPlaceTBox.OwnerPropertyEnumerator = propEnum;
       if (mPassword)
-        inPlaceTBox.Font = new Font(ResourceLookup.GetString(3397), propEnum.Property.Value.Font.Size);
+        inPlaceTBox.Font = new Font(StringTable.GetString(3397), propEnum.Property.Value.Font.Size);
       else
         inPlaceTBox.Font = propEnum.Property.Value.Font;
 

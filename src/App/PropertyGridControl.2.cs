@@ -33,7 +33,7 @@ namespace App
                         // later instances don't reuse it.
                         defaultTextFormat = null;
                         licenseContext.LicenseKey = null;
-                        throw new Exception(ResourceLookup.GetString(822));
+                        throw new Exception(StringTable.GetString(822));
                     }
                     licenseContext.LicenseKey = null;
                 }
@@ -51,7 +51,7 @@ namespace App
             }
             else if (!licenseContext.HasStoredLicense ()) {
                 licenseContext.LicenseState = AppInfo.Unlicensed;
-                licenseContext.LicenseMessage = ResourceLookup.GetString(1042);
+                licenseContext.LicenseMessage = StringTable.GetString(1042);
             }
             AssemblyRegistry.Register (typeof(PropertyGrid), licenseContext);
             // Validate may return a license whose Source replaces licenseContext. Every later
@@ -63,7 +63,7 @@ namespace App
             // An invalid status makes the context carry a substitute key before the prompt below
             // compares keys.
             if (licenseContext.ValidationStatus != LicenseValidationStatus.Valid) {
-                licenseContext.LicenseKey = ResourceLookup.GetString(1117);
+                licenseContext.LicenseKey = StringTable.GetString(1117);
             }
             // The counter only grows, so the dialog can appear only for the first instance
             // created. Later instances skip the prompt even if they are invalid, trial or expired.
@@ -74,14 +74,14 @@ namespace App
                 if ((licenseContext.ValidationStatus != LicenseValidationStatus.Valid) || licenseContext.IsTrial () || licenseContext.IsExpired) {
                     LicenseRequest request = new LicenseRequest (licenseContext);
                     request.UsageMode = LicenseUsageMode.Default;
-                    request.Caption = ResourceLookup.GetString(1423);
-                    request.Message = ResourceLookup.GetString(1468);
+                    request.Caption = StringTable.GetString(1423);
+                    request.Message = StringTable.GetString(1468);
                     // The key is saved before the request so we can tell whether the user entered
                     // a new one.
                     string previousKey =
                         licenseContext.LicenseKey;
                     if (!licenseContext.ProcessRequest(request)) {
-                        throw new LicenseException(typeof(PropertyGrid), propertyGrid, ResourceLookup.GetString(1557) + licenseContext.ValidationStatus.GetHashCode().ToString() + ResourceLookup.GetString(1618));
+                        throw new LicenseException(typeof(PropertyGrid), propertyGrid, StringTable.GetString(1557) + licenseContext.ValidationStatus.GetHashCode().ToString() + StringTable.GetString(1618));
                     }
                     // Re-register and re-validate only when the key changed, because an unchanged
                     // key would give the same status. A new key that still fails validation
@@ -93,19 +93,19 @@ namespace App
                             licenseContext = license.Source;
                         }
                         if (licenseContext.ValidationStatus != LicenseValidationStatus.Valid) {
-                            throw new LicenseException(typeof(PropertyGrid), propertyGrid, ResourceLookup.GetString(1557) + licenseContext.ValidationStatus.GetHashCode().ToString() + ResourceLookup.GetString(1618));
+                            throw new LicenseException(typeof(PropertyGrid), propertyGrid, StringTable.GetString(1557) + licenseContext.ValidationStatus.GetHashCode().ToString() + StringTable.GetString(1618));
                         }
                     }
                     else if (licenseContext.ValidationStatus != LicenseValidationStatus.Valid) {
                         throw new LicenseException(typeof(PropertyGrid),
-                            propertyGrid, ResourceLookup.GetString(1557) + licenseContext.ValidationStatus.GetHashCode().ToString() + ResourceLookup.GetString(1618));
+                            propertyGrid, StringTable.GetString(1557) + licenseContext.ValidationStatus.GetHashCode().ToString() + StringTable.GetString(1618));
                     }
                 }
             }
             // This runs for every instance that did not throw, including later instances that
             // skipped the prompt.
             licenseContext.LicenseState = AppInfo.Licensed;
-            licenseContext.LicenseMessage = ResourceLookup.GetString(1623);
+            licenseContext.LicenseMessage = StringTable.GetString(1623);
         }
 
         public PropertyVisibleDeepEnumerator VisibleDeepEnumerator
@@ -209,7 +209,7 @@ namespace App
                 // An open in-place editor is moved so it follows the new splitter position.
                 if (inPlaceControl != null) {
                     Property p = CurrentEnumerator2.Property;
-                    Rectangle r = GetPropertyRect (CurrentEnumerator2);
+                    Rectangle r = GetItemRect (CurrentEnumerator2);
                     r = p.GetValueRect (r);
                     var f = p.Feel;
                     f.MoveControl (r, CurrentEnumerator2);
@@ -250,7 +250,7 @@ namespace App
         void RecalculateRowHeight ()
         {
             using (var g = CreateGraphics ()) {
-                Size size = Win32Calls.GetTextExtent (g, ResourceLookup.GetString (1654), Font);
+                Size size = Win32Calls.GetTextExtent (g, StringTable.GetString (1654), Font);
                 // Row height is the height of the sample text plus the splitter width.
                 rowHeight = size.Height + splitterWidth;
                 // Registered feels may hold null entries, and those are skipped.
@@ -350,7 +350,7 @@ namespace App
                     RefreshCategoryVisibility ();
                     // A change of mode can hide the rows under the old position, so enumeration
                     // restarts from the first visible row.
-                    lastVisibleEnumerator = propertyTree.CreateVisibleDeepEnumerator();
+                    lastVisibleEnumerator = propertyTree.GetVisibleEnumerator();
                     lastVisibleEnumerator.MoveFirst ();
                 }
             }
@@ -362,7 +362,7 @@ namespace App
                 // Empty root categories are subtracted only when the HideEmptyRootCategories flag
                 // is set. For example, 3 visible and 2 empty give 1, which returns true.
                 int rootCategoryToHide = 0;
-                PropertyEnumerator pd = categoryRoot.GetChildEnumerator().MoveFirst ();
+                PropertyEnumerator pd = categoryRoot.GetRootEnumerator().MoveFirst ();
                 int visibleCatCount = 0;
                 while (pd != pd.RightBound) {
                     if ((HideCategories & PropertyGrid.HideCategoriesModes.HideEmptyRootCategories) != 0 && !HasVisibleChildren (pd)) {

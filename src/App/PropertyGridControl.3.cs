@@ -1,7 +1,7 @@
 namespace App
 {
 
-	internal partial class PropertyGridControl : System.Windows.Forms.Control, IPropertyGridHost, IClipboardEditor, IEditableSurface
+	internal partial class PropertyGridControl : System.Windows.Forms.Control, IKeyboardHookHandler, IMouseHookHandler, IMessageHookHandler
 	{
 		/// <summary>
 		/// Inserts a root category in front of beforeEnumerator. Passing the root right bound means
@@ -38,7 +38,7 @@ namespace App
 			if(IsHandleCreated)
 			{
 				System.Drawing.Rectangle clientRectangle = ClientRectangle;
-				ResizeContent(clientRectangle.Width, clientRectangle.Height);
+				UpdateScrollBars(clientRectangle.Width, clientRectangle.Height);
 				Invalidate();
 			}
 			// Subscribers are told about the category only after it is in the tree and laid out,
@@ -272,7 +272,7 @@ namespace App
 			RenbeTra.SmartPropertyGrid.PropertyEnumerator enumerator = propertyTree.InsertBefore(beforeEnumerator, property);
 			// If the visible deep enumerator sat at the end of the tree, as it does while the tree
 			// has no visible rows, it is moved to the new row so drawing starts there.
-			if((RenbeTra.SmartPropertyGrid.PropertyEnumerator) VisibleDeepEnumerator == propertyTree.GetVisibleDeepEnumerator().RightBound)
+			if((RenbeTra.SmartPropertyGrid.PropertyEnumerator) VisibleDeepEnumerator == propertyTree.GetVisibleEnumerator().RightBound)
 			{
 				deepEnumeratorStage = 1;
 				VisibleDeepEnumerator = enumerator.GetVisibleDeepEnumerator();
@@ -316,7 +316,7 @@ namespace App
 				bool readOnly = property.Value.IsReadOnly(enumerator);
 				if(readOnly && ReadOnlyVisual == RenbeTra.SmartPropertyGrid.PropertyGrid.ReadOnlyVisuals.Disabled)
 				{
-					SetEnabledState(enumerator, false);
+					EnableProperty(enumerator, false);
 				}
 				AssignValidator(enumerator);
 				ApplyPropertyAttributes(enumerator);
@@ -374,7 +374,7 @@ namespace App
 				{
 					if(ReadOnlyVisual == RenbeTra.SmartPropertyGrid.PropertyGrid.ReadOnlyVisuals.Disabled)
 					{
-						SetEnabledState(enumerator, false);
+						EnableProperty(enumerator, false);
 					}
 				}
 				AssignValidator(enumerator);
@@ -543,9 +543,9 @@ namespace App
 			// since it was built before its final place in the tree was known.
 			if(HasEnabledAncestor(enumerator))
 			{
-				property.UpdateEnabledState(enumerator, false, true, true);
+				property.SetEnabledState(enumerator, false, true, true);
 			}
-			RefreshAfterAdd();
+			UpdateGridLayout();
 			propertyGrid.OnPropertyCreated(new RenbeTra.SmartPropertyGrid.PropertyCreatedEventArgs(enumerator));
 			return enumerator;
 		}
@@ -567,9 +567,9 @@ namespace App
 			RenbeTra.SmartPropertyGrid.PropertyEnumerator enumerator = AddPropertyUnder(beforeEnumerator, property);
 			if(HasEnabledAncestor(enumerator))
 			{
-				property.UpdateEnabledState(enumerator, false, true, true);
+				property.SetEnabledState(enumerator, false, true, true);
 			}
-			RefreshAfterAdd();
+			UpdateGridLayout();
 			propertyGrid.OnPropertyCreated(new RenbeTra.SmartPropertyGrid.PropertyCreatedEventArgs(enumerator));
 			return enumerator;
 		}

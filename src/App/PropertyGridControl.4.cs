@@ -9,9 +9,9 @@ using PropertyGrid = RenbeTra.SmartPropertyGrid.PropertyGrid;
 namespace App {
   #region class PropertyGridControl
 
-  internal partial class PropertyGridControl : Control, IPropertyGridHost, IClipboardEditor, IEditableSurface {
+  internal partial class PropertyGridControl : Control, IKeyboardHookHandler, IMouseHookHandler, IMessageHookHandler {
 
-    private void SelectPropertyCore(PropertyEnumerator propEnumerator, Point mouseDownPoint) {
+    private void SelectPropertyCore(PropertyEnumerator propEnumerator, Point mouseDownPoint = default(Point)) {
 
       // Only rows that carry a property can be rejected as unselectable; an enumerator with a null
       // Property passes through and is treated as "no row" further down.
@@ -25,7 +25,7 @@ namespace App {
       if (!isUpdatingValue && (changedItems.Count > 0)) {
         foreach (PropertyVisibleDeepEnumerator item in changedItems) {
           if ((PropertyEnumerator)item != currentEnumerator) {
-            item.Property.IsSelected = false;
+            item.Property.Selected = false;
           }
         }
         changedItems.Clear();
@@ -49,7 +49,7 @@ namespace App {
         if (selectionChanged) {
           if (!selectingArgs.Handled) {
             if (currentEnumerator != currentEnumerator.RightBound) {
-              currentEnumerator.Property.IsSelected = false;
+              currentEnumerator.Property.Selected = false;
             }
             currentEnumerator = propEnumerator.GetVisibleDeepEnumerator();
             currentEnumerator.RestrictedToThisLevelAndUnder = false;
@@ -58,7 +58,7 @@ namespace App {
               EnsureVisible(propEnumerator);
               if (this.ContainsFocus) {
                 Rectangle currentClientRect = this.ClientRectangle;
-                Rectangle propertyRectValue = PropertyRectValue(propEnumerator);
+                Rectangle propertyRectValue = GetItemRect(propEnumerator);
                 // The editor is shown only if the value cell overlaps the client area vertically.
                 // Otherwise focus returns to the grid so it does not stay in a hidden editor.
                 if ((propertyRectValue.Top < currentClientRect.Bottom) &&
@@ -72,7 +72,7 @@ namespace App {
               }
             }
             // The row is marked selected only after any editor has been shown or hidden.
-            currentEnumerator.Property.IsSelected = true;
+            currentEnumerator.Property.Selected = true;
           }
         }
         else if ((this.propertyGrid.NavigationKeyMode == PropertyGrid.NavigationKeyModes.TabKey) &&
@@ -89,7 +89,7 @@ namespace App {
           HideInPlaceControl();
         }
         if (currentEnumerator.Property != null) {
-          currentEnumerator.Property.IsSelected = false;
+          currentEnumerator.Property.Selected = false;
         }
         currentEnumerator = propEnumerator.GetVisibleDeepEnumerator();
         currentEnumerator.RestrictedToThisLevelAndUnder = false;
@@ -186,7 +186,7 @@ namespace App {
       if (propEnumerator.Property.Enabled) {
         if (this.Parent.ContainsFocus || this.Parent.Focused) {
 				  HideInPlaceControl();
-				  Rectangle propertyRectValue = PropertyRectValue(propEnumerator); 
+				  Rectangle propertyRectValue = GetItemRect(propEnumerator); 
           Rectangle currentClientRect = this.ClientRectangle;
 
           if ((propertyRectValue.Top < currentClientRect.Bottom) && 

@@ -100,7 +100,7 @@ namespace App
 			// This handles a press outside the editor while it is active. Child windows of the
 			// editor and windows it owns are skipped. GetWindowLongPtr with -8 reads the owner or
 			// parent handle.
-			if (this.inPlaceControl != null && !Win32Calls.IsChild(this.inPlaceControl.Handle, hWnd) && Win32Calls.GetWindowLongPtr(hWnd, -8) != this.inPlaceControl.Handle && (this.inPlaceControl.ContainsFocus || ((RenbeTra.SmartPropertyGrid.IInPlaceControl)this.inPlaceControl).OwnerPropertyEnumerator.Property.InPlaceCtrlInAction != null) && (control == null || !(control.ProductName == ResourceLookup.GetString(2087))))
+			if (this.inPlaceControl != null && !Win32Calls.IsChild(this.inPlaceControl.Handle, hWnd) && Win32Calls.GetWindowLongPtr(hWnd, -8) != this.inPlaceControl.Handle && (this.inPlaceControl.ContainsFocus || ((RenbeTra.SmartPropertyGrid.IInPlaceControl)this.inPlaceControl).OwnerPropertyEnumerator.Property.InPlaceCtrlInAction != null) && (control == null || !(control.ProductName == StringTable.GetString(2087))))
 			{
 				IntPtr ownerHandle = hWnd;
 				Control ownerControl = null;
@@ -132,7 +132,7 @@ namespace App
 						classWindow = hWnd;
 					}
 					StringBuilder stringBuilder = new StringBuilder(25);
-					if (Win32Calls.GetClassName(classWindow, stringBuilder, stringBuilder.Capacity) > 0 && stringBuilder.ToString() == ResourceLookup.GetString(2126))
+					if (Win32Calls.GetClassName(classWindow, stringBuilder, stringBuilder.Capacity) > 0 && stringBuilder.ToString() == StringTable.GetString(2126))
 					{
 						isSpecialWindowClass = true;
 					}

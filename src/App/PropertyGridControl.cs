@@ -43,7 +43,7 @@ namespace App
 		#endregion constructor
 
 		#region licensing
-		internal static LicenseContext licenseContext=new LicenseContext(AppInfo.Licensed,ResourceLookup.GetString(1623),ResourceLookup.GetString(2169));
+		internal static LicenseContext licenseContext=new LicenseContext(AppInfo.Licensed,StringTable.GetString(1623),StringTable.GetString(2169));
 		#endregion licensing
 	
 		#region Base Class Methodes and Properties
@@ -615,7 +615,7 @@ namespace App
 				}
 				else
 				{
-					CheckForScrollV(CurrentEnumerator2);
+					EnsureVisible(CurrentEnumerator2);
 				}
 
 				ApplyDisableMode();

@@ -1,6 +1,7 @@
 namespace App {
     using System.Drawing;
     using RenbeTra.SmartPropertyGrid;
+    using PropertyGrid = RenbeTra.SmartPropertyGrid.PropertyGrid;
     using System.Windows.Forms;
     /// <summary>
     /// Feel that edits a value in place with a masked text box, taking mask and prompt character

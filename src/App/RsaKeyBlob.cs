@@ -151,14 +151,14 @@ namespace App
 		{
 			if (blob == null)
 			{
-				throw new ArgumentNullException(StringTable.c98d4fdf21b6fa5eac647193e5657aaca(14347));
+				throw new ArgumentNullException(StringTable.GetString(14347));
 			}
 
 			// This check covers only the first byte. Reads past the end later surface through the
 			// catch below as a CryptographicException.
 			if (startIndex >= blob.Length)
 			{
-				throw new ArgumentException(StringTable.c98d4fdf21b6fa5eac647193e5657aaca(14356));
+				throw new ArgumentException(StringTable.GetString(14356));
 			}
 
 			try
@@ -171,7 +171,7 @@ namespace App
 					|| blob[startIndex + 3] != 0x0
 					|| ReadUInt32LittleEndian(blob, startIndex + 8) != 0x32415352)
 				{
-					throw new CryptographicException(StringTable.c98d4fdf21b6fa5eac647193e5657aaca(14393));
+					throw new CryptographicException(StringTable.GetString(14393));
 				}
 
 				// Bit length of the modulus, read little-endian at offset 12.
@@ -233,7 +233,7 @@ namespace App
 			{
 				// Any failure, including index errors from a short blob, is rethrown as a
 				// CryptographicException that keeps the cause.
-				throw new CryptographicException(StringTable.c98d4fdf21b6fa5eac647193e5657aaca(14432), ex);
+				throw new CryptographicException(StringTable.GetString(14432), ex);
 			}
 		}
 

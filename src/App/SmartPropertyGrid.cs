@@ -17,9 +17,9 @@ namespace App
 	[System.Runtime.InteropServices.ComVisible(false)]
 	internal class ManagedLicense : License
 	{
-	  private IUsageStorage storage;
+	  private LicenseContext storage;
 
-	  public ManagedLicense( IUsageStorage storage )
+	  public ManagedLicense( LicenseContext storage )
 	  {
 		this.storage = storage;
 	  }
@@ -40,7 +40,7 @@ namespace App
 		  storage.Dispose();
 	  }
 
-	  public IUsageStorage Source 
+	  public LicenseContext Source 
 	  { 
 		  get
 		  {

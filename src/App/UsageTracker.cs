@@ -10,7 +10,7 @@ namespace App
         /// A tracker with this last use date sees the first run as a new day.
         /// </summary>
         private static DateTime _dBeginOfTime = DateTime.FromFileTimeUtc(0);
-        internal IUsageStorage Storage;
+        internal LicenseContext Storage;
         private DateTime _firstTime = DateTime.Now;
         private DateTime _lastTime = _dBeginOfTime;
         private int _nbBoot = 0;
@@ -21,7 +21,7 @@ namespace App
         internal bool RunIncremented = false;
         internal int LicenseState = -1;
 
-        public UsageTracker(IUsageStorage storage)
+        public UsageTracker(LicenseContext storage)
         {
             this.Storage = storage;
         }

@@ -18,13 +18,13 @@ namespace RenbeTra.SmartPropertyGrid {
         }
         public PropertyDropDownContentAttribute(string childPropertyName, Type controlType, params object[] parameters) : this(controlType, parameters) {
             if (childPropertyName == null) {
-                throw new ArgumentException(App.StringTable.c98d4fdf21b6fa5eac647193e5657aaca(69));
+                throw new ArgumentException(App.StringTable.GetString(69));
             }
             mChildPropertyName = childPropertyName;
         }
         public PropertyDropDownContentAttribute(string childPropertyName, Type controlType) : this(controlType) {
             if (childPropertyName == null) {
-                throw new ArgumentException(App.StringTable.c98d4fdf21b6fa5eac647193e5657aaca(69));
+                throw new ArgumentException(App.StringTable.GetString(69));
             }
             mChildPropertyName = childPropertyName;
         }
@@ -55,7 +55,7 @@ namespace RenbeTra.SmartPropertyGrid {
         /// </summary>
         public override object TypeId {
             get {
-                return App.StringTable.c98d4fdf21b6fa5eac647193e5657aaca(2420) + ChildPropertyName;
+                return App.StringTable.GetString(2420) + ChildPropertyName;
             }
         }
         public override int GetHashCode() {

@@ -5,7 +5,7 @@ namespace RenbeTra.SmartPropertyGrid {
     public class PropertyFeelAttribute : PropertyAndChildrenAttribute {
         public PropertyFeelAttribute(string childPropertyName, string propertyFeelName) {
             if (childPropertyName == null) {
-                throw new ArgumentException(App.StringTable.c98d4fdf21b6fa5eac647193e5657aaca(69));
+                throw new ArgumentException(App.StringTable.GetString(69));
             }
             mChildPropertyName = childPropertyName;
             _propertyFeelName = propertyFeelName;
@@ -20,7 +20,7 @@ namespace RenbeTra.SmartPropertyGrid {
         }
         public override object TypeId {
             get {
-                return App.StringTable.c98d4fdf21b6fa5eac647193e5657aaca(2467) + ChildPropertyName;
+                return App.StringTable.GetString(2467) + ChildPropertyName;
             }
         }
         public override int GetHashCode() {

@@ -9,13 +9,13 @@ namespace RenbeTra.SmartPropertyGrid {
         public PropertyHideAttribute(string childPropertyName) {
             // An empty name is rejected as well as null, unlike the sibling attributes.
             if (childPropertyName == null || childPropertyName.Length == 0) {
-                throw new ArgumentException(App.StringTable.c98d4fdf21b6fa5eac647193e5657aaca(2517));
+                throw new ArgumentException(App.StringTable.GetString(2517));
             }
             mChildPropertyName = childPropertyName;
         }
         public override object TypeId {
             get {
-                return App.StringTable.c98d4fdf21b6fa5eac647193e5657aaca(2492) + ChildPropertyName;
+                return App.StringTable.GetString(2492) + ChildPropertyName;
             }
         }
         public override int GetHashCode() {

@@ -5,14 +5,14 @@ namespace RenbeTra.SmartPropertyGrid {
     public class PropertyLookAttribute : PropertyAndChildrenAttribute {
         public PropertyLookAttribute(string childPropertyName, Type lookType) {
             if (childPropertyName == null) {
-                throw new ArgumentException(App.StringTable.c98d4fdf21b6fa5eac647193e5657aaca(69));
+                throw new ArgumentException(App.StringTable.GetString(69));
             }
             mChildPropertyName = childPropertyName;
             _lookType = lookType;
         }
         public PropertyLookAttribute(string childPropertyName, Type lookType, params object[] parameters) {
             if (childPropertyName == null) {
-                throw new ArgumentException(App.StringTable.c98d4fdf21b6fa5eac647193e5657aaca(69));
+                throw new ArgumentException(App.StringTable.GetString(69));
             }
             mChildPropertyName = childPropertyName;
             _lookType = lookType;
@@ -49,7 +49,7 @@ namespace RenbeTra.SmartPropertyGrid {
         public override object TypeId {
             get {
                 // Keying TypeId by child name lets one member carry separate looks per child.
-                return App.StringTable.c98d4fdf21b6fa5eac647193e5657aaca(2624) + ChildPropertyName;
+                return App.StringTable.GetString(2624) + ChildPropertyName;
             }
         }
         public override int GetHashCode() {

@@ -14,7 +14,7 @@ namespace RenbeTra.SmartPropertyGrid {
                 if (Value.TargetInstances.Length == 1) {
                     return "";
                 }
-                return App.StringTable.c98d4fdf21b6fa5eac647193e5657aaca(2649);
+                return App.StringTable.GetString(2649);
             }
         }
         public override void OnDraw(Graphics graphics, Rectangle valueRect, Color textColor, PropertyEnumerator propEnum, string drawAnotherString, bool multipleTexts, PropertyValue.DrawValueIn drawValueIn) {

@@ -57,7 +57,7 @@ namespace RenbeTra.SmartPropertyGrid
 			int decPortionWidth = 0;
 			if (drawValueIn == PropertyValue.DrawValueIn.Grid)
 			{
-				Size size = Value.Grid.c90d2c2f19c99bfe13ef2cf1ac4168592.ClientSize;
+				Size size = Value.Grid.InternalGrid.ClientSize;
 				decPortionWidth = size.Width;
 			}
 			else if (drawValueIn == PropertyValue.DrawValueIn.InPlaceCtrl)
@@ -174,25 +174,25 @@ namespace RenbeTra.SmartPropertyGrid
 			// Candidates are tried in order and the first that fits the box's inner width wins.
 			// With margin 4 that width is 20 - 2*2 = 16 pixels.
 			int mbMargin = Value.Grid.GlobalTextMargin / 2;
-			Size rect = Win32Calls.GetTextExtent(g, StringTable.c98d4fdf21b6fa5eac647193e5657aaca(203), f);
+			Size rect = Win32Calls.GetTextExtent(g, StringTable.GetString(203), f);
 			if (rect.Width <= cMinBoxWidth - 2 * mbMargin)
 			{
-				return StringTable.c98d4fdf21b6fa5eac647193e5657aaca(203);
+				return StringTable.GetString(203);
 			}
-			rect = Win32Calls.GetTextExtent(g, StringTable.c98d4fdf21b6fa5eac647193e5657aaca(212), f);
+			rect = Win32Calls.GetTextExtent(g, StringTable.GetString(212), f);
 			if (rect.Width <= cMinBoxWidth - 2 * mbMargin)
 			{
-				return StringTable.c98d4fdf21b6fa5eac647193e5657aaca(212);
+				return StringTable.GetString(212);
 			}
-			rect = Win32Calls.GetTextExtent(g, StringTable.c98d4fdf21b6fa5eac647193e5657aaca(219), f);
+			rect = Win32Calls.GetTextExtent(g, StringTable.GetString(219), f);
 			if (rect.Width <= cMinBoxWidth - 2 * mbMargin)
 			{
-				return StringTable.c98d4fdf21b6fa5eac647193e5657aaca(219);
+				return StringTable.GetString(219);
 			}
-			rect = Win32Calls.GetTextExtent(g, StringTable.c98d4fdf21b6fa5eac647193e5657aaca(224), f);
+			rect = Win32Calls.GetTextExtent(g, StringTable.GetString(224), f);
 			if (rect.Width <= cMinBoxWidth - 2 * mbMargin)
 			{
-				return StringTable.c98d4fdf21b6fa5eac647193e5657aaca(224);
+				return StringTable.GetString(224);
 			}
 
 			// An empty string means none fit, and the box is drawn without text.
@@ -264,7 +264,7 @@ namespace RenbeTra.SmartPropertyGrid
 			// null or Empty (""):
 			if (drawAnotherString == null || drawAnotherString.Length == 0)
 			{
-				drawAnotherString = (((Value.DisplayString != null) && (Value.DisplayString.Length != 0)) ? Value.DisplayString : StringTable.c98d4fdf21b6fa5eac647193e5657aaca(227));
+				drawAnotherString = (((Value.DisplayString != null) && (Value.DisplayString.Length != 0)) ? Value.DisplayString : StringTable.GetString(227));
 			}
 
 			// Height of the font used for the sample
@@ -330,7 +330,7 @@ namespace RenbeTra.SmartPropertyGrid
 			}
 		}
 		
-		public static readonly string UnknownFontSample = StringTable.c98d4fdf21b6fa5eac647193e5657aaca(230);
+		public static readonly string UnknownFontSample = StringTable.GetString(230);
 	}
 
 }
