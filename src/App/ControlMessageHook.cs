@@ -15,7 +15,7 @@ namespace App {
         private GCHandle hookProcHandle;
         private bool isProcessing;
         internal int ownerThreadId;
-        private IntPtr hookHandle = IntPtr.Zero;
+        protected IntPtr hookHandle = IntPtr.Zero;
         public ControlMessageHook(Control control, IMessageHookHandler handler) {
             this.control = control;
             this.handler = handler;
@@ -41,11 +41,11 @@ namespace App {
                 hookProcHandle = GCHandle.Alloc(hookProc);
                 // Hook type 4 with a null module and the current thread id watches only messages
                 // sent on the calling thread.
-                hookHandle = Win32Calls.SetWindowsHookEx(4, hookProc, (IntPtr)0, Win32Calls.GetCurrentThreadId());
+                hookHandle = Win32Calls.SetWindowsHookEx(HookType, hookProc, (IntPtr)0, Win32Calls.GetCurrentThreadId());
             }
         }
 
-        private IntPtr ProcessHook(int code, IntPtr wParam, 
+        protected virtual IntPtr ProcessHook(int code, IntPtr wParam, 
         IntPtr lParam) {
             GC.KeepAlive(this);
             // A negative code must be passed straight on without processing, as the hook chain
@@ -110,6 +110,10 @@ namespace App {
                 }
             }
         }
+        /// <summary>False unhooks and blocks hooking (HookEnabled); true hooks again.</summary>
+        public bool Enabled { set { HookEnabled = !value; IsHooked = value; } }
+        /// <summary>The Windows hook type installed: 4 (WH_CALLWNDPROC) here.</summary>
+        protected virtual int HookType { get { return 4; } }
         public virtual bool IsHooked {
             get {
                 GC.KeepAlive(this);

@@ -9,7 +9,7 @@ namespace App
 	internal class LicenseException : Exception
 	{
 		/// <summary> Class constructor </summary>
-		internal LicenseException( string message ) : base(message) 
+		internal LicenseException( Type type, object instance, string message ) : base(message) 
 		{
 		}
 	}

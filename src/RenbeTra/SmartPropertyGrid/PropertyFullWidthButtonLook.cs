@@ -91,7 +91,7 @@ namespace RenbeTra.SmartPropertyGrid
             {
                 // A null caption falls back to the value's display string, so a look built with
                 // null shows the current value on the button.
-                int ret = Win32Calls.DrawText(graphics, _buttonText == null ? pValue.DisplayString : _buttonText, ref valueRect, pValue.Font, pValue.Grid.DrawManager.GetButtonTextColor(), Win32Calls.TextFormatFlags.SingleLine | Win32Calls.TextFormatFlags.HorizontalCenter | Win32Calls.TextFormatFlags.VerticalCenter);
+                int ret = Win32Calls.DrawText(graphics, _buttonText == null ? pValue.DisplayString : _buttonText, ref valueRect, pValue.Font, pValue.Grid.DrawManager.GetButtonTextColor(), TextFormatFlags.SingleLine | TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter);
             }
             else
             {

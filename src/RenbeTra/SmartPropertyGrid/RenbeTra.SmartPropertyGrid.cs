@@ -150,7 +150,7 @@ namespace RenbeTra.SmartPropertyGrid
 				graphics.FillRectangle(SystemBrushes.Highlight, tempRect);
 				tempRect.Inflate((-halfGlobalTextMargin), 0);
 				int rv = Win32Calls.DrawText(graphics, bString, ref tempRect, newFont, SystemColors.HighlightText, 
-					(int) (Win32Calls.DrawTextFlags.DT_VCENTER | Win32Calls.DrawTextFlags.DT_SINGLELINE));
+					(int) (Win32Calls.DT.DT_VCENTER | Win32Calls.DT.DT_SINGLELINE));
 				// Only a font created by CreateFont is disposed; the fallback belongs to Value.
 				if (unknownFont == false)
 				{
@@ -163,7 +163,7 @@ namespace RenbeTra.SmartPropertyGrid
 				// The name itself is drawn in the grid font, not the sample font, so it stays
 				// readable.
 				rv = Win32Calls.DrawText(graphics, displayString, ref stringBDrawingRect, Value.Font, textColor,
-					(int) (Win32Calls.DrawTextFlags.DT_VCENTER | Win32Calls.DrawTextFlags.DT_SINGLELINE | Win32Calls.DrawTextFlags.DT_NOPREFIX | Win32Calls.DrawTextFlags.DT_EDITCONTROL | (((Value.Grid.EllipsisMode & PropertyGrid.EllipsisModes.EllipsisOnValues) != 0) ? Win32Calls.DrawTextFlags.DT_WORD_ELLIPSIS : 0) | ((Value.Grid.RightToLeft == RightToLeft.Yes) ? Win32Calls.DrawTextFlags.DT_RTLREADING | Win32Calls.DrawTextFlags.DT_RIGHT : 0)));
+					(int) (Win32Calls.DT.DT_VCENTER | Win32Calls.DT.DT_SINGLELINE | Win32Calls.DT.DT_NOPREFIX | Win32Calls.DT.DT_EDITCONTROL | (((Value.Grid.EllipsisMode & PropertyGrid.EllipsisModes.EllipsisOnValues) != 0) ? Win32Calls.DT.DT_WORD_ELLIPSIS : 0) | ((Value.Grid.RightToLeft == RightToLeft.Yes) ? Win32Calls.DT.DT_RTLREADING | Win32Calls.DT.DT_RIGHT : 0)));
 			}
 
 		}

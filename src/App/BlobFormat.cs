@@ -1,0 +1,41 @@
+using System;
+
+namespace App
+{
+	/// <summary>
+	/// Base of the key blob layouts: a key's modulus and exponent, and the field format of the
+	/// layouts, each field being a two-byte length followed by its bytes.
+	/// </summary>
+	internal class BlobFormat
+	{
+		private readonly bool isPrivate;
+		/// <summary> The modulus. </summary>
+		internal readonly ByteInteger c4fb58e99b3ea67178330476fc674f914;
+		/// <summary> The exponent. </summary>
+		internal readonly ByteInteger c50217bf1139ad9ad184c0813eab32394;
+
+		protected BlobFormat(bool isPrivate, ByteInteger modulus, ByteInteger exponent)
+		{
+			this.isPrivate = isPrivate;
+			c4fb58e99b3ea67178330476fc674f914 = modulus;
+			c50217bf1139ad9ad184c0813eab32394 = exponent;
+		}
+
+		/// <summary> Writes src as a field at offset in dest and returns the offset after it. </summary>
+		internal static int cb2975aef8f593fea365566f683077dc1(byte[] src, byte[] dest, int offset)
+		{
+			BitConverter.GetBytes((ushort)src.Length).CopyTo(dest, offset);
+			Buffer.BlockCopy(src, 0, dest, offset + 2, src.Length);
+			return offset + 2 + src.Length;
+		}
+
+		/// <summary> Reads the field at offset in data and moves offset past it. </summary>
+		internal static byte[] c2a29e982b2fec098d81771149506c47c(byte[] data, ref int offset)
+		{
+			var field = new byte[BitConverter.ToUInt16(data, offset)];
+			Buffer.BlockCopy(data, offset + 2, field, 0, field.Length);
+			offset += 2 + field.Length;
+			return field;
+		}
+	}
+}

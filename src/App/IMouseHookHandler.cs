@@ -1,0 +1,13 @@
+using System;
+using System.Drawing;
+
+namespace App
+{
+	/// <summary>
+	/// Receives what the mouse hook (DragHandler) sees; returning true swallows the message.
+	/// </summary>
+	internal interface IMouseHookHandler
+	{
+		bool OnMouseHooked(IntPtr hWnd, uint message, Point pt, uint hitTest);
+	}
+}

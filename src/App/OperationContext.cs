@@ -1,0 +1,9 @@
+namespace App
+{
+	/// <summary>
+	/// The operation a FailureEventArgs reports on.
+	/// </summary>
+	internal class OperationContext
+	{
+	}
+}
