@@ -3,6 +3,7 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 using RenbeTra.SmartPropertyGrid;
+using PropertyGrid = RenbeTra.SmartPropertyGrid.PropertyGrid;
 
 namespace Example
 {

@@ -29,16 +29,14 @@ namespace Tests
 			}
 			byte[] blob = RsaKeyBlob.FromPrivateKeyBlob(csp, 0).ToPrivateKeyBlob();
 			byte[] e = { 0, 1, 0, 1 };	// the exponent, read as 4 bytes
-			// Type byte 1, the length of the fifth field, then eight length-prefixed fields in the order
-			// FromPrivateKeyBlob hands the CSP parts to the constructor.
+			// Type byte 1, the length of the fifth field, then the eight length-prefixed fields.
 			Assert.Equal(1, blob[0]);
 			Assert.Equal(p.Q.Length, BitConverter.ToUInt16(blob, 1));
-			Assert.Equal(new[] { p.Modulus, p.D, e, p.P, p.Q, p.DP, p.DQ, p.InverseQ }, Fields(blob, 8));
-			// ParseComponents passes the fields in the constructor's parameter order (baseModulus,
-			// modulusValue, baseExponent, ...): fields 2 and 3 trade places, and the public layout
-			// holds the modulus and the public exponent.
+			Assert.Equal(new[] { p.Modulus, e, p.D, p.P, p.Q, p.DP, p.DQ, p.InverseQ }, Fields(blob, 8));
+			// ParseComponents reads the private layout back unchanged, and the public layout holds
+			// only the modulus and the public exponent.
 			RsaKeyBlob key = RsaKeyBlob.ParseComponents(blob);
-			Assert.Equal(new[] { p.Modulus, e, p.D, p.P, p.Q, p.DP, p.DQ, p.InverseQ }, Fields(key.ToPrivateKeyBlob(), 8));
+			Assert.Equal(blob, key.ToPrivateKeyBlob());
 			byte[] pub = key.ToPublicKeyBlob();
 			Assert.Equal(new byte[] { 0, blob[1], blob[2] }, new[] { pub[0], pub[1], pub[2] });
 			Assert.Equal(new[] { p.Modulus, e }, Fields(pub, 2));

@@ -18,8 +18,8 @@ namespace App
 
 		internal RsaKeyBlob(
 			ByteInteger baseModulus,
-			ByteInteger modulusValue,
 			ByteInteger baseExponent,
+			ByteInteger modulusValue,
 			ByteInteger primeP,
 			ByteInteger publicExponent,
 			ByteInteger primeQ,
