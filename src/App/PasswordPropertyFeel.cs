@@ -29,7 +29,7 @@ namespace App
           inPlaceTBox = new PropInPlaceTextbox(this.mPassword);
         else
           inPlaceTBox = (PropInPlaceTextbox)Activator.CreateInstance(
-            mPropCtrl.PropInPlaceTextBoxType, this.mPassword);
+            mPropCtrl.PropInPlaceTextBoxType, new object[] { this.mPassword });
 
         inPlaceTBox.Visible = false;
         if(mPassword)

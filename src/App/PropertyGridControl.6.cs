@@ -644,8 +644,8 @@ namespace App
 		}
 
 		/// <summary>
-		/// The next (or previous) shown row after the selected one, only rows with a value when
-		/// asked; the first row when nothing is selected; null at the end.
+		/// The next (or previous) shown row from the selected one, only rows with a value when
+		/// asked; with nothing selected, the first (or last) row; null past the end.
 		/// </summary>
 		private PropertyVisibleDeepEnumerator GetNeighbourRow(bool forward, bool withValue)
 		{

@@ -100,12 +100,12 @@ namespace App
 				cp.ExStyle = (int)(0);
 	            // Right-to-left is read from the parent once, when the window is created, so a
 	            // later change does not apply until the handle is rebuilt.
-	            if(_parent.RightToLeft == RightToLeft.Yes)
+	            if(_parent != null && _parent.RightToLeft == RightToLeft.Yes)
 			    {
 					cp.ExStyle |= 0x00001000; // WS_EX_RIGHT
                     cp.ExStyle |= 0x00002000; // WS_EX_RTLREADING
                 }
-				cp.Caption = null;
+				cp.Caption = "";
 				return cp;
 			}
 		}

@@ -37,12 +37,12 @@ namespace RenbeTra.SmartPropertyGrid {
         }
 
         /// <summary>
-        /// Creates a new look instance for each matching call through its parameterless
-        /// constructor; the stored parameters are not passed.
+        /// Creates a new look instance for each matching call, passing the stored parameters to
+        /// its constructor.
         /// </summary>
         public PropertyLook GetPropertyLook(string childPropertyName) {
             if (ChildPropertyName.CompareTo(childPropertyName) == 0) {
-                return (PropertyLook)Activator.CreateInstance(_lookType);
+                return (PropertyLook)Activator.CreateInstance(_lookType, _parameters);
             }
             return null;
         }

@@ -5,7 +5,7 @@ namespace RenbeTra.SmartPropertyGrid
     /// [Check] method representing the core code, and a static
     /// property [Message] to get the possible last error message.
     /// </summary>
-    public abstract class PropertyValidatorBase
+    public abstract class PropertyValidatorBase : System.Attribute
     {
         /// <summary>
         /// Initializes a new instance of the <see cref="PropertyValidatorBase"/> class.

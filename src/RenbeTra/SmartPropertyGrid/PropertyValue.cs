@@ -126,7 +126,17 @@ namespace RenbeTra.SmartPropertyGrid
 			}
 		}
 
-		public PropertyFeel Feel { get; set; }
+		public PropertyFeel Feel
+		{
+			get { return mFeel; }
+			set
+			{
+				mFeel = value;
+				if (value != null && mOwnerEnumerator != null)
+					value.AttachProperty(mOwnerEnumerator);
+			}
+		}
+		private PropertyFeel mFeel;
 
 		public PropertyValidatorBase Validator { get; set; }
 
