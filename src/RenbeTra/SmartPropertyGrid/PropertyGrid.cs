@@ -64,9 +64,10 @@ namespace RenbeTra.SmartPropertyGrid
 		public Hashtable RegisteredFeels { get { return registeredFeels; } }
 
 		/// <summary>
-		/// Type of the text box the text feels build; it takes the password flag in its constructor.
+		/// Type of the text box the text feels build, a PropInPlaceTextbox with a parameterless
+		/// constructor; null (the default) builds PropInPlaceTextbox itself with the password flag.
 		/// </summary>
-		public Type PropInPlaceTextBoxType { get; set; } = typeof(PropInPlaceTextbox);
+		public Type PropInPlaceTextBoxType { get; set; }
 		#endregion
 
 		#region Constructor
