@@ -72,6 +72,10 @@ namespace App
 
 		private PropertyEnumerator AppendRootCategory(int id, string label)
 		{
+			if (DisplayMode!=PropertyGrid.DisplayModes.Tree)
+			{
+				throw new Exception(StringTable.GetString(1726));
+			}
 			RootCategory category=new RootCategory(id,label==null ? string.Empty : label);
 			category.ParentGrid=propertyGrid;
 			PropertyEnumerator enumerator=propertyTree.InsertBefore(propertyTree.GetRootEnumerator().RightBound,category);
@@ -403,6 +407,20 @@ namespace App
 		{
 			base.OnResize(e);
 			RefreshLayout();
+		}
+
+		/// <summary>
+		/// The three hooks are released with the control, so none outlives it.
+		/// </summary>
+		protected override void Dispose(bool disposing)
+		{
+			if (disposing)
+			{
+				focusFlags.Release();
+				editorState.Release();
+				dragHandler.Release();
+			}
+			base.Dispose(disposing);
 		}
 		#endregion Layout
 
