@@ -136,5 +136,36 @@ namespace Tests
 			Assert.Equal("Start", look.ButtonText);
 			Assert.Null(job.Property.Look);
 		}
+
+		[Fact]
+		public void ImagesAreDrawnBesideTheLabelAndTheValue()
+		{
+			Bitmap green = new Bitmap(8, 8);
+			using (Graphics g = Graphics.FromImage(green))
+				g.Clear(Color.Lime);
+			ImageList images = new ImageList { ImageSize = new Size(8, 8) };
+			images.Images.Add(green);
+			grid.Images = images;
+			PropertyEnumerator plain = InPlace.Find(grid, "Plain");
+			plain.Property.ImageIndex = 0;
+			Paint();
+			Rectangle value = ValueRect("Plain");
+			Func<Color, bool> lime = c => c.ToArgb() == Color.Lime.ToArgb();
+			int inLabel = 0;
+			for (int y = value.Top; y < value.Bottom; y++)
+				for (int x = 0; x < value.Left; x++)
+					if (lime(shot.GetPixel(x, y)))
+						inLabel++;
+			Assert.Equal(64, inLabel);
+			Assert.Equal(0, Count("Plain", lime));
+			// The value's own image goes at the left of its cell.
+			plain.Property.Value.ImageList = images;
+			plain.Property.Value.ImageIndex = 0;
+			shot.Dispose();
+			Paint();
+			Assert.Equal(64, Count("Plain", lime));
+			// An index outside the list draws nothing.
+			Assert.False(grid.DrawImage(3, Graphics.FromImage(shot), 0, 0));
+		}
 	}
 }
