@@ -330,13 +330,10 @@ namespace App
 
 		/// <summary>
 		/// Scrolls so the row stands offset basic rows below the top (as GetPropertyOffset counts).
+		/// The one caller passes the selected row and false for select, so nothing is selected here.
 		/// </summary>
 		private void SelectPropertyRow(PropertyEnumerator propEnum, int offset, bool select)
 		{
-			if (select)
-			{
-				SelectPropertyCore(propEnum);
-			}
 			int index=UnitIndexOf(propEnum);
 			if (index>=0)
 			{

@@ -20,10 +20,6 @@ namespace RenbeTra.SmartPropertyGrid
 		/// </summary>
 		private Font mChosenFont = null;
 
-		public PropInPlaceFontButton()
-		{
-		}
-
 		public PropertyEnumerator OwnerPropertyEnumerator
 		{
 			get { return mPropertyEnumerator; }

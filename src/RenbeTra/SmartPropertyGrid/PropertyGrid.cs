@@ -64,8 +64,8 @@ namespace RenbeTra.SmartPropertyGrid
 		public Hashtable RegisteredFeels { get { return registeredFeels; } }
 
 		/// <summary>
-		/// Type of the text box the text feels build, a PropInPlaceTextbox with a parameterless
-		/// constructor; null (the default) builds PropInPlaceTextbox itself with the password flag.
+		/// Type of the text box the text feels build, a PropInPlaceTextbox whose constructor takes
+		/// the password flag; null (the default) builds PropInPlaceTextbox itself.
 		/// </summary>
 		public Type PropInPlaceTextBoxType { get; set; }
 		#endregion
@@ -155,6 +155,13 @@ namespace RenbeTra.SmartPropertyGrid
 		public Color EditorBackColor { get => InternalGrid.EditorBackColor; set => InternalGrid.EditorBackColor = value; }
 		public Color SelectionBackColor { get => InternalGrid.SelectionBackColor; set => InternalGrid.SelectionBackColor = value; }
 		public Color SelectionForeColor { get => InternalGrid.SelectionForeColor; set => InternalGrid.SelectionForeColor = value; }
+		public int SplitterWidth { get => InternalGrid.SplitterWidth; set => InternalGrid.SplitterWidth = value; }
+		public int ExtraWidth => InternalGrid.ExtraWidth;
+		public int RightPaneWidth => InternalGrid.RightPaneWidth;
+		public bool ShowToolbar { get => InternalGrid.ShowToolbar; set => InternalGrid.ShowToolbar = value; }
+		public MultiSelectModes MultiSelect { get => InternalGrid.MultiSelect; set => InternalGrid.MultiSelect = value; }
+		public bool AllowUserEdits { get => InternalGrid.AllowUserEdits; set => InternalGrid.AllowUserEdits = value; }
+		public PropertyEnumerator CurrentEnumerator { get => InternalGrid.CurrentEnumerator; set => InternalGrid.CurrentEnumerator = value; }
 
 		/// <summary>
 		/// First property of the grid, and the position after the last one.
@@ -181,8 +188,14 @@ namespace RenbeTra.SmartPropertyGrid
 		public void SelectProperty(PropertyEnumerator propEnum, bool selectAll = false) => InternalGrid.SelectProperty(propEnum, selectAll);
 		public void ExpandProperty(PropertyEnumerator propEnum, bool expand) => InternalGrid.ExpandProperty(propEnum, expand);
 		public void ShowProperty(PropertyEnumerator propEnum, bool show) => InternalGrid.ShowProperty(propEnum, show);
-		public void EnableProperty(PropertyEnumerator propEnum, bool enable) => InternalGrid.EnableProperty(propEnum, enable);
 		public bool DrawImage(int imageIndex, Graphics graphics, int x, int y) => InternalGrid.DrawImage(imageIndex, graphics, x, y);
+		public bool HasVisibleChildren(PropertyEnumerator propEnum) => InternalGrid.HasVisibleChildren(propEnum);
+		public int GetPropertyOffset(PropertyEnumerator propEnum) => InternalGrid.GetPropertyOffset(propEnum);
+		public void ShowInPlaceControl(PropertyEnumerator propEnum) => InternalGrid.ShowInPlaceControl(propEnum);
+		public void ShowInPlaceControl(PropertyEnumerator propEnum, Point mouseDownPoint) => InternalGrid.ShowInPlaceControl(propEnum, mouseDownPoint);
+		public void HideInPlaceControl() => InternalGrid.HideInPlaceControl();
+		public void FocusInPlaceEditor() => InternalGrid.FocusInPlaceEditor();
+		public void SelectAllInPlaceText() => InternalGrid.SelectAllInPlaceText();
 
 		/// <summary>
 		/// Selects the next visible row that has a value, after the selected one.
@@ -402,9 +415,8 @@ namespace RenbeTra.SmartPropertyGrid
 			for (int i = 0; i < targets.Length; i++)
 				props[i] = TypeDescriptor.GetProperties(targets[i], browsable);
 
-			// Properties of the first object that all others have, each with the descriptor to add.
+			// Properties of the first object that all others have.
 			ArrayList shared = new ArrayList();
-			Hashtable toAdd = new Hashtable();
 			Hashtable categoryRank = new Hashtable();
 			foreach (PropertyDescriptor pd in props[0])
 			{
@@ -418,7 +430,6 @@ namespace RenbeTra.SmartPropertyGrid
 				if (all[targets.Length - 1] == null)
 					continue;
 				shared.Add(pd);
-				toAdd[pd] = targets.Length == 1 ? pd : new DescriptorCollection(all);
 				// A category ranks by the lowest SortedCategory index of its properties.
 				string category = CategoryOf(pd);
 				int rank = SortIndex(pd, true);
@@ -462,11 +473,10 @@ namespace RenbeTra.SmartPropertyGrid
 				}
 				if (DescriptionCacheField != null)
 					DescriptionCacheField.SetValue(pd, null);
-				PropertyDescriptor descriptor = (PropertyDescriptor)toAdd[pd];
 				if (targets.Length == 1)
-					InternalGrid.AddIndirectProperty(category, id++, pd.DisplayName, targets[0], descriptor, pd.Description, null);
+					InternalGrid.AddIndirectProperty(category, id++, pd.DisplayName, targets[0], pd, pd.Description, null);
 				else
-					InternalGrid.AddIndirectPropertyUnder(category.Children.RightBound, id++, pd.DisplayName, targets[0], descriptor, pd.Description, null);
+					InternalGrid.AddIndirectPropertyUnder(category.Children.RightBound, id++, pd.DisplayName, targets[0], pd, pd.Description, null);
 			}
 		}
 

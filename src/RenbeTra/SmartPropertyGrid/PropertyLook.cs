@@ -10,10 +10,6 @@ namespace RenbeTra.SmartPropertyGrid
 	{
 		private PropertyValue mValue;
 
-		public PropertyLook()
-		{
-		}
-
 		/// <summary>
 		/// The value this look draws; set when the look is assigned to it.
 		/// </summary>

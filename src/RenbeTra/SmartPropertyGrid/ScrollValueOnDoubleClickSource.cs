@@ -5,7 +5,6 @@ namespace RenbeTra.SmartPropertyGrid
 	/// </summary>
 	public enum ScrollValueOnDoubleClickSource
 	{
-		FromTextBox,
-		FromButton
+		FromTextBox
 	}
 }
