@@ -54,6 +54,13 @@ namespace Tests
 			[SortedCategory("Zulu", 0)] public int Z1 { get; set; }
 		}
 
+		public class Refreshed
+		{
+			public int Rebuilds { get; set; }
+			[PreventRefreshProperties]
+			public int Kept { get; set; }
+		}
+
 		public class Other
 		{
 			public int Speed { get; set; } = 10;
@@ -223,6 +230,20 @@ namespace Tests
 			Assert.Equal(PropertyGrid.DisplayModes.FlatSorted, grid.DisplayMode);
 			Assert.Equal("Name=m1,Part=a1,Size=3,Speed=10", Rows(grid));
 			Assert.Equal(0, changes);
+		}
+
+		[Fact]
+		public void ACommittedChangeRefreshesTheRowsUnlessThePropertyPreventsIt()
+		{
+			PropertyGrid grid = TestGrid.Create();
+			grid.SelectedObject = new Refreshed();
+			PropertyEnumerator kept = Row(grid, "Kept");
+			Property before = kept.Property;
+			grid.NotifyPropertyChanged(new RenbeTra.SmartPropertyGrid.PropertyChangedEventArgs(kept));
+			Assert.Same(before, Row(grid, "Kept").Property);
+			grid.NotifyPropertyChanged(new RenbeTra.SmartPropertyGrid.PropertyChangedEventArgs(Row(grid, "Rebuilds")));
+			Assert.NotSame(before, Row(grid, "Kept").Property);
+			Assert.False(grid.IsInsideRefreshProperties);
 		}
 	}
 }
