@@ -17,6 +17,23 @@ namespace App
 			this.descriptors = descriptors;
 		}
 
+		/// <summary>
+		/// The descriptors of one property in each object's collection: the given one, then the one
+		/// of the same name and type in each other collection; null when one of them lacks it.
+		/// </summary>
+		internal static PropertyDescriptor[] FindShared(PropertyDescriptor first, PropertyDescriptorCollection[] all)
+		{
+			PropertyDescriptor[] descriptors = new PropertyDescriptor[all.Length];
+			descriptors[0] = first;
+			for (int i = 1; i < all.Length; i++)
+			{
+				descriptors[i] = all[i].Find(first.Name, false);
+				if (descriptors[i] == null || descriptors[i].PropertyType != first.PropertyType)
+					return null;
+			}
+			return descriptors;
+		}
+
 		public PropertyDescriptor this[int i]
 		{
 			get { return descriptors[i]; }

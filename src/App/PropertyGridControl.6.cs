@@ -218,7 +218,8 @@ namespace App
 		{
 			int total=CountUnits();
 			int page=PageUnits(height);
-			SetTopUnit(Math.Max(0,Math.Min(GetTopUnit(),total-page)));
+			int top=Math.Max(0,Math.Min(GetTopUnit(),total-page));
+			SetTopUnit(top);
 			if (vScrollBar==null)
 			{
 				vScrollBar=new VScrollBar();
@@ -228,7 +229,6 @@ namespace App
 			}
 			int barWidth=SystemInformation.VerticalScrollBarWidth;
 			vScrollBar.SetBounds(RightToLeft==RightToLeft.Yes ? 0 : width-barWidth,0,barWidth,height);
-			int top=GetTopUnit();
 			if (vScrollBar.Value>top)
 			{
 				vScrollBar.Value=top;
@@ -251,12 +251,24 @@ namespace App
 
 		private int CountUnits()
 		{
-			int count=0;
-			for (PropertyEnumerator e=propertyTree.GetVisibleEnumerator(); e!=e.RightBound; e.MoveNext())
+			bool found;
+			return UnitsBefore(null,out found);
+		}
+
+		/// <summary>
+		/// Basic rows shown before the row, counted from the first one; found tells whether the
+		/// walk met the row before the end.
+		/// </summary>
+		private int UnitsBefore(PropertyEnumerator propEnum, out bool found)
+		{
+			int index=0;
+			PropertyEnumerator e=propertyTree.GetVisibleEnumerator();
+			for (; e!=e.RightBound && e!=propEnum; e.MoveNext())
 			{
-				count+=e.Property.HeightMultiplier;
+				index+=e.Property.HeightMultiplier;
 			}
-			return count;
+			found=e!=e.RightBound;
+			return index;
 		}
 
 		/// <summary>
@@ -264,27 +276,15 @@ namespace App
 		/// </summary>
 		private int UnitIndexOf(PropertyEnumerator propEnum)
 		{
-			int index=0;
-			for (PropertyEnumerator e=propertyTree.GetVisibleEnumerator(); e!=e.RightBound; e.MoveNext())
-			{
-				if (e==propEnum)
-				{
-					return index;
-				}
-				index+=e.Property.HeightMultiplier;
-			}
-			return -1;
+			bool found;
+			int index=UnitsBefore(propEnum,out found);
+			return found ? index : -1;
 		}
 
 		private int GetTopUnit()
 		{
-			int index=0;
-			PropertyEnumerator e=propertyTree.GetVisibleEnumerator();
-			for (; e!=e.RightBound && e!=lastVisibleEnumerator; e.MoveNext())
-			{
-				index+=e.Property.HeightMultiplier;
-			}
-			return index+deepEnumeratorStage-1;
+			bool found;
+			return UnitsBefore(lastVisibleEnumerator,out found)+deepEnumeratorStage-1;
 		}
 
 		private void SetTopUnit(int top)

@@ -420,14 +420,7 @@ namespace RenbeTra.SmartPropertyGrid
 			Hashtable categoryRank = new Hashtable();
 			foreach (PropertyDescriptor pd in props[0])
 			{
-				PropertyDescriptor[] all = new PropertyDescriptor[targets.Length];
-				all[0] = pd;
-				for (int i = 1; i < targets.Length && all[i - 1] != null; i++)
-				{
-					PropertyDescriptor other = props[i].Find(pd.Name, false);
-					all[i] = (other != null && other.PropertyType == pd.PropertyType) ? other : null;
-				}
-				if (all[targets.Length - 1] == null)
+				if (DescriptorCollection.FindShared(pd, props) == null)
 					continue;
 				shared.Add(pd);
 				// A category ranks by the lowest SortedCategory index of its properties.

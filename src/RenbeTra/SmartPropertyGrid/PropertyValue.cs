@@ -386,15 +386,8 @@ namespace RenbeTra.SmartPropertyGrid
 			ArrayList values = new ArrayList();
 			foreach (PropertyDescriptor child in all[0])
 			{
-				PropertyDescriptor[] descriptors = new PropertyDescriptor[targets.Length];
-				descriptors[0] = child;
-				bool common = true;
-				for (int i = 1; i < targets.Length && common; i++)
-				{
-					descriptors[i] = all[i].Find(child.Name, false);
-					common = descriptors[i] != null && descriptors[i].PropertyType == child.PropertyType;
-				}
-				if (common)
+				PropertyDescriptor[] descriptors = App.DescriptorCollection.FindShared(child, all);
+				if (descriptors != null)
 					values.Add(new PropertyValueIndirect(Grid, this, targets, descriptors));
 			}
 			return (PropertyValue[])values.ToArray(typeof(PropertyValue));
