@@ -99,7 +99,7 @@ namespace App
 		/// <summary>
 		/// True when the row is shown: it and its ancestors are visible and its ancestors expanded.
 		/// </summary>
-		private static bool IsRowVisible(PropertyEnumerator propEnum)
+		internal static bool IsRowVisible(PropertyEnumerator propEnum)
 		{
 			if (propEnum.Property==null || !propEnum.Property.Visible)
 			{

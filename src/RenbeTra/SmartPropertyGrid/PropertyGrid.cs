@@ -248,10 +248,7 @@ namespace RenbeTra.SmartPropertyGrid
 					if (isTop)
 						top = (PropertyEnumerator)e.Clone();
 				}
-				bool shown = top != null && top.Property.Visible;
-				for (PropertyEnumerator p = shown ? top.Parent : null; p != null && p.Property != null; p = p.Parent)
-					shown &= p.Property.Visible && p.Property.Expanded;
-				if (shown)
+				if (top != null && PropertyGridControl.IsRowVisible(top))
 					InternalGrid.VisibleDeepEnumerator = top.GetVisibleDeepEnumerator();
 			}
 			finally
