@@ -13,19 +13,11 @@ namespace Tests
 	/// </summary>
 	internal static class InPlace
 	{
-		internal static PropertyEnumerator Find(PropertyGrid grid, string name)
-		{
-			for (PropertyEnumerator e = (PropertyEnumerator)grid.FirstProperty.Clone(); e != e.RightBound; e.MoveNext())
-				if (e.Property.Name == name)
-					return e;
-			throw new ArgumentException(name);
-		}
-
 		/// <summary>Selects the row (the grid has the focus, as after a click) and returns its editor.</summary>
 		internal static Control Select(PropertyGrid grid, string name)
 		{
 			grid.InternalGrid.Focus();
-			grid.SelectProperty(Find(grid, name));
+			grid.SelectProperty(TestGrid.Find(grid, name));
 			Application.DoEvents();
 			return grid.InPlaceControl;
 		}
@@ -116,7 +108,7 @@ namespace Tests
 			Assert.Equal("xyz", target.Name);
 			Assert.Equal(new[] { "Name" }, changed);
 			Assert.Equal("begin Name,changed,end", string.Join(",", order));
-			Assert.Equal("xyz", InPlace.Find(grid, "Name").Property.Value.DisplayString);
+			Assert.Equal("xyz", TestGrid.Find(grid, "Name").Property.Value.DisplayString);
 			// The grid was refreshed from the object; the editor goes on editing the same member.
 			editor = grid.InPlaceControl;
 			editor.Text = "2nd";
@@ -167,7 +159,7 @@ namespace Tests
 		[Fact]
 		public void ClickingOneBoxOfAFlagsEnumTogglesThatFlag()
 		{
-			Property row = InPlace.Find(grid, "Sides").Property;
+			Property row = TestGrid.Find(grid, "Sides").Property;
 			Assert.Equal(4, row.HeightMultiplier);
 			Control editor = InPlace.Select(grid, "Sides");
 			Assert.IsType<PropInPlaceCheckbox>(editor);
@@ -240,14 +232,14 @@ namespace Tests
 		[Fact]
 		public void ReadOnlyValueIsDisabledOrShownEnabledWithoutAnEditor()
 		{
-			PropertyEnumerator row = InPlace.Find(grid, "Fixed");
+			PropertyEnumerator row = TestGrid.Find(grid, "Fixed");
 			Assert.False(row.Property.Enabled);
 			grid.ReadOnlyVisual = PropertyGrid.ReadOnlyVisuals.ReadOnlyFeel;
 			Assert.True(row.Property.Enabled);
 			Assert.Null(InPlace.Select(grid, "Fixed"));
 			grid.ReadOnlyVisual = PropertyGrid.ReadOnlyVisuals.Disabled;
 			Assert.False(row.Property.Enabled);
-			Assert.True(InPlace.Find(grid, "Name").Property.Enabled);
+			Assert.True(TestGrid.Find(grid, "Name").Property.Enabled);
 		}
 	}
 }

@@ -37,20 +37,6 @@ namespace Tests
 			return names;
 		}
 
-		internal static Rectangle ItemRect(PropertyGrid grid, PropertyEnumerator e)
-		{
-			MethodInfo m = typeof(App.PropertyGridControl).GetMethod("GetItemRect", BindingFlags.Instance | BindingFlags.NonPublic);
-			return (Rectangle)m.Invoke(grid.InternalGrid, new object[] { e });
-		}
-
-		internal static PropertyEnumerator Find(PropertyGrid grid, string name)
-		{
-			for (PropertyEnumerator e = grid.FirstEnumerator; e != e.RightBound; e.MoveNext())
-				if (e.Property.DisplayName == name)
-					return e;
-			return null;
-		}
-
 		/// <summary>
 		/// Two root categories "B" (z, a) and "A" (m) of managed values, in that order.
 		/// </summary>
@@ -88,9 +74,9 @@ namespace Tests
 			Assert.Equal("Sub", name.Parent.Property.DisplayName);
 			Assert.Equal("the name", name.Property.Comment);
 			Assert.Equal("first", name.Property.Value.DisplayString);
-			Assert.Equal("7", Find(grid, "Count").Property.Value.DisplayString);
+			Assert.Equal("7", TestGrid.Find(grid, "Count").Property.Value.DisplayString);
 			Assert.Equal("42", managed.Property.Value.DisplayString);
-			Assert.Null(Find(grid, "Link").Property.Value);
+			Assert.Null(TestGrid.Find(grid, "Link").Property.Value);
 
 			// A second object under the same row: both are targets, their values differ.
 			Sample second = new Sample { Name = "second" };
@@ -145,7 +131,7 @@ namespace Tests
 			Fill(grid);
 			int changed = 0;
 			grid.DisplayModeChanged += delegate { changed++; };
-			grid.SelectProperty(Find(grid, "a"), false);
+			grid.SelectProperty(TestGrid.Find(grid, "a"), false);
 
 			grid.DisplayMode = PropertyGrid.DisplayModes.FlatSorted;
 			Assert.Equal(new[] { "a", "m", "z" }, Names(grid.FirstEnumerator));
@@ -156,7 +142,7 @@ namespace Tests
 			grid.DisplayMode = PropertyGrid.DisplayModes.Tree;
 			Assert.Equal(new[] { "B", "z", "a", "A", "m" }, Names(grid.FirstEnumerator));
 			Assert.Equal("a", grid.InternalGrid.CurrentEnumerator2.Property.DisplayName);
-			Assert.True(Find(grid, "a").Property.Selected);
+			Assert.True(TestGrid.Find(grid, "a").Property.Selected);
 			Assert.Equal(2, changed);
 		}
 
@@ -183,9 +169,9 @@ namespace Tests
 		public void DisplayMode_ChildrenFollowTheirSortedParent_AndStaySelected()
 		{
 			Fill(grid);
-			PropertyEnumerator p = grid.AddManagedProperty2(Find(grid, "A"), 6, "p", typeof(Point), new Point(1, 2), null);
+			PropertyEnumerator p = grid.AddManagedProperty2(TestGrid.Find(grid, "A"), 6, "p", typeof(Point), new Point(1, 2), null);
 			grid.ExpandProperty(p, true);
-			grid.SelectProperty(Find(grid, "Y"), false);
+			grid.SelectProperty(TestGrid.Find(grid, "Y"), false);
 			grid.DisplayMode = PropertyGrid.DisplayModes.FlatSorted;
 			Assert.Equal(new[] { "a", "m", "p", "X", "Y", "z" }, Names(grid.FirstEnumerator));
 			Assert.Equal("p", grid.InternalGrid.CurrentEnumerator2.Parent.Property.DisplayName);
@@ -196,30 +182,30 @@ namespace Tests
 		public void DisplayMode_TheSelectedRowKeepsItsPlaceOnScreen()
 		{
 			Fill(grid);
-			PropertyEnumerator cat = Find(grid, "A");
+			PropertyEnumerator cat = TestGrid.Find(grid, "A");
 			for (int i = 0; i < 60; i++)
 				grid.AddManagedProperty2(cat, 10 + i, "r" + i, typeof(int), i, null);
-			grid.InternalGrid.VisibleDeepEnumerator = Find(grid, "r20").GetVisibleDeepEnumerator();
-			grid.SelectProperty(Find(grid, "r25"), false);
-			int y = ItemRect(grid, Find(grid, "r25")).Y;
+			grid.InternalGrid.VisibleDeepEnumerator = TestGrid.Find(grid, "r20").GetVisibleDeepEnumerator();
+			grid.SelectProperty(TestGrid.Find(grid, "r25"), false);
+			int y = TestGrid.ItemRect(grid, TestGrid.Find(grid, "r25")).Y;
 			Assert.Equal(5 * grid.BasicPropertyHeight, y);
 			grid.DisplayMode = PropertyGrid.DisplayModes.Flat;
 			Assert.Equal("r25", grid.InternalGrid.CurrentEnumerator2.Property.DisplayName);
-			Assert.Equal(y, ItemRect(grid, grid.InternalGrid.CurrentEnumerator2).Y);
+			Assert.Equal(y, TestGrid.ItemRect(grid, grid.InternalGrid.CurrentEnumerator2).Y);
 			grid.DisplayMode = PropertyGrid.DisplayModes.Tree;
-			Assert.Equal(y, ItemRect(grid, grid.InternalGrid.CurrentEnumerator2).Y);
+			Assert.Equal(y, TestGrid.ItemRect(grid, grid.InternalGrid.CurrentEnumerator2).Y);
 		}
 
 		[Fact]
 		public void DisplayMode_RowsOfAHiddenCategoryStayHiddenInFlatLists()
 		{
 			Fill(grid);
-			grid.ShowProperty(Find(grid, "B"), false);
+			grid.ShowProperty(TestGrid.Find(grid, "B"), false);
 			grid.DisplayMode = PropertyGrid.DisplayModes.FlatSorted;
 			Assert.Equal(new[] { "m" }, Names(grid.InternalGrid.VisibleDeepEnumerator));
 			grid.DisplayMode = PropertyGrid.DisplayModes.Tree;
-			Assert.True(Find(grid, "z").Property.Visible);
-			grid.ShowProperty(Find(grid, "B"), true);
+			Assert.True(TestGrid.Find(grid, "z").Property.Visible);
+			grid.ShowProperty(TestGrid.Find(grid, "B"), true);
 			Assert.Equal(new[] { "B", "z", "a", "A", "m" }, Names(grid.InternalGrid.VisibleDeepEnumerator));
 		}
 		#endregion
@@ -255,11 +241,11 @@ namespace Tests
 		public void Layout_LabelWidthAndHeightMultiplierPlaceTheRows()
 		{
 			Fill(grid);
-			PropertyEnumerator z = Find(grid, "z");
+			PropertyEnumerator z = TestGrid.Find(grid, "z");
 			grid.LabelWidth = 30;
 			int extra = grid.InternalGrid.ExtraWidth;
 			Assert.Equal((int)Math.Round(0.5 * (grid.InternalGrid.ClientRectangle.Width - 30)), extra);
-			Rectangle row = ItemRect(grid, z);
+			Rectangle row = TestGrid.ItemRect(grid, z);
 			Assert.Equal(30 + 1 + extra + 1, z.Property.GetValueRect(row).X);
 
 			int rowHeight = grid.BasicPropertyHeight;
@@ -271,8 +257,8 @@ namespace Tests
 			Assert.True(grid.BasicPropertyHeight > rowHeight);
 			rowHeight = grid.BasicPropertyHeight;
 			z.Property.HeightMultiplier = 3;
-			Rectangle zRect = ItemRect(grid, z);
-			Rectangle aRect = ItemRect(grid, Find(grid, "a"));
+			Rectangle zRect = TestGrid.ItemRect(grid, z);
+			Rectangle aRect = TestGrid.ItemRect(grid, TestGrid.Find(grid, "a"));
 			Assert.Equal(rowHeight, zRect.Y);
 			Assert.Equal(3 * rowHeight, zRect.Height);
 			Assert.Equal(zRect.Bottom, aRect.Y);
@@ -285,7 +271,7 @@ namespace Tests
 		public void State_CaptureChangeRestore()
 		{
 			Fill(grid);
-			PropertyEnumerator z = Find(grid, "z"), a = Find(grid, "a"), cat = Find(grid, "A");
+			PropertyEnumerator z = TestGrid.Find(grid, "z"), a = TestGrid.Find(grid, "a"), cat = TestGrid.Find(grid, "A");
 			z.Property.BackColor = Color.Red;
 			z.Property.Tag = "tag";
 			a.Property.HeightMultiplier = 2;
@@ -317,7 +303,7 @@ namespace Tests
 			PropertyEnumerator cat = grid.CreateRootCategory(grid.EndEnumerator, 1, "Cat");
 			for (int i = 0; i < 60; i++)
 				grid.AddManagedProperty2(cat, 10 + i, "r" + i, typeof(int), i, null);
-			grid.InternalGrid.VisibleDeepEnumerator = Find(grid, "r20").GetVisibleDeepEnumerator();
+			grid.InternalGrid.VisibleDeepEnumerator = TestGrid.Find(grid, "r20").GetVisibleDeepEnumerator();
 			PropertiesStates states = grid.CaptureState(grid.FirstEnumerator, PropertyGrid.PropertyStateFlags.None);
 			grid.InternalGrid.VisibleDeepEnumerator = grid.FirstEnumerator.GetVisibleDeepEnumerator();
 			grid.RestoreState(grid.FirstEnumerator, states);
@@ -328,7 +314,7 @@ namespace Tests
 		public void State_OnlyTheCapturedFlagsAreRestored()
 		{
 			Fill(grid);
-			PropertyEnumerator z = Find(grid, "z");
+			PropertyEnumerator z = TestGrid.Find(grid, "z");
 			z.Property.BackColor = Color.Red;
 			z.Property.Tag = "tag";
 			PropertiesStates states = grid.CaptureState(grid.FirstEnumerator, PropertyGrid.PropertyStateFlags.Tags);

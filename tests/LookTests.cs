@@ -60,10 +60,8 @@ namespace Tests
 
 		private Rectangle ValueRect(string name)
 		{
-			PropertyEnumerator e = InPlace.Find(grid, name);
-			Rectangle row = (Rectangle)grid.InternalGrid.GetType().GetMethod("GetItemRect", BindingFlags.Instance | BindingFlags.NonPublic)
-				.Invoke(grid.InternalGrid, new object[] { e });
-			return e.Property.GetValueRect(row);
+			PropertyEnumerator e = TestGrid.Find(grid, name);
+			return e.Property.GetValueRect(TestGrid.ItemRect(grid, e));
 		}
 
 		private int Count(string name, Func<Color, bool> match)
@@ -85,10 +83,10 @@ namespace Tests
 		[Fact]
 		public void EachLookDrawsItsMarkInItsValueCell()
 		{
-			Assert.IsType<PropertyFontNameLook>(InPlace.Find(grid, "FontName").Property.Look);
-			Assert.IsType<PropertyAlphaColorLook>(InPlace.Find(grid, "Tint").Property.Look);
-			Assert.IsType<PropertyPenLook>(InPlace.Find(grid, "Stroke").Property.Look);
-			PropertyFullWidthButtonLook button = Assert.IsType<PropertyFullWidthButtonLook>(InPlace.Find(grid, "Action").Property.Look);
+			Assert.IsType<PropertyFontNameLook>(TestGrid.Find(grid, "FontName").Property.Look);
+			Assert.IsType<PropertyAlphaColorLook>(TestGrid.Find(grid, "Tint").Property.Look);
+			Assert.IsType<PropertyPenLook>(TestGrid.Find(grid, "Stroke").Property.Look);
+			PropertyFullWidthButtonLook button = Assert.IsType<PropertyFullWidthButtonLook>(TestGrid.Find(grid, "Action").Property.Look);
 			Assert.Equal("Go", button.ButtonText);
 			Paint();
 			Color highlight = SystemColors.Highlight;
@@ -130,9 +128,9 @@ namespace Tests
 		[Fact]
 		public void ParentNamesTheLookAndTheCaptionOfItsChild()
 		{
-			PropertyEnumerator job = InPlace.Find(grid, "Task");
+			PropertyEnumerator job = TestGrid.Find(grid, "Task");
 			grid.ExpandProperty(job, true);
-			PropertyFullWidthButtonLook look = Assert.IsType<PropertyFullWidthButtonLook>(InPlace.Find(grid, "Run").Property.Look);
+			PropertyFullWidthButtonLook look = Assert.IsType<PropertyFullWidthButtonLook>(TestGrid.Find(grid, "Run").Property.Look);
 			Assert.Equal("Start", look.ButtonText);
 			Assert.Null(job.Property.Look);
 		}
@@ -146,7 +144,7 @@ namespace Tests
 			ImageList images = new ImageList { ImageSize = new Size(8, 8) };
 			images.Images.Add(green);
 			grid.Images = images;
-			PropertyEnumerator plain = InPlace.Find(grid, "Plain");
+			PropertyEnumerator plain = TestGrid.Find(grid, "Plain");
 			plain.Property.ImageIndex = 0;
 			Paint();
 			Rectangle value = ValueRect("Plain");

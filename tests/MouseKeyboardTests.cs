@@ -42,9 +42,9 @@ namespace Tests
 			Call("OnKeyDown", new KeyEventArgs(key));
 		}
 
-		private PropertyEnumerator Row(string name) => GridTests.Find(grid, name);
+		private PropertyEnumerator Row(string name) => TestGrid.Find(grid, name);
 
-		private Rectangle Rect(string name) => GridTests.ItemRect(grid, Row(name));
+		private Rectangle Rect(string name) => TestGrid.ItemRect(grid, Row(name));
 
 		private int Splitter => grid.LabelWidth + grid.InternalGrid.ExtraWidth;
 

@@ -78,14 +78,6 @@ namespace Tests
 			return string.Join(",", names);
 		}
 
-		private static PropertyEnumerator Row(PropertyGrid grid, string name)
-		{
-			PropertyEnumerator e = grid.FirstProperty;
-			while (e != e.RightBound && e.Property.Name != name)
-				e.MoveNext();
-			return e;
-		}
-
 		/// <summary>
 		/// Dark pixels in the comments area, below the line that holds the property's name.
 		/// </summary>
@@ -115,12 +107,12 @@ namespace Tests
 			Assert.Equal("General,Name=m1,Size=3,Setup,Speed=10,Part=a1,A=a,B=1,C=c", Rows(grid, true));
 			// Children are loaded but collapsed.
 			Assert.Equal("General,Name=m1,Size=3,Setup,Speed=10,Part=a1", Rows(grid));
-			Assert.Same(machine.Part, Row(grid, "A").Property.Value.TargetInstance);
+			Assert.Same(machine.Part, TestGrid.Find(grid, "A").Property.Value.TargetInstance);
 
-			PropertyEnumerator speed = Row(grid, "Speed");
+			PropertyEnumerator speed = TestGrid.Find(grid, "Speed");
 			Assert.Equal("How fast it runs.", speed.Property.Comment);
 			Assert.True(grid.CommentsVisibility);
-			grid.SelectProperty(Row(grid, "Name"));
+			grid.SelectProperty(TestGrid.Find(grid, "Name"));
 			int without = CommentInk(grid);
 			grid.SelectProperty(speed);
 			Assert.Equal(0, without);
@@ -136,15 +128,15 @@ namespace Tests
 			grid.SelectedObjects = new object[] { a, b };
 			// Size differs in type, so only the other three are shown, in the first object's categories.
 			Assert.Equal("General,Name=,Setup,Speed=10,Part=,A=a,B=1,C=", Rows(grid, true));
-			Assert.True(Row(grid, "Name").Property.Value.HasMultipleValues);
-			Assert.True(Row(grid, "C").Property.Value.HasMultipleValues);
-			Assert.False(Row(grid, "B").Property.Value.HasMultipleValues);
+			Assert.True(TestGrid.Find(grid, "Name").Property.Value.HasMultipleValues);
+			Assert.True(TestGrid.Find(grid, "C").Property.Value.HasMultipleValues);
+			Assert.False(TestGrid.Find(grid, "B").Property.Value.HasMultipleValues);
 
-			Assert.Equal(PropertyValue.ValueValidationResult.Validated, Row(grid, "Name").Property.Value.SetValue("both"));
-			Assert.Equal(PropertyValue.ValueValidationResult.Validated, Row(grid, "C").Property.Value.SetValue("cc"));
+			Assert.Equal(PropertyValue.ValueValidationResult.Validated, TestGrid.Find(grid, "Name").Property.Value.SetValue("both"));
+			Assert.Equal(PropertyValue.ValueValidationResult.Validated, TestGrid.Find(grid, "C").Property.Value.SetValue("cc"));
 			Assert.Equal(new[] { "both", "both", "cc", "cc" }, new[] { a.Name, b.Name, a.Part.C, b.Part.C });
-			Assert.Equal("both", Row(grid, "Name").Property.Value.DisplayString);
-			Assert.False(Row(grid, "C").Property.Value.HasMultipleValues);
+			Assert.Equal("both", TestGrid.Find(grid, "Name").Property.Value.DisplayString);
+			Assert.False(TestGrid.Find(grid, "C").Property.Value.HasMultipleValues);
 		}
 
 		[Fact]
@@ -152,14 +144,14 @@ namespace Tests
 		{
 			PropertyGrid grid = TestGrid.Create();
 			grid.SelectedObject = new Rules();
-			PropertyEnumerator hidden = Row(grid, "Hidden");
+			PropertyEnumerator hidden = TestGrid.Find(grid, "Hidden");
 			List<string> children = new List<string>();
 			for (PropertyEnumerator c = hidden.Children; c != c.RightBound; c.MoveNext())
 				children.Add(c.Property.Name + (c.Property.Enabled ? "" : " disabled"));
 			Assert.Equal(new[] { "B disabled", "C" }, children);
 			Assert.True(hidden.Property.Enabled);
 
-			PropertyEnumerator locked = Row(grid, "Locked");
+			PropertyEnumerator locked = TestGrid.Find(grid, "Locked");
 			Assert.False(locked.Property.Value.IsReadOnly(locked));
 			Assert.True(locked.Property.Enabled);
 			int n = 0;
@@ -187,7 +179,7 @@ namespace Tests
 			PropertyGrid grid = TestGrid.Create();
 			grid.LazyLoading = true;
 			grid.SelectedObject = new Machine();
-			PropertyEnumerator part = Row(grid, "Part");
+			PropertyEnumerator part = TestGrid.Find(grid, "Part");
 			Assert.Equal(Property.ChildrenStates.Deferred, part.Property.ChildrenState);
 			Assert.True(part.Children == part.Children.RightBound);
 			Assert.True(grid.InternalGrid.HasVisibleChildren(part));
@@ -237,12 +229,12 @@ namespace Tests
 		{
 			PropertyGrid grid = TestGrid.Create();
 			grid.SelectedObject = new Refreshed();
-			PropertyEnumerator kept = Row(grid, "Kept");
+			PropertyEnumerator kept = TestGrid.Find(grid, "Kept");
 			Property before = kept.Property;
 			grid.NotifyPropertyChanged(new RenbeTra.SmartPropertyGrid.PropertyChangedEventArgs(kept));
-			Assert.Same(before, Row(grid, "Kept").Property);
-			grid.NotifyPropertyChanged(new RenbeTra.SmartPropertyGrid.PropertyChangedEventArgs(Row(grid, "Rebuilds")));
-			Assert.NotSame(before, Row(grid, "Kept").Property);
+			Assert.Same(before, TestGrid.Find(grid, "Kept").Property);
+			grid.NotifyPropertyChanged(new RenbeTra.SmartPropertyGrid.PropertyChangedEventArgs(TestGrid.Find(grid, "Rebuilds")));
+			Assert.NotSame(before, TestGrid.Find(grid, "Kept").Property);
 			Assert.False(grid.IsInsideRefreshProperties);
 		}
 	}

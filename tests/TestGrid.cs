@@ -1,5 +1,8 @@
+using System;
 using System.Drawing;
+using System.Reflection;
 using System.Windows.Forms;
+using RenbeTra.SmartPropertyGrid;
 using PropertyGrid = RenbeTra.SmartPropertyGrid.PropertyGrid;
 
 namespace Tests
@@ -25,6 +28,26 @@ namespace Tests
 			form.Show();
 			Application.DoEvents();
 			return grid;
+		}
+
+		/// <summary>
+		/// The first row of that name, walked in tree order.
+		/// </summary>
+		internal static PropertyEnumerator Find(PropertyGrid grid, string name)
+		{
+			for (PropertyEnumerator e = grid.FirstEnumerator; e != e.RightBound; e.MoveNext())
+				if (e.Property.Name == name)
+					return e;
+			throw new ArgumentException(name);
+		}
+
+		/// <summary>
+		/// The row's rectangle in the inner grid, as the grid places it.
+		/// </summary>
+		internal static Rectangle ItemRect(PropertyGrid grid, PropertyEnumerator e)
+		{
+			MethodInfo m = typeof(App.PropertyGridControl).GetMethod("GetItemRect", BindingFlags.Instance | BindingFlags.NonPublic);
+			return (Rectangle)m.Invoke(grid.InternalGrid, new object[] { e });
 		}
 
 		internal static App.PropertyGridControl Inner(this PropertyGrid grid)
