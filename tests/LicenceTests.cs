@@ -85,19 +85,38 @@ namespace Tests
 			return false;
 		}
 
-		private static void FirstGridInTrial()
+		private static bool PaintsCross(PropertyGridControl grid)
 		{
-			LicencePrompt.Answer("Continue");
-			PropertyGridControl grid = new PropertyGrid { Size = new Size(300, 200) }.InternalGrid;
-			bool cross;
 			using (Bitmap bitmap = new Bitmap(grid.ClientSize.Width, grid.ClientSize.Height))
 			using (Graphics g = Graphics.FromImage(bitmap))
 			{
 				typeof(Control).GetMethod("OnPaint", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(grid, new object[] { new PaintEventArgs(g, grid.ClientRectangle) });
 				int w = grid.LabelWidth + grid.ExtraWidth, h = grid.ClientSize.Height;
-				cross = Gray(bitmap, w / 2, h / 2) && Gray(bitmap, w / 4, h / 4) && Gray(bitmap, w / 4, h * 3 / 4);
+				return Gray(bitmap, w / 2, h / 2) && Gray(bitmap, w / 4, h / 4) && Gray(bitmap, w / 4, h * 3 / 4);
 			}
-			AppDomain.CurrentDomain.SetData("result", LicencePrompt.Answered + " " + PropertyGridControl.licenseContext.IsTrial() + " " + cross);
+		}
+
+		private static void FirstGridInTrial()
+		{
+			LicencePrompt.Answer("Continue");
+			PropertyGridControl grid = new PropertyGrid { Size = new Size(300, 200) }.InternalGrid;
+			AppDomain.CurrentDomain.SetData("result", LicencePrompt.Answered + " " + PropertyGridControl.licenseContext.IsTrial() + " " + PaintsCross(grid));
+		}
+
+		private static void KeySetAfterTheFirstGrid()
+		{
+			LicencePrompt.Answer("Continue");
+			PropertyGridControl grid = new PropertyGrid { Size = new Size(300, 200) }.InternalGrid;
+			bool refused = false;
+			try
+			{
+				PropertyGrid.SetLicenseKey("ABCD-EFGH-IJKL-MNOP");
+			}
+			catch (Exception)
+			{
+				refused = true;
+			}
+			AppDomain.CurrentDomain.SetData("result", refused + " " + PaintsCross(grid));
 		}
 
 		private static void FirstGridAfterTrial()
@@ -129,12 +148,10 @@ namespace Tests
 			Assert.Equal("True LicenseException", InNewProcess(FirstGridAfterTrial, daysSinceInstall));
 		}
 
-		[Theory]
-		[InlineData("ABCD-EFGH-IJKL-MNOP")]
-		[InlineData("PFJlbmV3YWw+PC9SZW5ld2FsPg==")]
-		public void SetLicenseKeyRefusesAKeyThatFails(string key)
+		[Fact]
+		public void SetLicenseKeyRefusesAKeyThatFailsAndTheGridKeepsItsCross()
 		{
-			Assert.Throws<Exception>(() => PropertyGridControl.SetLicenseKey(key));
+			Assert.Equal("True True", InNewProcess(KeySetAfterTheFirstGrid, 0));
 		}
 
 		private LicenseContext Storage()

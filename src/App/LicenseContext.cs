@@ -84,9 +84,10 @@ namespace App
 			get { return !string.IsNullOrEmpty(LicenseKey) && LicenseKey != TrialKey; }
 		}
 
+		/// <summary> Without a key, or with the trial key, a grid runs as a trial. </summary>
 		internal bool IsTrial()
 		{
-			return LicenseKey == TrialKey;
+			return string.IsNullOrEmpty(LicenseKey) || LicenseKey == TrialKey;
 		}
 
 		/// <summary> A trial past its days, or one whose clock was set back, has expired. </summary>
