@@ -207,6 +207,11 @@ namespace Tests
 			InPlace.Key(editor, Keys.Return);
 			Assert.Equal("123-4567", target.Phone);
 			Assert.Equal(new[] { "Phone" }, changed);
+			// The refresh after the commit keeps the committed text, so Return again changes nothing.
+			Assert.Equal("123-4567", grid.InPlaceControl.Text);
+			InPlace.Key(grid.InPlaceControl, Keys.Return);
+			Assert.Equal(new[] { "Phone" }, changed);
+			Assert.Single(validations, PropertyValue.ValueValidationResult.TypeConverterFailed);
 		}
 
 		private class HashDraw : CustomDrawManager

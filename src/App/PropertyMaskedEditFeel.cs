@@ -21,10 +21,13 @@ namespace App {
             }
             NotifyInPlaceControlCreated(propEnum);
             // With a different look, the mask from the previous property stays on the reused text
-            // box.
-            if (propEnum.Property.Value.Look is PropertyMaskedEditLook) {
-                textbox.Mask = (propEnum.Property.Value.Look as PropertyMaskedEditLook).Mask;
-                textbox.PromptChar = (propEnum.Property.Value.Look as PropertyMaskedEditLook).PromptChar;
+            // box. Both are assigned only when they differ: assigning them clears the text.
+            var look = propEnum.Property.Value.Look as PropertyMaskedEditLook;
+            if (look != null && textbox.Mask != look.Mask) {
+                textbox.Mask = look.Mask;
+            }
+            if (look != null && textbox.PromptChar != look.PromptChar) {
+                textbox.PromptChar = look.PromptChar;
             }
             textbox.OwnerPropertyEnumerator = propEnum;
             textbox.Font = propEnum.Property.Value.Font;
