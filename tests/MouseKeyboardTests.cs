@@ -147,6 +147,19 @@ namespace Tests
 			Assert.Equal("z", Selected);
 			Assert.True(Row("B").Property.Expanded);
 		}
+
+		[Fact]
+		public void HideEmptyRootCategories_ShowsAgainOnlyTheCategoriesItHid()
+		{
+			grid.ShowProperty(Row("A"), false);
+			grid.CreateRootCategory(grid.EndEnumerator, 6, "C");
+			grid.HideCategories = PropertyGrid.HideCategoriesModes.HideEmptyRootCategories;
+			Assert.Equal(new[] { "B", "z", "a" }, GridTests.Names(grid.InternalGrid.VisibleDeepEnumerator));
+			grid.AddManagedProperty2(Row("B"), 7, "y", typeof(int), 4, null);
+			Assert.Equal(new[] { "B", "z", "a", "y" }, GridTests.Names(grid.InternalGrid.VisibleDeepEnumerator));
+			grid.HideCategories = PropertyGrid.HideCategoriesModes.None;
+			Assert.Equal(new[] { "B", "z", "a", "y", "C" }, GridTests.Names(grid.InternalGrid.VisibleDeepEnumerator));
+		}
 		#endregion
 
 		#region Job 9: the splitter

@@ -21,6 +21,10 @@ namespace App
 		/// visible again before the next rebuild and when going back to the tree.
 		/// </summary>
 		private ArrayList flatHiddenItems=new ArrayList();
+		/// <summary>
+		/// Root categories hidden by HideEmptyRootCategories; only these are shown again by it.
+		/// </summary>
+		private ArrayList emptyHiddenCategories=new ArrayList();
 		#endregion private variables
 
 		#region Tree access
@@ -63,6 +67,7 @@ namespace App
 			flatRoot.Clear();
 			changedItems.Clear();
 			flatHiddenItems.Clear();
+			emptyHiddenCategories.Clear();
 			mouseOverEnumerator=null;
 			lastVisibleEnumerator=EndEnumerator.GetVisibleDeepEnumerator();
 			currentEnumerator=EndEnumerator.GetVisibleDeepEnumerator();
@@ -153,15 +158,26 @@ namespace App
 		}
 
 		/// <summary>
-		/// With HideEmptyRootCategories, root categories without a visible child are hidden;
-		/// otherwise every root category is shown.
+		/// With HideEmptyRootCategories, root categories without a visible child are hidden; those
+		/// it hid are shown again once they have one or the mode is off. A category hidden by the
+		/// host stays hidden.
 		/// </summary>
 		private void RefreshCategoryVisibility()
 		{
 			bool hideEmpty=(hideCategoriesMode&PropertyGrid.HideCategoriesModes.HideEmptyRootCategories)!=0;
 			for (PropertyEnumerator e=categoryRoot.GetRootEnumerator(); e!=e.RightBound; e.MoveNext())
 			{
-				ShowProperty(e,!hideEmpty || HasVisibleChildren(e));
+				bool empty=hideEmpty && !HasVisibleChildren(e);
+				if (empty && e.Property.Visible)
+				{
+					emptyHiddenCategories.Add(e.Property);
+					ShowProperty(e,false);
+				}
+				else if (!empty && emptyHiddenCategories.Contains(e.Property))
+				{
+					emptyHiddenCategories.Remove(e.Property);
+					ShowProperty(e,true);
+				}
 			}
 		}
 
