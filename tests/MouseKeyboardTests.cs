@@ -111,6 +111,17 @@ namespace Tests
 			Mouse("OnMouseDown", ValuePoint("m"));
 			Assert.Equal("m", Selected);
 		}
+
+		[Fact]
+		public void Select_F4AfterAPressOnTheLabelFocusesTheEditor()
+		{
+			grid.InternalGrid.Focus();
+			Mouse("OnMouseDown", new Point(grid.LabelWidth + 10, Rect("a").Y + 2));
+			Assert.Equal("a", Selected);
+			Assert.False(grid.InPlaceControl.Focused);
+			Key(Keys.F4);
+			Assert.True(grid.InPlaceControl.Focused);
+		}
 		#endregion
 
 		#region Job 6: expand and collapse

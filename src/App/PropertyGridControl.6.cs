@@ -896,7 +896,18 @@ namespace App
 			{
 				return;
 			}
-			if (e.KeyCode==Keys.Up || e.KeyCode==Keys.Down)
+			// A shown editor is offered the key first; F4 gives it the focus.
+			IInPlaceControl editor=inPlaceControl as IInPlaceControl;
+			if (editor!=null && editor.OnParentKeyDown(e))
+			{
+				e.Handled=true;
+			}
+			else if (editor!=null && e.KeyCode==Keys.F4)
+			{
+				editor.OnF4();
+				e.Handled=true;
+			}
+			else if (e.KeyCode==Keys.Up || e.KeyCode==Keys.Down)
 			{
 				PropertyVisibleDeepEnumerator row=GetNeighbourRow(e.KeyCode==Keys.Down,false);
 				if (row!=null)
