@@ -313,6 +313,21 @@ namespace Tests
 		}
 
 		[Fact]
+		public void Scroll_TheBarStandsBesideTheRowsAndTheEditorWhileShown()
+		{
+			int full = grid.ClientSize.Width, left = full - SystemInformation.VerticalScrollBarWidth;
+			Assert.Equal(full, Rect("z").Right);
+			PropertyEnumerator cat = Row("A");
+			for (int i = 0; i < 60; i++)
+				grid.AddManagedProperty2(cat, 10 + i, "r" + i, typeof(int), i, null);
+			grid.SelectProperty(Row("z"));
+			Assert.Equal(left, Rect("z").Right);
+			Assert.InRange(grid.InPlaceControl.Right, Splitter, left);
+			grid.ExpandProperty(cat, false);
+			Assert.Equal(full, Rect("z").Right);
+		}
+
+		[Fact]
 		public void Scroll_KeysBringTheSelectedRowIntoView()
 		{
 			PropertyEnumerator cat = Row("A");

@@ -15,7 +15,11 @@ namespace App
 	internal partial class PropertyGridControl:Control,IKeyboardHookHandler,IMouseHookHandler,IMessageHookHandler
 	{
 		#region private variables
+		/// <summary>
+		/// The vertical scroll bar; the outer grid holds it beside this control.
+		/// </summary>
 		private VScrollBar vScrollBar;
+		private bool scrollBarShown;
 		/// <summary>
 		/// Properties hidden in the flat list because their category is hidden; they are made
 		/// visible again before the next rebuild and when going back to the tree.
@@ -228,7 +232,8 @@ namespace App
 
 		/// <summary>
 		/// Sizes the vertical scroll bar. Scrolling counts rows of the basic height: a property
-		/// takes HeightMultiplier of them.
+		/// takes HeightMultiplier of them. The bar stands in the outer grid beside this control,
+		/// which is laid out anew, narrower or wider, when the bar is shown or hidden.
 		/// </summary>
 		private void UpdateScrollBars(int width, int height)
 		{
@@ -240,11 +245,10 @@ namespace App
 			{
 				vScrollBar=new VScrollBar();
 				vScrollBar.TabStop=false;
+				vScrollBar.Visible=false;
 				vScrollBar.Scroll+=new ScrollEventHandler(OnScrollBarScroll);
-				Controls.Add(vScrollBar);
+				propertyGrid.Controls.Add(vScrollBar);
 			}
-			int barWidth=SystemInformation.VerticalScrollBarWidth;
-			vScrollBar.SetBounds(RightToLeft==RightToLeft.Yes ? 0 : width-barWidth,0,barWidth,height);
 			if (vScrollBar.Value>top)
 			{
 				vScrollBar.Value=top;
@@ -252,7 +256,20 @@ namespace App
 			vScrollBar.Maximum=Math.Max(0,total-1);
 			vScrollBar.LargeChange=page;
 			vScrollBar.Value=top;
-			vScrollBar.Visible=total>page;
+			if (scrollBarShown!=total>page)
+			{
+				scrollBarShown=total>page;
+				vScrollBar.Visible=scrollBarShown;
+				propertyGrid.PerformLayout();
+			}
+		}
+
+		/// <summary>
+		/// The shown scroll bar, or null while it is hidden.
+		/// </summary>
+		internal VScrollBar ShownScrollBar
+		{
+			get {return scrollBarShown ? vScrollBar : null;}
 		}
 
 		private void OnScrollBarScroll(object sender, ScrollEventArgs e)

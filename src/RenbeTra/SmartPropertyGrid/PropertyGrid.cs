@@ -524,6 +524,15 @@ namespace RenbeTra.SmartPropertyGrid
 				return;
 			Rectangle r = ClientRectangle;
 			r.Height -= CommentsRect.Height;
+			// A shown scroll bar stands beside the rows, which get the width that is left.
+			VScrollBar bar = InternalGrid.ShownScrollBar;
+			if (bar != null)
+			{
+				r.Width -= SystemInformation.VerticalScrollBarWidth;
+				bar.SetBounds(RightToLeft == RightToLeft.Yes ? r.X : r.Right, r.Y, SystemInformation.VerticalScrollBarWidth, r.Height);
+				if (RightToLeft == RightToLeft.Yes)
+					r.X += SystemInformation.VerticalScrollBarWidth;
+			}
 			InternalGrid.Bounds = r;
 		}
 
