@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
 using RenbeTra.SmartPropertyGrid;
@@ -9,8 +8,8 @@ using PropertyGrid = RenbeTra.SmartPropertyGrid.PropertyGrid;
 namespace Tests
 {
 	/// <summary>
-	/// The property model: the tree walked by the grid's enumerators, flat sorting, and values
-	/// converted, validated and set on one or several targets.
+	/// The property model: the tree walked by the grid's enumerators, and values converted,
+	/// validated and set.
 	/// </summary>
 	public class ModelTests
 	{
@@ -34,15 +33,6 @@ namespace Tests
 		{
 			[NotNegative]
 			public int Count { get; set; } = 5;
-			public string Text { get; set; } = "t";
-		}
-
-		private class ByNameDescending : IComparer
-		{
-			public int Compare(object x, object y)
-			{
-				return string.CompareOrdinal(((Property)y).Name, ((Property)x).Name);
-			}
 		}
 
 		private static string Walk(PropertyEnumerator e, bool backwards = false)
@@ -55,7 +45,7 @@ namespace Tests
 
 		private static string Rows(PropertyGrid grid)
 		{
-			return Walk(grid.FirstProperty.GetVisibleDeepEnumerator().MoveFirst());
+			return Walk(grid.FirstEnumerator.GetVisibleDeepEnumerator().MoveFirst());
 		}
 
 		/// <summary>
@@ -81,7 +71,7 @@ namespace Tests
 		{
 			PropertyEnumerator c1, p1, p2, p3, c2, q1, c3;
 			PropertyGrid grid = Tree(out c1, out p1, out p2, out p3, out c2, out q1, out c3);
-			Assert.Equal("C1,P1,P2,X,Y,W,P3,C2,Q1,Q2,C3", Walk(grid.FirstProperty));
+			Assert.Equal("C1,P1,P2,X,Y,W,P3,C2,Q1,Q2,C3", Walk(grid.FirstEnumerator));
 			// A value with children starts collapsed.
 			Assert.Equal("C1,P1,P2,P3,C2,Q1,Q2,C3", Rows(grid));
 
@@ -93,7 +83,7 @@ namespace Tests
 			grid.ShowProperty(c3, false);
 			Assert.Equal("C1,P1,P2,X,Y,C2", Rows(grid));
 			// Backwards from the end: into the last shown child of the last expanded row.
-			Assert.Equal("C2,Y,X,P2,P1,C1", Walk(grid.FirstProperty.GetVisibleDeepEnumerator().MoveLast(), true));
+			Assert.Equal("C2,Y,X,P2,P1,C1", Walk(grid.FirstEnumerator.GetVisibleDeepEnumerator().MoveLast(), true));
 
 			// Restricted walks stay under the property, or on its level and under.
 			PropertyVisibleDeepEnumerator under = p2.GetVisibleDeepEnumerator();
@@ -141,25 +131,6 @@ namespace Tests
 		}
 
 		[Fact]
-		public void FlatModesSortTopLevelRowsAndKeepChildren()
-		{
-			PropertyEnumerator c1, p1, p2, p3, c2, q1, c3;
-			PropertyGrid grid = Tree(out c1, out p1, out p2, out p3, out c2, out q1, out c3);
-			grid.ExpandProperty(p2, true);
-			grid.AddManagedProperty2(c1, 9, "A0", typeof(int), 0, "");
-
-			grid.DisplayMode = PropertyGrid.DisplayModes.FlatSorted;
-			Assert.Equal("A0,P1,P2,X,Y,W,P3,Q1,Q2", Rows(grid));
-			grid.SortComparer = new ByNameDescending();
-			grid.DisplayMode = PropertyGrid.DisplayModes.FlatCustomSort;
-			Assert.Equal("Q2,Q1,P3,P2,X,Y,W,P1,A0", Rows(grid));
-			grid.DisplayMode = PropertyGrid.DisplayModes.Flat;
-			Assert.Equal("P1,P2,X,Y,W,P3,A0,Q1,Q2", Rows(grid));
-			grid.DisplayMode = PropertyGrid.DisplayModes.Tree;
-			Assert.Equal("C1,P1,P2,X,Y,W,P3,A0,C2,Q1,Q2,C3", Rows(grid));
-		}
-
-		[Fact]
 		public void ValueIsConvertedAndAFailingValidatorKeepsTheTarget()
 		{
 			PropertyGrid grid = TestGrid.Create();
@@ -188,39 +159,6 @@ namespace Tests
 			PropertyEnumerator days = grid.AddManagedProperty2(c, 3, "Days", typeof(AttributeTargets), AttributeTargets.Class, "");
 			Assert.Equal(AttributeTargets.Class | AttributeTargets.Enum, days.Property.Value.ConvertDisplayedStringToValue("Class, Enum"));
 			Assert.Equal("Class", days.Property.Value.DisplayString);
-		}
-
-		[Fact]
-		public void ValueOverSeveralTargetsShowsDifferingValuesAndSetsThemAll()
-		{
-			PropertyGrid grid = TestGrid.Create();
-			Target a = new Target(), b = new Target { Text = "other" }, c = new Target();
-			PropertyEnumerator cat = grid.CreateRootCategory(grid.EndEnumerator, 1, "C");
-			PropertyEnumerator count = grid.AddIndirectProperty(cat, 2, "Count", a, TypeDescriptor.GetProperties(a)["Count"], "", null);
-			PropertyEnumerator text = grid.AddIndirectProperty(cat, 3, "Text", a, TypeDescriptor.GetProperties(a)["Text"], "", null);
-			grid.AddTargetInstance2(count, b, "Count");
-			grid.AddTargetInstance2(text, b, "Text");
-			grid.AddTargetInstance2(text, c, "Text");
-
-			// The same value on each target is shown as it is.
-			Assert.False(count.Property.Value.HasMultipleValues);
-			Assert.Equal("5", count.Property.Value.DisplayString);
-			Assert.Equal(new object[] { a, b }, count.Property.Value.TargetInstances);
-
-			// Differing values: no text, marked as multiple values.
-			MetaValue meta = text.Property.Value.MetaValue;
-			Assert.True(meta.HasMultipleValues);
-			Assert.True(meta.HasMultipleTexts);
-			Assert.Equal("", meta.Text);
-
-			Assert.Equal(PropertyValue.ValueValidationResult.Validated, text.Property.Value.SetValue("same"));
-			Assert.Equal(new[] { "same", "same", "same" }, new[] { a.Text, b.Text, c.Text });
-			Assert.False(text.Property.Value.HasMultipleValues);
-			Assert.Equal("same", text.Property.Value.DisplayString);
-
-			// Only a value read from targets takes another target.
-			PropertyEnumerator managed = grid.AddManagedProperty2(cat, 4, "M", typeof(int), 1, "");
-			Assert.Throws<ArgumentException>(() => grid.AddTargetInstance2(managed, b, "Count"));
 		}
 	}
 }

@@ -72,7 +72,7 @@ namespace Tests
 		private static string Rows(PropertyGrid grid, bool deep = false)
 		{
 			List<string> names = new List<string>();
-			PropertyEnumerator e = deep ? grid.FirstProperty : grid.FirstProperty.GetVisibleDeepEnumerator().MoveFirst();
+			PropertyEnumerator e = deep ? grid.FirstEnumerator : grid.FirstEnumerator.GetVisibleDeepEnumerator().MoveFirst();
 			for (; e != e.RightBound; e.MoveNext())
 				names.Add(e.Property.Value == null ? e.Property.Name : e.Property.Name + "=" + e.Property.Value.DisplayString);
 			return string.Join(",", names);
@@ -207,7 +207,7 @@ namespace Tests
 			Assert.Equal(new object[] { a }, previous[1]);
 			Assert.Equal(new object[] { a, b }, previous[2]);
 			Assert.Equal(3, previous.Count);
-			Assert.True(grid.FirstProperty == grid.FirstProperty.RightBound);
+			Assert.True(grid.FirstEnumerator == grid.FirstEnumerator.RightBound);
 			Assert.Null(grid.SelectedObject);
 		}
 

@@ -25,7 +25,7 @@ namespace Tests
 
 			// The rows on screen: categories by name, expanded; values collapsed.
 			List<string> rows = new List<string>();
-			PropertyEnumerator e = grid.FirstProperty.GetVisibleDeepEnumerator().MoveFirst();
+			PropertyEnumerator e = grid.FirstEnumerator.GetVisibleDeepEnumerator().MoveFirst();
 			for (; e != e.RightBound; e.MoveNext())
 			{
 				Property p = e.Property;
@@ -55,7 +55,7 @@ namespace Tests
 			Assert.Equal(new[] { "Street=1 Main Street", "Number=12" }, children);
 
 			// The window paints the rows: the first row is the category, drawn in its colour.
-			PropertyEnumerator first = grid.FirstProperty.GetVisibleDeepEnumerator().MoveFirst();
+			PropertyEnumerator first = grid.FirstEnumerator.GetVisibleDeepEnumerator().MoveFirst();
 			Control inner = grid.InternalGrid;
 			using (Bitmap bitmap = new Bitmap(inner.ClientSize.Width, inner.ClientSize.Height))
 			using (Graphics g = Graphics.FromImage(bitmap))
@@ -67,7 +67,7 @@ namespace Tests
 
 		private static PropertyEnumerator Row(PropertyGrid grid, string name)
 		{
-			PropertyEnumerator e = grid.FirstProperty.GetVisibleDeepEnumerator().MoveFirst();
+			PropertyEnumerator e = grid.FirstEnumerator.GetVisibleDeepEnumerator().MoveFirst();
 			while (e != e.RightBound && e.Property.Name != name)
 				e.MoveNext();
 			return e;

@@ -130,8 +130,9 @@ namespace App {
 
         /// <summary>
         /// Walks up from the parent until the enumerator equals its own RightBound, which ends the
-        /// chain. Returns true as soon as any ancestor is not manually disabled, even if nearer
-        /// ones are; a top-level property with no real ancestor returns false.
+        /// chain. Returns true as soon as any ancestor is switched off by hand (its manual switch
+        /// reads false), even if nearer ones are on; a top-level property with no real ancestor
+        /// returns false.
         /// </summary>
         internal bool HasEnabledAncestor(PropertyEnumerator propEnum) {
             PropertyEnumerator ancestor = propEnum.Parent;

@@ -8,7 +8,6 @@ namespace App
 	/// </summary>
 	internal class BlobFormat
 	{
-		private readonly bool isPrivate;
 		/// <summary> The modulus. </summary>
 		internal readonly ByteInteger c4fb58e99b3ea67178330476fc674f914;
 		/// <summary> The exponent. </summary>
@@ -16,7 +15,6 @@ namespace App
 
 		protected BlobFormat(bool isPrivate, ByteInteger modulus, ByteInteger exponent)
 		{
-			this.isPrivate = isPrivate;
 			c4fb58e99b3ea67178330476fc674f914 = modulus;
 			c50217bf1139ad9ad184c0813eab32394 = exponent;
 		}

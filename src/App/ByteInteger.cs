@@ -1,17 +1,15 @@
 namespace App
 {
 	/// <summary>
-	/// An integer held as its sign and its magnitude, most significant byte first, as the key parts
-	/// of RsaKeyBlob are.
+	/// An integer given as its sign and its magnitude, most significant byte first, as the key parts
+	/// of RsaKeyBlob are; only the magnitude is kept.
 	/// </summary>
 	internal class ByteInteger
 	{
-		private readonly int sign;
 		private readonly byte[] magnitude;
 
 		internal ByteInteger(int sign, byte[] magnitude)
 		{
-			this.sign = sign;
 			this.magnitude = (byte[])magnitude.Clone();
 		}
 

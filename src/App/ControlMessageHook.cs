@@ -39,8 +39,8 @@ namespace App {
                 // The delegate is pinned in a GCHandle so it is not collected while native code
                 // still holds the callback pointer; Unhook frees it.
                 hookProcHandle = GCHandle.Alloc(hookProc);
-                // Hook type 4 with a null module and the current thread id watches only messages
-                // sent on the calling thread.
+                // The hook of type HookType with a null module and the current thread id watches
+                // only the calling thread.
                 hookHandle = Win32Calls.SetWindowsHookEx(HookType, hookProc, (IntPtr)0, Win32Calls.GetCurrentThreadId());
             }
         }

@@ -46,7 +46,13 @@ namespace App
 
 		public override bool IsReadOnly
 		{
-			get { return Array.Exists(descriptors, d => d.IsReadOnly); }
+			get
+			{
+				foreach (PropertyDescriptor d in descriptors)
+					if (d.IsReadOnly)
+						return true;
+				return false;
+			}
 		}
 
 		public override Type PropertyType

@@ -5,16 +5,14 @@ namespace App
 {
 	/// <summary>
 	/// The properties shown by the grid, as a tree of nodes. The grid keeps one categorized tree
-	/// (kind 0: root categories at the top) and one flat tree (kind 1).
+	/// (kind 0: root categories at the top) and one flat tree (kind 1); both work alike.
 	/// </summary>
 	internal class PropertyTree
 	{
 		private readonly TreeNodeList top = new TreeNodeList(null);
-		internal readonly int Kind;
 
 		public PropertyTree(int kind)
 		{
-			Kind = kind;
 		}
 
 		/// <summary>

@@ -81,7 +81,7 @@ namespace RenbeTra.SmartPropertyGrid
 			registeredFeels[FeelFontButton] = new FontPropertyFeel(this);
 			registeredFeels[FeelCheckbox] = new PropertyCheckboxFeel(this);
 
-			InternalGrid = new PropertyGridControl(this);
+			internalGrid = new PropertyGridControl(this);
 			InternalGrid.CustomDraw = new CustomDrawManager();
 			Controls.Add(InternalGrid);
 			// Measures the row height and the text margin for the current font.
@@ -105,97 +105,98 @@ namespace RenbeTra.SmartPropertyGrid
 		/// </summary>
 		public static string MiscCategoryName = StringTable.GetString(2200);
 
-		public static void SetLicenseKey(string licenseKey) => PropertyGridControl.SetLicenseKey(licenseKey);
+		public static void SetLicenseKey(string licenseKey) { PropertyGridControl.SetLicenseKey(licenseKey); }
 
-		public static void RegisterAssemblyResources(Assembly assembly) => PropertyGridControl.RegisterAssemblyResources(assembly);
+		public static void RegisterAssemblyResources(Assembly assembly) { PropertyGridControl.RegisterAssemblyResources(assembly); }
 		#endregion
 
 		#region Inner grid
-		internal PropertyGridControl InternalGrid { get; }
+		private PropertyGridControl internalGrid;
 
-		public CustomDrawManager DrawManager => InternalGrid.CustomDraw;
+		internal PropertyGridControl InternalGrid { get { return internalGrid; } }
 
-		public CustomDrawManager CustomDraw { get => InternalGrid.CustomDraw; set => InternalGrid.CustomDraw = value; }
+		public CustomDrawManager DrawManager { get { return InternalGrid.CustomDraw; } }
 
-		public Control InPlaceControl => InternalGrid.EditorControl;
+		public CustomDrawManager CustomDraw { get { return InternalGrid.CustomDraw; } set { InternalGrid.CustomDraw = value; } }
+
+		public Control InPlaceControl { get { return InternalGrid.EditorControl; } }
 
 		/// <summary>
 		/// The control of the grid that has the focus, or the inner grid.
 		/// </summary>
-		public Control FocusedControl => ActiveControl ?? InternalGrid;
+		public Control FocusedControl { get { return ActiveControl ?? InternalGrid; } }
 
-		public int BasicPropertyHeight => InternalGrid.RowHeight;
+		public int BasicPropertyHeight { get { return InternalGrid.RowHeight; } }
 
-		public int PropertyVerticalMargin { get => InternalGrid.SplitterWidth; set => InternalGrid.SplitterWidth = value; }
+		public int PropertyVerticalMargin { get { return InternalGrid.SplitterWidth; } set { InternalGrid.SplitterWidth = value; } }
 
 		private int globalTextMargin;
 
-		public int GlobalTextMargin => globalTextMargin;
+		public int GlobalTextMargin { get { return globalTextMargin; } }
 
 		internal void SetGlobalTextMargin(int margin)
 		{
 			globalTextMargin = margin;
 		}
 
-		public double SplitRatio { get => InternalGrid.SplitRatio; set => InternalGrid.SplitRatio = value; }
-		public int LabelWidth { get => InternalGrid.LabelWidth; set => InternalGrid.LabelWidth = value; }
-		public DisplayModes DisplayMode { get => InternalGrid.DisplayMode; set => InternalGrid.DisplayMode = value; }
-		public DisableModes DisableMode { get => InternalGrid.DisableMode; set => InternalGrid.DisableMode = value; }
-		public bool AllowSelectWhenDisabled { get => InternalGrid.AllowSelectWhenDisabled; set => InternalGrid.AllowSelectWhenDisabled = value; }
-		public ToolTipModes ToolTipMode { get => InternalGrid.ToolTipMode; set => InternalGrid.ToolTipMode = value; }
-		public ReadOnlyVisuals ReadOnlyVisual { get => InternalGrid.ReadOnlyVisual; set => InternalGrid.ReadOnlyVisual = value; }
-		public IComparer SortComparer { get => InternalGrid.SortComparer; set => InternalGrid.SortComparer = value; }
-		public HideCategoriesModes HideCategories { get => InternalGrid.HideCategories; set => InternalGrid.HideCategories = value; }
-		public ImageList Images { get => InternalGrid.Images; set => InternalGrid.Images = value; }
-		public Color DefaultLineColor { get => InternalGrid.DefaultLineColor; set => InternalGrid.DefaultLineColor = value; }
-		public Color LineColor { get => InternalGrid.LineColor; set => InternalGrid.LineColor = value; }
-		public Color CaptionColor { get => InternalGrid.CaptionColor; set => InternalGrid.CaptionColor = value; }
-		public Color TitleColor { get => InternalGrid.TitleColor; set => InternalGrid.TitleColor = value; }
-		public Color CategoryBackColor { get => InternalGrid.CategoryBackColor; set => InternalGrid.CategoryBackColor = value; }
-		public Color EditorBackColor { get => InternalGrid.EditorBackColor; set => InternalGrid.EditorBackColor = value; }
-		public Color SelectionBackColor { get => InternalGrid.SelectionBackColor; set => InternalGrid.SelectionBackColor = value; }
-		public Color SelectionForeColor { get => InternalGrid.SelectionForeColor; set => InternalGrid.SelectionForeColor = value; }
-		public int SplitterWidth { get => InternalGrid.SplitterWidth; set => InternalGrid.SplitterWidth = value; }
-		public int ExtraWidth => InternalGrid.ExtraWidth;
-		public int RightPaneWidth => InternalGrid.RightPaneWidth;
-		public bool ShowToolbar { get => InternalGrid.ShowToolbar; set => InternalGrid.ShowToolbar = value; }
-		public MultiSelectModes MultiSelect { get => InternalGrid.MultiSelect; set => InternalGrid.MultiSelect = value; }
-		public bool AllowUserEdits { get => InternalGrid.AllowUserEdits; set => InternalGrid.AllowUserEdits = value; }
-		public PropertyEnumerator CurrentEnumerator { get => InternalGrid.CurrentEnumerator; set => InternalGrid.CurrentEnumerator = value; }
+		public double SplitRatio { get { return InternalGrid.SplitRatio; } set { InternalGrid.SplitRatio = value; } }
+		public int LabelWidth { get { return InternalGrid.LabelWidth; } set { InternalGrid.LabelWidth = value; } }
+		public DisplayModes DisplayMode { get { return InternalGrid.DisplayMode; } set { InternalGrid.DisplayMode = value; } }
+		public DisableModes DisableMode { get { return InternalGrid.DisableMode; } set { InternalGrid.DisableMode = value; } }
+		public bool AllowSelectWhenDisabled { get { return InternalGrid.AllowSelectWhenDisabled; } set { InternalGrid.AllowSelectWhenDisabled = value; } }
+		public ToolTipModes ToolTipMode { get { return InternalGrid.ToolTipMode; } set { InternalGrid.ToolTipMode = value; } }
+		public ReadOnlyVisuals ReadOnlyVisual { get { return InternalGrid.ReadOnlyVisual; } set { InternalGrid.ReadOnlyVisual = value; } }
+		public IComparer SortComparer { get { return InternalGrid.SortComparer; } set { InternalGrid.SortComparer = value; } }
+		public HideCategoriesModes HideCategories { get { return InternalGrid.HideCategories; } set { InternalGrid.HideCategories = value; } }
+		public ImageList Images { get { return InternalGrid.Images; } set { InternalGrid.Images = value; } }
+		public Color DefaultLineColor { get { return InternalGrid.DefaultLineColor; } set { InternalGrid.DefaultLineColor = value; } }
+		public Color LineColor { get { return InternalGrid.LineColor; } set { InternalGrid.LineColor = value; } }
+		public Color CaptionColor { get { return InternalGrid.CaptionColor; } set { InternalGrid.CaptionColor = value; } }
+		public Color TitleColor { get { return InternalGrid.TitleColor; } set { InternalGrid.TitleColor = value; } }
+		public Color CategoryBackColor { get { return InternalGrid.CategoryBackColor; } set { InternalGrid.CategoryBackColor = value; } }
+		public Color EditorBackColor { get { return InternalGrid.EditorBackColor; } set { InternalGrid.EditorBackColor = value; } }
+		public Color SelectionBackColor { get { return InternalGrid.SelectionBackColor; } set { InternalGrid.SelectionBackColor = value; } }
+		public Color SelectionForeColor { get { return InternalGrid.SelectionForeColor; } set { InternalGrid.SelectionForeColor = value; } }
+		public int SplitterWidth { get { return InternalGrid.SplitterWidth; } set { InternalGrid.SplitterWidth = value; } }
+		public int ExtraWidth { get { return InternalGrid.ExtraWidth; } }
+		public int RightPaneWidth { get { return InternalGrid.RightPaneWidth; } }
+		public bool ShowToolbar { get { return InternalGrid.ShowToolbar; } set { InternalGrid.ShowToolbar = value; } }
+		public MultiSelectModes MultiSelect { get { return InternalGrid.MultiSelect; } set { InternalGrid.MultiSelect = value; } }
+		public bool AllowUserEdits { get { return InternalGrid.AllowUserEdits; } set { InternalGrid.AllowUserEdits = value; } }
+		public PropertyEnumerator CurrentEnumerator { get { return InternalGrid.CurrentEnumerator; } set { InternalGrid.CurrentEnumerator = value; } }
 
 		/// <summary>
 		/// First property of the grid, and the position after the last one.
 		/// </summary>
-		public PropertyEnumerator FirstProperty => InternalGrid.FirstEnumerator;
-		public PropertyEnumerator FirstEnumerator => InternalGrid.FirstEnumerator;
-		public PropertyEnumerator EndEnumerator => InternalGrid.EndEnumerator;
+		public PropertyEnumerator FirstEnumerator { get { return InternalGrid.FirstEnumerator; } }
+		public PropertyEnumerator EndEnumerator { get { return InternalGrid.EndEnumerator; } }
 		#endregion
 
 		#region Building by hand
-		public PropertyEnumerator CreateRootCategory(PropertyEnumerator beforeEnumerator, int id, string label) => InternalGrid.CreateRootCategory(beforeEnumerator, id, label);
-		public PropertyEnumerator AddSubCategory(PropertyEnumerator targetEnum, int id, string name) => InternalGrid.AddSubCategory(targetEnum, id, name);
-		public PropertyEnumerator AddSubCategory2(PropertyEnumerator parentEnum, int id, string name) => InternalGrid.AddSubCategory2(parentEnum, id, name);
-		public PropertyEnumerator AddIndirectProperty(PropertyEnumerator parentEnum, int id, string label, object target, PropertyDescriptor descriptor, string comment, Attribute[] attributes) => InternalGrid.AddIndirectProperty(parentEnum, id, label, target, descriptor, comment, attributes);
-		public PropertyEnumerator AddIndirectPropertyUnder(PropertyEnumerator beforeEnum, int id, string label, object target, PropertyDescriptor descriptor, string comment, Attribute[] attributes) => InternalGrid.AddIndirectPropertyUnder(beforeEnum, id, label, target, descriptor, comment, attributes);
-		public PropertyEnumerator AddManagedProperty(PropertyEnumerator targetEnum, int id, string displayName, Type valueType, object value, string comment, Attribute[] attributes) => InternalGrid.AddManagedProperty(targetEnum, id, displayName, valueType, value, comment, attributes);
-		public PropertyEnumerator AddManagedProperty2(PropertyEnumerator parentEnum, int id, string displayName, Type valueType, object value, string comment, params Attribute[] attributes) => InternalGrid.AddManagedProperty2(parentEnum, id, displayName, valueType, value, comment, attributes);
-		public PropertyEnumerator AddHyperLink(PropertyEnumerator parentEnum, int id, string displayName, string comment) => InternalGrid.AddHyperLink(parentEnum, id, displayName, comment);
-		public PropertyEnumerator AddHyperLink2(PropertyEnumerator targetEnum, int id, string displayName, string comment) => InternalGrid.AddHyperLink2(targetEnum, id, displayName, comment);
-		public void AddTargetInstance2(PropertyEnumerator propEnum, object targetInstance, string memberName) => InternalGrid.AddTargetInstance2(propEnum, targetInstance, memberName);
+		public PropertyEnumerator CreateRootCategory(PropertyEnumerator beforeEnumerator, int id, string label) { return InternalGrid.CreateRootCategory(beforeEnumerator, id, label); }
+		public PropertyEnumerator AddSubCategory(PropertyEnumerator targetEnum, int id, string name) { return InternalGrid.AddSubCategory(targetEnum, id, name); }
+		public PropertyEnumerator AddSubCategory2(PropertyEnumerator parentEnum, int id, string name) { return InternalGrid.AddSubCategory2(parentEnum, id, name); }
+		public PropertyEnumerator AddIndirectProperty(PropertyEnumerator parentEnum, int id, string label, object target, PropertyDescriptor descriptor, string comment, Attribute[] attributes) { return InternalGrid.AddIndirectProperty(parentEnum, id, label, target, descriptor, comment, attributes); }
+		public PropertyEnumerator AddIndirectPropertyUnder(PropertyEnumerator beforeEnum, int id, string label, object target, PropertyDescriptor descriptor, string comment, Attribute[] attributes) { return InternalGrid.AddIndirectPropertyUnder(beforeEnum, id, label, target, descriptor, comment, attributes); }
+		public PropertyEnumerator AddManagedProperty(PropertyEnumerator targetEnum, int id, string displayName, Type valueType, object value, string comment, Attribute[] attributes) { return InternalGrid.AddManagedProperty(targetEnum, id, displayName, valueType, value, comment, attributes); }
+		public PropertyEnumerator AddManagedProperty2(PropertyEnumerator parentEnum, int id, string displayName, Type valueType, object value, string comment, params Attribute[] attributes) { return InternalGrid.AddManagedProperty2(parentEnum, id, displayName, valueType, value, comment, attributes); }
+		public PropertyEnumerator AddHyperLink(PropertyEnumerator parentEnum, int id, string displayName, string comment) { return InternalGrid.AddHyperLink(parentEnum, id, displayName, comment); }
+		public PropertyEnumerator AddHyperLink2(PropertyEnumerator targetEnum, int id, string displayName, string comment) { return InternalGrid.AddHyperLink2(targetEnum, id, displayName, comment); }
+		public void AddTargetInstance2(PropertyEnumerator propEnum, object targetInstance, string memberName) { InternalGrid.AddTargetInstance2(propEnum, targetInstance, memberName); }
 		#endregion
 
 		#region Rows
-		public void SelectProperty(PropertyEnumerator propEnum, bool selectAll = false) => InternalGrid.SelectProperty(propEnum, selectAll);
-		public void ExpandProperty(PropertyEnumerator propEnum, bool expand) => InternalGrid.ExpandProperty(propEnum, expand);
-		public void ShowProperty(PropertyEnumerator propEnum, bool show) => InternalGrid.ShowProperty(propEnum, show);
-		public bool DrawImage(int imageIndex, Graphics graphics, int x, int y) => InternalGrid.DrawImage(imageIndex, graphics, x, y);
-		public bool HasVisibleChildren(PropertyEnumerator propEnum) => InternalGrid.HasVisibleChildren(propEnum);
-		public int GetPropertyOffset(PropertyEnumerator propEnum) => InternalGrid.GetPropertyOffset(propEnum);
-		public void ShowInPlaceControl(PropertyEnumerator propEnum) => InternalGrid.ShowInPlaceControl(propEnum);
-		public void ShowInPlaceControl(PropertyEnumerator propEnum, Point mouseDownPoint) => InternalGrid.ShowInPlaceControl(propEnum, mouseDownPoint);
-		public void HideInPlaceControl() => InternalGrid.HideInPlaceControl();
-		public void FocusInPlaceEditor() => InternalGrid.FocusInPlaceEditor();
-		public void SelectAllInPlaceText() => InternalGrid.SelectAllInPlaceText();
+		public void SelectProperty(PropertyEnumerator propEnum, bool selectAll = false) { InternalGrid.SelectProperty(propEnum, selectAll); }
+		public void ExpandProperty(PropertyEnumerator propEnum, bool expand) { InternalGrid.ExpandProperty(propEnum, expand); }
+		public void ShowProperty(PropertyEnumerator propEnum, bool show) { InternalGrid.ShowProperty(propEnum, show); }
+		public bool DrawImage(int imageIndex, Graphics graphics, int x, int y) { return InternalGrid.DrawImage(imageIndex, graphics, x, y); }
+		public bool HasVisibleChildren(PropertyEnumerator propEnum) { return InternalGrid.HasVisibleChildren(propEnum); }
+		public int GetPropertyOffset(PropertyEnumerator propEnum) { return InternalGrid.GetPropertyOffset(propEnum); }
+		public void ShowInPlaceControl(PropertyEnumerator propEnum) { InternalGrid.ShowInPlaceControl(propEnum); }
+		public void ShowInPlaceControl(PropertyEnumerator propEnum, Point mouseDownPoint) { InternalGrid.ShowInPlaceControl(propEnum, mouseDownPoint); }
+		public void HideInPlaceControl() { InternalGrid.HideInPlaceControl(); }
+		public void FocusInPlaceEditor() { InternalGrid.FocusInPlaceEditor(); }
+		public void SelectAllInPlaceText() { InternalGrid.SelectAllInPlaceText(); }
 
 		/// <summary>
 		/// Selects the next visible row that has a value, after the selected one.
@@ -229,7 +230,7 @@ namespace RenbeTra.SmartPropertyGrid
 		#endregion
 
 		#region States
-		public PropertiesStates CaptureState(PropertyEnumerator propEnum, PropertyStateFlags flags) => (PropertiesStates)InternalGrid.CaptureState(propEnum, flags);
+		public PropertiesStates CaptureState(PropertyEnumerator propEnum, PropertyStateFlags flags) { return (PropertiesStates)InternalGrid.CaptureState(propEnum, flags); }
 
 		/// <summary>
 		/// Restores every row from propEnum on (walked as CaptureState walked it) and scrolls the
@@ -284,13 +285,13 @@ namespace RenbeTra.SmartPropertyGrid
 		internal bool ClickThroughInProgress { get; set; }
 
 		private bool insideRefreshProperties;
-		internal bool IsInsideRefreshProperties => insideRefreshProperties;
+		internal bool IsInsideRefreshProperties { get { return insideRefreshProperties; } }
 
 		private int commitDepth;
 		/// <summary>
 		/// True while a commit runs inside another commit.
 		/// </summary>
-		internal bool IsInsideCommitChangesRecursion => commitDepth > 1;
+		internal bool IsInsideCommitChangesRecursion { get { return commitDepth > 1; } }
 
 		private int updateCount;
 
@@ -323,9 +324,9 @@ namespace RenbeTra.SmartPropertyGrid
 			return rect;
 		}
 
-		public Rectangle TransformRectIfRTL(Rectangle rect) => TransformRectIfRTL(rect, InternalGrid.ClientSize.Width);
+		public Rectangle TransformRectIfRTL(Rectangle rect) { return TransformRectIfRTL(rect, InternalGrid.ClientSize.Width); }
 
-		public Rectangle TransformRectIfRTL(int x, int y, int width, int height, int clientWidth) => TransformRectIfRTL(new Rectangle(x, y, width, height), clientWidth);
+		public Rectangle TransformRectIfRTL(int x, int y, int width, int height, int clientWidth) { return TransformRectIfRTL(new Rectangle(x, y, width, height), clientWidth); }
 		#endregion
 
 		#region Selected objects
@@ -349,13 +350,22 @@ namespace RenbeTra.SmartPropertyGrid
 			set
 			{
 				object[] previous = selectedObjects;
-				selectedObjects = value == null ? null : Array.FindAll(value, o => o != null);
+				ArrayList targets = new ArrayList();
+				if (value != null)
+					foreach (object o in value)
+						if (o != null)
+							targets.Add(o);
+				selectedObjects = value == null ? null : targets.ToArray();
 				FillFromSelectedObjects();
 				OnSelectedObjectChanged(new SelectedObjectChangedEventArgs(previous));
 			}
 		}
 
-		protected virtual void OnSelectedObjectChanged(SelectedObjectChangedEventArgs e) => SelectedObjectChanged?.Invoke(this, e);
+		protected virtual void OnSelectedObjectChanged(SelectedObjectChangedEventArgs e)
+		{
+			EventHandler<SelectedObjectChangedEventArgs> handler = SelectedObjectChanged;
+			if (handler != null) handler(this, e);
+		}
 
 		/// <summary>
 		/// Rebuilds the rows from the selected objects, keeping the rows' state, after a change.
@@ -427,25 +437,8 @@ namespace RenbeTra.SmartPropertyGrid
 					categoryRank[category] = rank;
 			}
 
-			// Categories by SortedCategory index, then by name; inside one, properties by
-			// SortedProperty index, then in the objects' own order.
-			PropertyComparerNoSort byCategory = new PropertyComparerCatSortPropNoSort();
-			PropertyComparerNoSort byOrder = new PropertyComparerNoSort();
-			byCategory.PropertyOrder = props[0];
-			byOrder.PropertyOrder = props[0];
 			PropertyDescriptor[] sorted = (PropertyDescriptor[])shared.ToArray(typeof(PropertyDescriptor));
-			Array.Sort(sorted, (x, y) =>
-			{
-				if (x == y)
-					return 0;
-				string cx = CategoryOf(x), cy = CategoryOf(y);
-				int c = cx == cy ? 0 : ((int)categoryRank[cx]).CompareTo((int)categoryRank[cy]);
-				if (c == 0 && cx != cy)
-					c = byCategory.Compare(x, y);
-				if (c == 0)
-					c = SortIndex(x, false).CompareTo(SortIndex(y, false));
-				return c != 0 ? c : byOrder.Compare(x, y);
-			});
+			Array.Sort(sorted, new FillOrder(categoryRank, props[0]));
 
 			// With several objects the rows are inserted at the end of their category, which is
 			// where the grid adds the other objects (defaultTargetInstances) to each value.
@@ -467,6 +460,38 @@ namespace RenbeTra.SmartPropertyGrid
 					InternalGrid.AddIndirectProperty(category, id++, pd.DisplayName, targets[0], pd, pd.Description, null);
 				else
 					InternalGrid.AddIndirectPropertyUnder(category.Children.RightBound, id++, pd.DisplayName, targets[0], pd, pd.Description, null);
+			}
+		}
+
+		/// <summary>
+		/// Categories by SortedCategory index, then by name; inside one, properties by
+		/// SortedProperty index, then in the objects' own order.
+		/// </summary>
+		private class FillOrder : IComparer
+		{
+			private Hashtable categoryRank;
+			private PropertyComparerNoSort byCategory = new PropertyComparerCatSortPropNoSort();
+			private PropertyComparerNoSort byOrder = new PropertyComparerNoSort();
+
+			internal FillOrder(Hashtable categoryRank, PropertyDescriptorCollection order)
+			{
+				this.categoryRank = categoryRank;
+				byCategory.PropertyOrder = order;
+				byOrder.PropertyOrder = order;
+			}
+
+			public int Compare(object a, object b)
+			{
+				PropertyDescriptor x = (PropertyDescriptor)a, y = (PropertyDescriptor)b;
+				if (x == y)
+					return 0;
+				string cx = CategoryOf(x), cy = CategoryOf(y);
+				int c = cx == cy ? 0 : ((int)categoryRank[cx]).CompareTo((int)categoryRank[cy]);
+				if (c == 0 && cx != cy)
+					c = byCategory.Compare(x, y);
+				if (c == 0)
+					c = SortIndex(x, false).CompareTo(SortIndex(y, false));
+				return c != 0 ? c : byOrder.Compare(x, y);
 			}
 		}
 
@@ -591,46 +616,103 @@ namespace RenbeTra.SmartPropertyGrid
 		public event EventHandler DisplayModeChanged;
 		public event EventHandler ColumnWidthChanged;
 
-		internal bool HasPropertyValueAttributesNeededHandlers => PropertyValueAttributesNeeded != null;
+		internal bool HasPropertyValueAttributesNeededHandlers { get { return PropertyValueAttributesNeeded != null; } }
 
-		protected internal virtual void OnPropertySelecting(PropertySelectingEventArgs e) => PropertySelecting?.Invoke(this, e);
-		protected internal virtual void OnPropertySelected(PropertySelectedEventArgs e) => PropertySelected?.Invoke(this, e);
-		protected internal virtual void OnInPlaceCtrlVisible(InPlaceCtrlVisibleEventArgs e) => InPlaceCtrlVisible?.Invoke(this, e);
-		protected internal virtual void OnInPlaceCtrlHidden(InPlaceCtrlVisibleEventArgs e) => InPlaceCtrlHidden?.Invoke(this, e);
-		protected internal virtual void OnInPlaceCtrlCreated(InPlaceCtrlCreatedEventArgs e) => InPlaceCtrlCreated?.Invoke(this, e);
-		protected internal virtual void OnPropertyCreated(PropertyCreatedEventArgs e) => PropertyCreated?.Invoke(this, e);
-		protected internal virtual void OnPropertyValueAttributesNeeded(PropertyValueAttributesNeededEventArgs e) => PropertyValueAttributesNeeded?.Invoke(this, e);
-		protected internal virtual void OnPropertyRestored(PropertyRestoredEventArgs e) => PropertyRestored?.Invoke(this, e);
-		protected internal virtual void OnPropertyChanging(PropertyChangingEventArgs e) => PropertyChanging?.Invoke(this, e);
-		protected internal virtual void OnPropertyMouseDown(SPGMouseEventArgs e) => PropertyMouseDown?.Invoke(this, e);
+		protected internal virtual void OnPropertySelecting(PropertySelectingEventArgs e)
+		{
+			EventHandler<PropertySelectingEventArgs> handler = PropertySelecting;
+			if (handler != null) handler(this, e);
+		}
+
+		protected internal virtual void OnPropertySelected(PropertySelectedEventArgs e)
+		{
+			EventHandler<PropertySelectedEventArgs> handler = PropertySelected;
+			if (handler != null) handler(this, e);
+		}
+
+		protected internal virtual void OnInPlaceCtrlVisible(InPlaceCtrlVisibleEventArgs e)
+		{
+			EventHandler<InPlaceCtrlVisibleEventArgs> handler = InPlaceCtrlVisible;
+			if (handler != null) handler(this, e);
+		}
+
+		protected internal virtual void OnInPlaceCtrlHidden(InPlaceCtrlVisibleEventArgs e)
+		{
+			EventHandler<InPlaceCtrlVisibleEventArgs> handler = InPlaceCtrlHidden;
+			if (handler != null) handler(this, e);
+		}
+
+		protected internal virtual void OnInPlaceCtrlCreated(InPlaceCtrlCreatedEventArgs e)
+		{
+			EventHandler<InPlaceCtrlCreatedEventArgs> handler = InPlaceCtrlCreated;
+			if (handler != null) handler(this, e);
+		}
+
+		protected internal virtual void OnPropertyCreated(PropertyCreatedEventArgs e)
+		{
+			EventHandler<PropertyCreatedEventArgs> handler = PropertyCreated;
+			if (handler != null) handler(this, e);
+		}
+
+		protected internal virtual void OnPropertyValueAttributesNeeded(PropertyValueAttributesNeededEventArgs e)
+		{
+			EventHandler<PropertyValueAttributesNeededEventArgs> handler = PropertyValueAttributesNeeded;
+			if (handler != null) handler(this, e);
+		}
+
+		protected internal virtual void OnPropertyRestored(PropertyRestoredEventArgs e)
+		{
+			EventHandler<PropertyRestoredEventArgs> handler = PropertyRestored;
+			if (handler != null) handler(this, e);
+		}
+
+		protected internal virtual void OnPropertyChanging(PropertyChangingEventArgs e)
+		{
+			EventHandler<PropertyChangingEventArgs> handler = PropertyChanging;
+			if (handler != null) handler(this, e);
+		}
+
+		protected internal virtual void OnPropertyMouseDown(SPGMouseEventArgs e)
+		{
+			EventHandler<SPGMouseEventArgs> handler = PropertyMouseDown;
+			if (handler != null) handler(this, e);
+		}
 
 		/// <summary>
 		/// A derived grid returns true when it selected the text of the in-place text box itself.
 		/// </summary>
-		protected internal virtual bool OnHandlesSelectAllText(TextBoxBase textBox, PropertyEnumerator propEnum) => false;
+		protected internal virtual bool OnHandlesSelectAllText(TextBoxBase textBox, PropertyEnumerator propEnum) { return false; }
 
 		/// <summary>
 		/// The mode switches made while filling the grid are not a change of the host's mode.
 		/// </summary>
 		protected internal virtual void OnDisplayModeChanged(EventArgs e)
 		{
-			if (!filling)
-				DisplayModeChanged?.Invoke(this, e);
+			if (filling)
+				return;
+			EventHandler handler = DisplayModeChanged;
+			if (handler != null) handler(this, e);
 		}
 
-		public void NotifyColumnWidthChanged() => ColumnWidthChanged?.Invoke(this, EventArgs.Empty);
+		public void NotifyColumnWidthChanged()
+		{
+			EventHandler handler = ColumnWidthChanged;
+			if (handler != null) handler(this, EventArgs.Empty);
+		}
 
 		public void NotifyBeginCommitChanges(CommitChangesEventArgs e)
 		{
 			commitDepth++;
-			BeginCommitChanges?.Invoke(this, e);
+			EventHandler<CommitChangesEventArgs> handler = BeginCommitChanges;
+			if (handler != null) handler(this, e);
 		}
 
 		public void NotifyEndCommitChanges(CommitChangesEventArgs e)
 		{
 			try
 			{
-				EndCommitChanges?.Invoke(this, e);
+				EventHandler<CommitChangesEventArgs> handler = EndCommitChanges;
+				if (handler != null) handler(this, e);
 			}
 			finally
 			{
@@ -639,7 +721,11 @@ namespace RenbeTra.SmartPropertyGrid
 			}
 		}
 
-		public void NotifyValueValidation(ValueValidationEventArgs e) => ValueValidation?.Invoke(this, e);
+		public void NotifyValueValidation(ValueValidationEventArgs e)
+		{
+			EventHandler<ValueValidationEventArgs> handler = ValueValidation;
+			if (handler != null) handler(this, e);
+		}
 
 		/// <summary>
 		/// Raises PropertyChanged, then shows the objects' new values unless the changed property
@@ -647,7 +733,8 @@ namespace RenbeTra.SmartPropertyGrid
 		/// </summary>
 		public void NotifyPropertyChanged(PropertyChangedEventArgs e)
 		{
-			PropertyChanged?.Invoke(this, e);
+			EventHandler<PropertyChangedEventArgs> handler = PropertyChanged;
+			if (handler != null) handler(this, e);
 			PropertyValue value = e.PropertyEnum == null || e.PropertyEnum.Property == null ? null : e.PropertyEnum.Property.Value;
 			if (!insideRefreshProperties && (value == null || value.GetAttribute(typeof(PreventRefreshPropertiesAttribute)) == null))
 				RefreshProperties();

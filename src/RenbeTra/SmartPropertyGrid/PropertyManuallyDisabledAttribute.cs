@@ -3,8 +3,8 @@ using System;
 namespace RenbeTra.SmartPropertyGrid
 {
     /// <summary>
-    /// Marks a property as switched off by hand; carries no data, so any two instances count as
-    /// equal.
+    /// Makes a property one that can be switched off by hand; it starts switched on (enabled).
+    /// Carries no data, so any two instances count as equal.
     /// </summary>
     public class PropertyManuallyDisabledAttribute : Attribute
     {

@@ -140,7 +140,12 @@ namespace RenbeTra.SmartPropertyGrid
 
 		public PropertyValidatorBase Validator { get; set; }
 
-		public bool NoLinkWithChildren { get; set; } = true;
+		private bool mNoLinkWithChildren = true;
+		public bool NoLinkWithChildren
+		{
+			get { return mNoLinkWithChildren; }
+			set { mNoLinkWithChildren = value; }
+		}
 
 		public bool ScrollValueOnTextboxDoubleClick { get; set; }
 
@@ -332,8 +337,8 @@ namespace RenbeTra.SmartPropertyGrid
 		{
 			LastExceptionByClient = null;
 			PropertyValue target = this;
-			if (additionalValueKey != null && Owner != null && Owner.AddedValues[additionalValueKey] is PropertyValue added)
-				target = added;
+			if (additionalValueKey != null && Owner != null && Owner.AddedValues[additionalValueKey] is PropertyValue)
+				target = (PropertyValue)Owner.AddedValues[additionalValueKey];
 
 			PropertyChangingEventArgs args = additionalValueKey == null ? new PropertyChangingEventArgs(OwnerEnumerator, value)
 				: new PropertyChangingEventArgs(OwnerEnumerator, value, additionalValueKey);
