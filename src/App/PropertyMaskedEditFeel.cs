@@ -23,11 +23,13 @@ namespace App {
             // With a different look, the mask from the previous property stays on the reused text
             // box. Both are assigned only when they differ: assigning them clears the text.
             var look = propEnum.Property.Value.Look as PropertyMaskedEditLook;
-            if (look != null && textbox.Mask != look.Mask) {
-                textbox.Mask = look.Mask;
-            }
-            if (look != null && textbox.PromptChar != look.PromptChar) {
-                textbox.PromptChar = look.PromptChar;
+            if (look != null) {
+                if (textbox.Mask != look.Mask) {
+                    textbox.Mask = look.Mask;
+                }
+                if (textbox.PromptChar != look.PromptChar) {
+                    textbox.PromptChar = look.PromptChar;
+                }
             }
             textbox.OwnerPropertyEnumerator = propEnum;
             textbox.Font = propEnum.Property.Value.Font;

@@ -350,12 +350,15 @@ namespace RenbeTra.SmartPropertyGrid
 			set
 			{
 				object[] previous = selectedObjects;
-				ArrayList targets = new ArrayList();
+				selectedObjects = null;
 				if (value != null)
+				{
+					ArrayList targets = new ArrayList();
 					foreach (object o in value)
 						if (o != null)
 							targets.Add(o);
-				selectedObjects = value == null ? null : targets.ToArray();
+					selectedObjects = targets.ToArray();
+				}
 				FillFromSelectedObjects();
 				OnSelectedObjectChanged(new SelectedObjectChangedEventArgs(previous));
 			}
@@ -363,8 +366,7 @@ namespace RenbeTra.SmartPropertyGrid
 
 		protected virtual void OnSelectedObjectChanged(SelectedObjectChangedEventArgs e)
 		{
-			EventHandler<SelectedObjectChangedEventArgs> handler = SelectedObjectChanged;
-			if (handler != null) handler(this, e);
+			Raise(SelectedObjectChanged, e);
 		}
 
 		/// <summary>
@@ -553,10 +555,11 @@ namespace RenbeTra.SmartPropertyGrid
 			VScrollBar bar = InternalGrid.ShownScrollBar;
 			if (bar != null)
 			{
-				r.Width -= SystemInformation.VerticalScrollBarWidth;
-				bar.SetBounds(RightToLeft == RightToLeft.Yes ? r.X : r.Right, r.Y, SystemInformation.VerticalScrollBarWidth, r.Height);
+				int barWidth = SystemInformation.VerticalScrollBarWidth;
+				r.Width -= barWidth;
+				bar.SetBounds(RightToLeft == RightToLeft.Yes ? r.X : r.Right, r.Y, barWidth, r.Height);
 				if (RightToLeft == RightToLeft.Yes)
-					r.X += SystemInformation.VerticalScrollBarWidth;
+					r.X += barWidth;
 			}
 			InternalGrid.Bounds = r;
 		}
@@ -618,63 +621,22 @@ namespace RenbeTra.SmartPropertyGrid
 
 		internal bool HasPropertyValueAttributesNeededHandlers { get { return PropertyValueAttributesNeeded != null; } }
 
-		protected internal virtual void OnPropertySelecting(PropertySelectingEventArgs e)
-		{
-			EventHandler<PropertySelectingEventArgs> handler = PropertySelecting;
-			if (handler != null) handler(this, e);
-		}
+		protected internal virtual void OnPropertySelecting(PropertySelectingEventArgs e) { Raise(PropertySelecting, e); }
+		protected internal virtual void OnPropertySelected(PropertySelectedEventArgs e) { Raise(PropertySelected, e); }
+		protected internal virtual void OnInPlaceCtrlVisible(InPlaceCtrlVisibleEventArgs e) { Raise(InPlaceCtrlVisible, e); }
+		protected internal virtual void OnInPlaceCtrlHidden(InPlaceCtrlVisibleEventArgs e) { Raise(InPlaceCtrlHidden, e); }
+		protected internal virtual void OnInPlaceCtrlCreated(InPlaceCtrlCreatedEventArgs e) { Raise(InPlaceCtrlCreated, e); }
+		protected internal virtual void OnPropertyCreated(PropertyCreatedEventArgs e) { Raise(PropertyCreated, e); }
+		protected internal virtual void OnPropertyValueAttributesNeeded(PropertyValueAttributesNeededEventArgs e) { Raise(PropertyValueAttributesNeeded, e); }
+		protected internal virtual void OnPropertyRestored(PropertyRestoredEventArgs e) { Raise(PropertyRestored, e); }
+		protected internal virtual void OnPropertyChanging(PropertyChangingEventArgs e) { Raise(PropertyChanging, e); }
+		protected internal virtual void OnPropertyMouseDown(SPGMouseEventArgs e) { Raise(PropertyMouseDown, e); }
 
-		protected internal virtual void OnPropertySelected(PropertySelectedEventArgs e)
+		/// <summary>
+		/// Raises an event with this grid as the sender, when it has handlers.
+		/// </summary>
+		private void Raise<T>(EventHandler<T> handler, T e)
 		{
-			EventHandler<PropertySelectedEventArgs> handler = PropertySelected;
-			if (handler != null) handler(this, e);
-		}
-
-		protected internal virtual void OnInPlaceCtrlVisible(InPlaceCtrlVisibleEventArgs e)
-		{
-			EventHandler<InPlaceCtrlVisibleEventArgs> handler = InPlaceCtrlVisible;
-			if (handler != null) handler(this, e);
-		}
-
-		protected internal virtual void OnInPlaceCtrlHidden(InPlaceCtrlVisibleEventArgs e)
-		{
-			EventHandler<InPlaceCtrlVisibleEventArgs> handler = InPlaceCtrlHidden;
-			if (handler != null) handler(this, e);
-		}
-
-		protected internal virtual void OnInPlaceCtrlCreated(InPlaceCtrlCreatedEventArgs e)
-		{
-			EventHandler<InPlaceCtrlCreatedEventArgs> handler = InPlaceCtrlCreated;
-			if (handler != null) handler(this, e);
-		}
-
-		protected internal virtual void OnPropertyCreated(PropertyCreatedEventArgs e)
-		{
-			EventHandler<PropertyCreatedEventArgs> handler = PropertyCreated;
-			if (handler != null) handler(this, e);
-		}
-
-		protected internal virtual void OnPropertyValueAttributesNeeded(PropertyValueAttributesNeededEventArgs e)
-		{
-			EventHandler<PropertyValueAttributesNeededEventArgs> handler = PropertyValueAttributesNeeded;
-			if (handler != null) handler(this, e);
-		}
-
-		protected internal virtual void OnPropertyRestored(PropertyRestoredEventArgs e)
-		{
-			EventHandler<PropertyRestoredEventArgs> handler = PropertyRestored;
-			if (handler != null) handler(this, e);
-		}
-
-		protected internal virtual void OnPropertyChanging(PropertyChangingEventArgs e)
-		{
-			EventHandler<PropertyChangingEventArgs> handler = PropertyChanging;
-			if (handler != null) handler(this, e);
-		}
-
-		protected internal virtual void OnPropertyMouseDown(SPGMouseEventArgs e)
-		{
-			EventHandler<SPGMouseEventArgs> handler = PropertyMouseDown;
 			if (handler != null) handler(this, e);
 		}
 
@@ -703,16 +665,14 @@ namespace RenbeTra.SmartPropertyGrid
 		public void NotifyBeginCommitChanges(CommitChangesEventArgs e)
 		{
 			commitDepth++;
-			EventHandler<CommitChangesEventArgs> handler = BeginCommitChanges;
-			if (handler != null) handler(this, e);
+			Raise(BeginCommitChanges, e);
 		}
 
 		public void NotifyEndCommitChanges(CommitChangesEventArgs e)
 		{
 			try
 			{
-				EventHandler<CommitChangesEventArgs> handler = EndCommitChanges;
-				if (handler != null) handler(this, e);
+				Raise(EndCommitChanges, e);
 			}
 			finally
 			{
@@ -723,8 +683,7 @@ namespace RenbeTra.SmartPropertyGrid
 
 		public void NotifyValueValidation(ValueValidationEventArgs e)
 		{
-			EventHandler<ValueValidationEventArgs> handler = ValueValidation;
-			if (handler != null) handler(this, e);
+			Raise(ValueValidation, e);
 		}
 
 		/// <summary>
@@ -733,8 +692,7 @@ namespace RenbeTra.SmartPropertyGrid
 		/// </summary>
 		public void NotifyPropertyChanged(PropertyChangedEventArgs e)
 		{
-			EventHandler<PropertyChangedEventArgs> handler = PropertyChanged;
-			if (handler != null) handler(this, e);
+			Raise(PropertyChanged, e);
 			PropertyValue value = e.PropertyEnum == null || e.PropertyEnum.Property == null ? null : e.PropertyEnum.Property.Value;
 			if (!insideRefreshProperties && (value == null || value.GetAttribute(typeof(PreventRefreshPropertiesAttribute)) == null))
 				RefreshProperties();
