@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
+using System.Drawing;
 using System.Reflection;
 using System.Windows.Forms;
 using RenbeTra.SmartPropertyGrid;
@@ -74,6 +76,20 @@ namespace Tests
 			[ShortText]
 			public string Code { get; set; } = "ok";
 			public string Fixed { get { return "ro"; } }
+		}
+
+		public class OnOff : StringConverter
+		{
+			public override bool GetStandardValuesSupported(ITypeDescriptorContext context) { return true; }
+			public override StandardValuesCollection GetStandardValues(ITypeDescriptorContext context) { return new StandardValuesCollection(new[] { "off", "on" }); }
+		}
+
+		public class Meter
+		{
+			public bool Fails;
+			private string power = "on";
+			[PropertyFeel(PropertyGrid.FeelCheckbox), TypeConverter(typeof(OnOff))]
+			public string Power { get { if (Fails) throw new InvalidOperationException("unreadable"); return power; } set { power = value; } }
 		}
 
 		private readonly PropertyGrid grid = TestGrid.Create();
@@ -190,6 +206,39 @@ namespace Tests
 			}
 			Assert.Equal(new bool?[] { true, false, null, true }, seen);
 			Assert.Equal(4, changed.Count);
+		}
+
+		/// <summary>The editor's pixels, painted as its window is.</summary>
+		private static int[] Shot(Control editor)
+		{
+			using (Bitmap bitmap = new Bitmap(editor.ClientSize.Width, editor.ClientSize.Height))
+			{
+				using (Graphics g = Graphics.FromImage(bitmap))
+					InPlace.Call(editor, "OnPaint", new PaintEventArgs(g, editor.ClientRectangle));
+				int[] pixels = new int[bitmap.Width * bitmap.Height];
+				for (int i = 0; i < pixels.Length; i++)
+					pixels[i] = bitmap.GetPixel(i % bitmap.Width, i / bitmap.Width).ToArgb();
+				return pixels;
+			}
+		}
+
+		[Fact]
+		public void TwoValuedBoxShowsTheValueAgainOnceItCanBeRead()
+		{
+			Meter meter = new Meter { Fails = true };
+			grid.SelectedObject = meter;
+			Control editor = InPlace.Select(grid, "Power");
+			Assert.IsType<PropInPlaceCheckbox>(editor);
+			int[] failed = Shot(editor);
+			meter.Fails = false;
+			InPlace.Key(editor, Keys.Escape);
+			int[] again = Shot(editor);
+			PropertyGrid other = TestGrid.Create();
+			other.SelectedObject = new Meter();
+			int[] read = Shot(InPlace.Select(other, "Power"));
+			InPlace.Close(other);
+			Assert.NotEqual(failed, again);
+			Assert.Equal(read, again);
 		}
 
 		[Fact]

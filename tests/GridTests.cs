@@ -83,6 +83,11 @@ namespace Tests
 			grid.AddTargetInstance2(name, second, "Name");
 			Assert.Equal(new object[] { target, second }, name.Property.Value.TargetInstances);
 			Assert.True(name.Property.Value.HasMultipleValues);
+
+			// A row added under a disabled row starts disabled; under an enabled one it does not.
+			PropertyEnumerator off = grid.AddManagedProperty2(two, 11, "Off", typeof(int), 0, null, new PropertyDisableAttribute());
+			Assert.False(grid.AddManagedProperty2(off, 12, "Under", typeof(int), 0, null).Property.Enabled);
+			Assert.True(managed.Property.Enabled);
 		}
 
 		[Fact]

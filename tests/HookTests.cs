@@ -128,6 +128,10 @@ namespace Tests
 			InPlace.Call(Inner, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, inEditor.X, inEditor.Y, 0));
 			System.Threading.Thread.Sleep(SystemInformation.DoubleClickTime + 100);
 			Assert.False(Inner.OnMouseHooked(editor.Handle, WM_LBUTTONDOWN, screen, 1));
+			// Nor is a press at the same place as one 30 days ago.
+			InPlace.Call(Inner, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, inEditor.X, inEditor.Y, 0));
+			typeof(App.PropertyGridControl).GetField("lastClickTicks", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(Inner, DateTime.Now.AddDays(-30).Ticks);
+			Assert.False(Inner.OnMouseHooked(editor.Handle, WM_LBUTTONDOWN, screen, 1));
 			Assert.Equal("abc", target.Name);
 		}
 

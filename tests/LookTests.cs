@@ -96,6 +96,14 @@ namespace Tests
 			// Half-transparent red over the white and the grey squares of the checkerboard.
 			Assert.True(Count("Tint", c => Near(c, 255, 127, 127)) > 5);
 			Assert.True(Count("Tint", c => Near(c, 191, 64, 64)) > 5);
+			// Given no other text to draw, the look draws the value's own colour.
+			using (Graphics g = Graphics.FromImage(shot))
+			{
+				g.FillRectangle(Brushes.White, ValueRect("Tint"));
+				PropertyEnumerator tint = TestGrid.Find(grid, "Tint");
+				tint.Property.Look.OnDraw(g, ValueRect("Tint"), Color.Black, tint, null, false, PropertyValue.DrawValueIn.Grid);
+			}
+			Assert.True(Count("Tint", c => Near(c, 255, 127, 127)) > 5);
 			// The pen's line across the cell, three pixels thick.
 			Rectangle stroke = ValueRect("Stroke");
 			int blue = Count("Stroke", c => c.ToArgb() == Color.Blue.ToArgb());

@@ -36,8 +36,17 @@ namespace Tests
 			public int Size { get; set; } = 3;
 		}
 
+		[TypeConverter(typeof(ExpandableObjectConverter))]
+		public class Span
+		{
+			public int Run { get; set; }
+			[ValueAddedToProperty("Run", "min")] public int Min { get; set; }
+			[ValueAddedToProperty("Run", "max")] public int Max { get; set; }
+		}
+
 		public class Rules
 		{
+			public Span Range { get; set; } = new Span();
 			[TypeConverter(typeof(ExpandableObjectConverter)), PropertyHide("A"), PropertyDisable("B")]
 			public Part Hidden { get; set; } = new Part();
 			[TypeConverter(typeof(ExpandableObjectConverter)), ReadOnlyChildProperties]
@@ -143,7 +152,8 @@ namespace Tests
 		public void HideDisableAndReadOnlyRulesActOnChildren()
 		{
 			PropertyGrid grid = TestGrid.Create();
-			grid.SelectedObject = new Rules();
+			Rules rules = new Rules();
+			grid.SelectedObject = rules;
 			PropertyEnumerator hidden = TestGrid.Find(grid, "Hidden");
 			List<string> children = new List<string>();
 			for (PropertyEnumerator c = hidden.Children; c != c.RightBound; c.MoveNext())
@@ -161,6 +171,14 @@ namespace Tests
 				Assert.False(c.Property.Enabled);
 			}
 			Assert.Equal(3, n);
+
+			// Values added to a sibling get no row of their own; Run keeps both under their keys.
+			PropertyEnumerator range = TestGrid.Find(grid, "Range");
+			Assert.Equal("Run", range.Children.Property.Name);
+			Assert.True(range.Children.GetSiblingEnumerator().MoveNext() == range.Children.RightBound);
+			object max = 9;
+			range.Children.Property.Value.SetValueFromInPlaceCtrl(ref max, "max");
+			Assert.Equal(new[] { 0, 0, 9 }, new[] { rules.Range.Run, rules.Range.Min, rules.Range.Max });
 		}
 
 		[Fact]

@@ -130,14 +130,14 @@ namespace App {
 
         /// <summary>
         /// Walks up from the parent until the enumerator equals its own RightBound, which ends the
-        /// chain. Returns true as soon as any ancestor is switched off by hand (its manual switch
-        /// reads false), even if nearer ones are on; a top-level property with no real ancestor
-        /// returns false.
+        /// chain. Returns true as soon as any ancestor is disabled (by hand, by an attribute or by
+        /// its own ancestors), even if nearer ones are enabled; a top-level property with no real
+        /// ancestor returns false.
         /// </summary>
         internal bool HasEnabledAncestor(PropertyEnumerator propEnum) {
             PropertyEnumerator ancestor = propEnum.Parent;
             while ((ancestor != ancestor.RightBound)) {
-                if (!ancestor.Property.GetManuallyDisabledVariable()) {
+                if (!ancestor.Property.Enabled) {
                     return true;
                 }
                 ancestor = ancestor.Parent;
@@ -146,8 +146,8 @@ namespace App {
         }
 
         /// <summary>
-        /// Like HasEnabledAncestor, but only ancestors whose property can be disabled manually are
-        /// considered; the others are skipped without ending the walk.
+        /// Like HasEnabledAncestor, but only the manual switch of ancestors whose property can be
+        /// disabled manually is considered; the others are skipped without ending the walk.
         /// </summary>
         internal bool HasManuallyEnabledAncestor(PropertyEnumerator propEnum) {
             PropertyEnumerator ancestor = propEnum.Parent;

@@ -359,13 +359,13 @@ namespace App
         internal bool HasSingleVisibleCategory
         {
             get {
-                // Empty root categories are subtracted only when the HideEmptyRootCategories flag
-                // is set. For example, 3 visible and 2 empty give 1, which returns true.
+                // Shown empty root categories are subtracted only when the HideEmptyRootCategories
+                // flag is set. For example, 3 visible of which 2 are empty give 1, which returns true.
                 int rootCategoryToHide = 0;
                 PropertyEnumerator pd = categoryRoot.GetRootEnumerator().MoveFirst ();
                 int visibleCatCount = 0;
                 while (pd != pd.RightBound) {
-                    if ((HideCategories & PropertyGrid.HideCategoriesModes.HideEmptyRootCategories) != 0 && !HasVisibleChildren (pd)) {
+                    if (pd.Property.Visible && (HideCategories & PropertyGrid.HideCategoriesModes.HideEmptyRootCategories) != 0 && !HasVisibleChildren (pd)) {
                         rootCategoryToHide++;
                     }
                     if (pd.Property.Visible) {

@@ -182,9 +182,13 @@ namespace App
 						{
 							// Values tagged with ValueAddedToPropertyAttribute get no row of their
 							// own; they are attached to the sibling with that name after all rows
-							// exist. Hashtable.Add throws if two such values name the same
-							// sibling.
-							addedValues.Add((object)AddedToPropertyAttribute.PropertyName, (object) new RenbeTra.SmartPropertyGrid.KeyValuePair(AddedToPropertyAttribute.ValueKey, childValue));
+							// exist. Several values may name the same sibling, each with its key.
+							System.Collections.ArrayList pairs = (System.Collections.ArrayList)addedValues[AddedToPropertyAttribute.PropertyName];
+							if(pairs == null)
+							{
+								addedValues[AddedToPropertyAttribute.PropertyName] = pairs = new System.Collections.ArrayList();
+							}
+							pairs.Add(new RenbeTra.SmartPropertyGrid.KeyValuePair(AddedToPropertyAttribute.ValueKey, childValue));
 						}
 						else
 						{
@@ -233,8 +237,8 @@ namespace App
 					RenbeTra.SmartPropertyGrid.PropertyEnumerator siblingEnumerator = propertyEnumerator.Children.GetSiblingEnumerator();
 					while(siblingEnumerator != siblingEnumerator.RightBound)
 					{
-						RenbeTra.SmartPropertyGrid.KeyValuePair pair = (RenbeTra.SmartPropertyGrid.KeyValuePair)addedValues[siblingEnumerator.Property.Name];
-						if(pair != null)
+						System.Collections.ArrayList pairs = (System.Collections.ArrayList)addedValues[siblingEnumerator.Property.Name];
+						foreach(RenbeTra.SmartPropertyGrid.KeyValuePair pair in pairs ?? new System.Collections.ArrayList())
 						{
 							RenbeTra.SmartPropertyGrid.PropertyValue addedValue = (RenbeTra.SmartPropertyGrid.PropertyValue)pair.Value;
 							// A multi-selection value pairs each instance with its own descriptor
@@ -539,7 +543,7 @@ namespace App
 			property.ParentGrid = propertyGrid;
 			property.InternalValue = new RenbeTra.SmartPropertyGrid.PropertyValueIndirect(propertyGrid, null, target, descriptor, attributes);
 			RenbeTra.SmartPropertyGrid.PropertyEnumerator enumerator = AddChildProperty(parentEnumerator, property);
-			// Under an enabled ancestor the new row's enabled state is recomputed after insertion,
+			// Under a disabled ancestor the new row starts disabled; this is done after insertion,
 			// since it was built before its final place in the tree was known.
 			if(HasEnabledAncestor(enumerator))
 			{

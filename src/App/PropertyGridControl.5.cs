@@ -52,16 +52,16 @@ namespace App
 			{
 				// Ticks are 100 ns units, so dividing by 10000 gives milliseconds to compare with
 				// the system double-click time. For example, 3,000,000 ticks is 300 ms.
-				if ((int)((DateTime.Now.Ticks - this.lastClickTicks) / 10000L) < SystemInformation.DoubleClickTime)
+				if ((DateTime.Now.Ticks - this.lastClickTicks) / 10000L < SystemInformation.DoubleClickTime)
 				{
 					bool doubleClickSent = false;
 					// The two presses count as a double-click only when they are closer than the
 					// system double-click rectangle on both axes. The double-click message is then
-					// sent straight to the child in client coordinates, packed as a low/high word
-					// pair.
+					// sent straight to the child in its own client coordinates, packed as a low/high
+					// word pair.
 					if (Math.Abs(pt.X - this.mouseDownLocation.X) < SystemInformation.DoubleClickSize.Width && Math.Abs(pt.Y - this.mouseDownLocation.Y) < SystemInformation.DoubleClickSize.Height)
 					{
-						pt = this.inPlaceControl.PointToClient(pt);
+						pt = control.PointToClient(pt);
 						Win32Calls.SendMessage(control.Handle, 515U, IntPtr.Zero, (IntPtr)Win32Calls.MakeLong(pt.X, pt.Y));
 						doubleClickSent = true;
 					}

@@ -33,7 +33,7 @@ namespace RenbeTra.SmartPropertyGrid
         private NullableBool mNullableBoolValueChecked = null;
         /// <summary>
         /// Text shown when the property value could not be read. It is set only on the exception
-        /// paths and is never cleared there.
+        /// paths and cleared each time the value is read again.
         /// </summary>
         private string mTextValue = null;
         private object mValue = null;
@@ -102,6 +102,7 @@ namespace RenbeTra.SmartPropertyGrid
         {
             MetaValue metavalue = mPropertyEnumerator.Property.Value.MetaValue;
             mIsRadio = metavalue.HasMultipleValues;
+            mTextValue = null;
             if (MemberIsBool)
             {
                 if (!metavalue.IsException)

@@ -27,7 +27,7 @@ namespace RenbeTra.SmartPropertyGrid {
                 iconRect.Width += Value.Grid.GlobalTextMargin;
             }
             try {
-                Color color = (Color)Value.ConvertDisplayedStringToValue(drawAnotherString);
+                Color color = (Color)Value.ConvertDisplayedStringToValue(drawAnotherString ?? Value.DisplayString);
                 Rectangle swatchRect = valueRect;
                 // The swatch is inset 2 pixels at the top and 5 in height overall, and shifted
                 // past the icon plus margin on each side.

@@ -102,6 +102,7 @@ namespace RenbeTra.SmartPropertyGrid
                 sf.LineAlignment = StringAlignment.Center;
                 using (Brush brush = new System.Drawing.SolidBrush(pValue.Grid.DrawManager.GetButtonTextColor()))
                     graphics.DrawString(_buttonText == null ? pValue.DisplayString : _buttonText, pValue.Font, brush, valueRect, sf);
+                sf.Dispose();
             }
         }
     }

@@ -45,6 +45,9 @@ namespace RenbeTra.SmartPropertyGrid {
                     }
                     var margin = Value.Grid.GlobalTextMargin;
                     graphics.DrawLine(pen, valueRect.Left + margin, valueRect.Top + (valueRect.Height / 2), valueRect.Right - margin, valueRect.Top + (valueRect.Height / 2));
+                    if (pen != metaValue.Value) {
+                        pen.Dispose();
+                    }
                     return;
                 }
             }

@@ -238,6 +238,9 @@ namespace RenbeTra.SmartPropertyGrid
 							}
 							catch
 							{}						}					}				}			}
+			// The font holds what it needs of the family, which is released here.
+			if (ffamily != null)
+				ffamily.Dispose();
 
 			return font;
 		}
@@ -294,7 +297,6 @@ namespace RenbeTra.SmartPropertyGrid
 				{
 					nRect.Width += Value.Grid.GlobalTextMargin;
 					valueRect.X += nRect.Width;
-					valueRect.Width -= nRect.Width;
 				}
 
 				// Next I center this rect around the location where the string will be drawn
