@@ -12,7 +12,7 @@ namespace Tests
 		{
 			byte[][] fields = new byte[count][];
 			int offset = 3;
-			for (int i = 0; i < count; i++) fields[i] = BlobFormat.c2a29e982b2fec098d81771149506c47c(blob, ref offset);
+			for (int i = 0; i < count; i++) fields[i] = BlobFormat.ReadField(blob, ref offset);
 			Assert.Equal(blob.Length, offset);
 			return fields;
 		}

@@ -9,18 +9,18 @@ namespace App
 	internal class BlobFormat
 	{
 		/// <summary> The modulus. </summary>
-		internal readonly ByteInteger c4fb58e99b3ea67178330476fc674f914;
+		internal readonly ByteInteger Modulus;
 		/// <summary> The exponent. </summary>
-		internal readonly ByteInteger c50217bf1139ad9ad184c0813eab32394;
+		internal readonly ByteInteger Exponent;
 
 		protected BlobFormat(bool isPrivate, ByteInteger modulus, ByteInteger exponent)
 		{
-			c4fb58e99b3ea67178330476fc674f914 = modulus;
-			c50217bf1139ad9ad184c0813eab32394 = exponent;
+			Modulus = modulus;
+			Exponent = exponent;
 		}
 
 		/// <summary> Writes src as a field at offset in dest and returns the offset after it. </summary>
-		internal static int cb2975aef8f593fea365566f683077dc1(byte[] src, byte[] dest, int offset)
+		internal static int WriteField(byte[] src, byte[] dest, int offset)
 		{
 			BitConverter.GetBytes((ushort)src.Length).CopyTo(dest, offset);
 			Buffer.BlockCopy(src, 0, dest, offset + 2, src.Length);
@@ -28,7 +28,7 @@ namespace App
 		}
 
 		/// <summary> Reads the field at offset in data and moves offset past it. </summary>
-		internal static byte[] c2a29e982b2fec098d81771149506c47c(byte[] data, ref int offset)
+		internal static byte[] ReadField(byte[] data, ref int offset)
 		{
 			var field = new byte[BitConverter.ToUInt16(data, offset)];
 			Buffer.BlockCopy(data, offset + 2, field, 0, field.Length);

@@ -14,13 +14,13 @@ namespace App
 		}
 
 		/// <summary> The magnitude's bytes, most significant first. </summary>
-		internal byte[] cf66813d40e971126f48505c750f7a5b1()
+		internal byte[] ToByteArray()
 		{
 			return (byte[])magnitude.Clone();
 		}
 
 		/// <summary> The magnitude's length in bytes. </summary>
-		internal int c0122da568994a89311affb1185a26fd0
+		internal int Length
 		{
 			get { return magnitude.Length; }
 		}

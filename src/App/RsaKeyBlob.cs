@@ -9,30 +9,30 @@ namespace App
 	/// </summary>
 	class RsaKeyBlob : BlobFormat
 	{
-		private readonly ByteInteger modulus;
+		private readonly ByteInteger privateExponent;
 		private readonly ByteInteger primeP;
-		private readonly ByteInteger publicExponent;
 		private readonly ByteInteger primeQ;
 		private readonly ByteInteger dp;
 		private readonly ByteInteger dq;
+		private readonly ByteInteger inverseQ;
 
 		internal RsaKeyBlob(
-			ByteInteger baseModulus,
-			ByteInteger baseExponent,
-			ByteInteger modulusValue,
+			ByteInteger modulus,
+			ByteInteger exponent,
+			ByteInteger privateExponent,
 			ByteInteger primeP,
-			ByteInteger publicExponent,
 			ByteInteger primeQ,
 			ByteInteger dp,
-			ByteInteger dq)
-			: base(true, baseModulus, baseExponent)
+			ByteInteger dq,
+			ByteInteger inverseQ)
+			: base(true, modulus, exponent)
 		{
-			modulus = modulusValue;
+			this.privateExponent = privateExponent;
 			this.primeP = primeP;
-			this.publicExponent = publicExponent;
 			this.primeQ = primeQ;
 			this.dp = dp;
 			this.dq = dq;
+			this.inverseQ = inverseQ;
 		}
 
 		/// <summary>
@@ -41,33 +41,33 @@ namespace App
 		/// </summary>
 		internal byte[] ToPrivateKeyBlob()
 		{
-			var baseModulusBytes = c4fb58e99b3ea67178330476fc674f914.cf66813d40e971126f48505c750f7a5b1();
-			var baseExponentBytes = c50217bf1139ad9ad184c0813eab32394.cf66813d40e971126f48505c750f7a5b1();
-			var modulusBytes = modulus.cf66813d40e971126f48505c750f7a5b1();
-			var primePBytes = primeP.cf66813d40e971126f48505c750f7a5b1();
-			var publicExponentBytes = publicExponent.cf66813d40e971126f48505c750f7a5b1();
-			var primeQBytes = primeQ.cf66813d40e971126f48505c750f7a5b1();
-			var dpBytes = dp.cf66813d40e971126f48505c750f7a5b1();
-			var dqBytes = dq.cf66813d40e971126f48505c750f7a5b1();
+			var modulusBytes = Modulus.ToByteArray();
+			var exponentBytes = Exponent.ToByteArray();
+			var privateExponentBytes = privateExponent.ToByteArray();
+			var primePBytes = primeP.ToByteArray();
+			var primeQBytes = primeQ.ToByteArray();
+			var dpBytes = dp.ToByteArray();
+			var dqBytes = dq.ToByteArray();
+			var inverseQBytes = inverseQ.ToByteArray();
 			// The 19 fixed bytes sit on top of the summed field lengths; the header itself takes
 			// only the first 3.
-			var blob = new byte[19 + baseModulusBytes.Length + baseExponentBytes.Length + modulusBytes.Length + primePBytes.Length + publicExponentBytes.Length + primeQBytes.Length + dpBytes.Length + dqBytes.Length];
+			var blob = new byte[19 + modulusBytes.Length + exponentBytes.Length + privateExponentBytes.Length + primePBytes.Length + primeQBytes.Length + dpBytes.Length + dqBytes.Length + inverseQBytes.Length];
 			blob[0] = 0x1;
 			// The cast to ushort keeps only the low 16 bits of the value. BitConverter writes them
 			// in machine byte order.
-			var lengthBytes = BitConverter.GetBytes((ushort) publicExponent.c0122da568994a89311affb1185a26fd0);
+			var lengthBytes = BitConverter.GetBytes((ushort) primeQ.Length);
 			lengthBytes.CopyTo(blob, 0x1);
 			var offset = 0x3;
 			// Each call returns the next write position. Reordering these lines changes the layout
 			// ParseComponents expects.
-			offset = cb2975aef8f593fea365566f683077dc1(baseModulusBytes, blob, offset);
-			offset = cb2975aef8f593fea365566f683077dc1(baseExponentBytes, blob, offset);
-			offset = cb2975aef8f593fea365566f683077dc1(modulusBytes, blob, offset);
-			offset = cb2975aef8f593fea365566f683077dc1(primePBytes, blob, offset);
-			offset = cb2975aef8f593fea365566f683077dc1(publicExponentBytes, blob, offset);
-			offset = cb2975aef8f593fea365566f683077dc1(primeQBytes, blob, offset);
-			offset = cb2975aef8f593fea365566f683077dc1(dpBytes, blob, offset);
-			offset = cb2975aef8f593fea365566f683077dc1(dqBytes, blob, offset);
+			offset = WriteField(modulusBytes, blob, offset);
+			offset = WriteField(exponentBytes, blob, offset);
+			offset = WriteField(privateExponentBytes, blob, offset);
+			offset = WriteField(primePBytes, blob, offset);
+			offset = WriteField(primeQBytes, blob, offset);
+			offset = WriteField(dpBytes, blob, offset);
+			offset = WriteField(dqBytes, blob, offset);
+			offset = WriteField(inverseQBytes, blob, offset);
 			return blob;
 		}
 
@@ -77,16 +77,16 @@ namespace App
 		/// </summary>
 		internal byte[] ToPublicKeyBlob()
 		{
-			var baseModulusBytes = c4fb58e99b3ea67178330476fc674f914.cf66813d40e971126f48505c750f7a5b1();
-			var baseExponentBytes = c50217bf1139ad9ad184c0813eab32394.cf66813d40e971126f48505c750f7a5b1();
+			var modulusBytes = Modulus.ToByteArray();
+			var exponentBytes = Exponent.ToByteArray();
 			// 7 fixed bytes on top of the two fields; the header uses the first 3 of them.
-			var blob = new byte[baseModulusBytes.Length + baseExponentBytes.Length + 7];
+			var blob = new byte[modulusBytes.Length + exponentBytes.Length + 7];
 			blob[0] = 0x0;
-			var lengthBytes = BitConverter.GetBytes((ushort) publicExponent.c0122da568994a89311affb1185a26fd0);
+			var lengthBytes = BitConverter.GetBytes((ushort) primeQ.Length);
 			lengthBytes.CopyTo(blob, 0x1);
 			var offset = 0x3;
-			offset = cb2975aef8f593fea365566f683077dc1(baseModulusBytes, blob, offset);
-			offset = cb2975aef8f593fea365566f683077dc1(baseExponentBytes, blob, offset);
+			offset = WriteField(modulusBytes, blob, offset);
+			offset = WriteField(exponentBytes, blob, offset);
 			return blob;
 		}
 
@@ -95,23 +95,23 @@ namespace App
 			// Skips the 3-byte header. The eight parts must be read in the same order
 			// ToPrivateKeyBlob writes them.
 			var offset = 0x3;
-			var part1 = c2a29e982b2fec098d81771149506c47c(data, ref offset);
-			var part2 = c2a29e982b2fec098d81771149506c47c(data, ref offset);
-			var part3 = c2a29e982b2fec098d81771149506c47c(data, ref offset);
-			var part4 = c2a29e982b2fec098d81771149506c47c(data, ref offset);
-			var part5 = c2a29e982b2fec098d81771149506c47c(data, ref offset);
-			var part6 = c2a29e982b2fec098d81771149506c47c(data, ref offset);
-			var part7 = c2a29e982b2fec098d81771149506c47c(data, ref offset);
-			var part8 = c2a29e982b2fec098d81771149506c47c(data, ref offset);
+			var modulus = ReadField(data, ref offset);
+			var exponent = ReadField(data, ref offset);
+			var privateExponent = ReadField(data, ref offset);
+			var primeP = ReadField(data, ref offset);
+			var primeQ = ReadField(data, ref offset);
+			var dp = ReadField(data, ref offset);
+			var dq = ReadField(data, ref offset);
+			var inverseQ = ReadField(data, ref offset);
 			return new RsaKeyBlob(
-				new ByteInteger(0x1, part1),
-				new ByteInteger(0x1, part2),
-				new ByteInteger(0x1, part3),
-				new ByteInteger(0x1, part4),
-				new ByteInteger(0x1, part5),
-				new ByteInteger(0x1, part6),
-				new ByteInteger(0x1, part7),
-				new ByteInteger(0x1, part8));
+				new ByteInteger(0x1, modulus),
+				new ByteInteger(0x1, exponent),
+				new ByteInteger(0x1, privateExponent),
+				new ByteInteger(0x1, primeP),
+				new ByteInteger(0x1, primeQ),
+				new ByteInteger(0x1, dp),
+				new ByteInteger(0x1, dq),
+				new ByteInteger(0x1, inverseQ));
 		}
 
 		private static int ReadInt32LittleEndian(byte[] bytes, int index)
@@ -237,11 +237,11 @@ namespace App
 			}
 		}
 
-		internal ByteInteger Modulus
+		internal ByteInteger PrivateExponent
 		{
 			get
 			{
-				return modulus;
+				return privateExponent;
 			}
 		}
 
@@ -250,14 +250,6 @@ namespace App
 			get
 			{
 				return primeP;
-			}
-		}
-
-		internal ByteInteger PublicExponent
-		{
-			get
-			{
-				return publicExponent;
 			}
 		}
 
@@ -282,6 +274,14 @@ namespace App
 			get
 			{
 				return dq;
+			}
+		}
+
+		internal ByteInteger InverseQ
+		{
+			get
+			{
+				return inverseQ;
 			}
 		}
 	}
