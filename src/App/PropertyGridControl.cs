@@ -27,7 +27,7 @@ namespace App
 		{
 			propertyGrid=pg1;
 			ValidateLicense();
-			SetStyle (ControlStyles.AllPaintingInWmPaint|ControlStyles.UserPaint|Utilities.DoubleBufferStyle|ControlStyles.Opaque,true);
+			SetStyle (ControlStyles.AllPaintingInWmPaint|ControlStyles.UserPaint|ControlStyles.OptimizedDoubleBuffer|ControlStyles.Opaque,true);
 			UpdateStyles ();					
 			LabelWidth=16;
 			DefaultLineColor=SystemColors.ActiveBorder;							

@@ -3,6 +3,7 @@ using System.Drawing;
 using System.Runtime.InteropServices;
 using System.Security.Permissions;
 using System.Windows.Forms;
+using System.Windows.Forms.VisualStyles;
 using System.ComponentModel;
 using System.ComponentModel.Design;
 
@@ -95,7 +96,7 @@ namespace App
 				CreateParams cp = new CreateParams();
 				// A zero parent gives an unowned popup that is not clipped by the grid.
 				cp.Parent = IntPtr.Zero;
- 				cp.ClassName = Using.tooltips_class32;
+ 				cp.ClassName = "tooltips_class32";
 				cp.Style |= 0x03; // TTS_ALWAYSTIP | TTS_NOPREFIX
 				cp.ExStyle = (int)(0);
 	            // Right-to-left is read from the parent once, when the window is created, so a
@@ -178,10 +179,10 @@ namespace App
                     Rectangle clip = new Rectangle(ps.rcPaint_left, ps.rcPaint_top, ps.rcPaint_right - ps.rcPaint_left, ps.rcPaint_bottom - ps.rcPaint_top);
                     // The themed background is only used from major version 6 onward; older
                     // systems get the flat info colour and border.
-                    if (CommandId.useVisualStyles
+                    if (Application.RenderWithVisualStyles
                         &&  Environment.OSVersion.Version.Major >= 6)
                     {
-                        ThemeApi.ThemeRenderer.DrawBackground(g, ThemeApi.ThemeClasses.TOOLTIP, clip);
+                        new VisualStyleRenderer(VisualStyleElement.ToolTip.Standard.Normal).DrawBackground(g, clip);
                     }
                     else
                     {

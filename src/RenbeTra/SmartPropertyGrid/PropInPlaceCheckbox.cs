@@ -61,7 +61,7 @@ namespace RenbeTra.SmartPropertyGrid
 
         public PropInPlaceCheckbox()
         {
-            SetStyle(ControlStyles.AllPaintingInWmPaint | ControlStyles.UserPaint | Utilities.DoubleBufferStyle
+            SetStyle(ControlStyles.AllPaintingInWmPaint | ControlStyles.UserPaint | ControlStyles.OptimizedDoubleBuffer
                 | ControlStyles.Opaque | ControlStyles.ResizeRedraw, true);
             Cursor = Cursors.Arrow;
         }
