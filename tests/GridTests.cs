@@ -140,13 +140,13 @@ namespace Tests
 
 			grid.DisplayMode = PropertyGrid.DisplayModes.FlatSorted;
 			Assert.Equal(new[] { "a", "m", "z" }, Names(grid.FirstEnumerator));
-			Assert.Equal("a", grid.InternalGrid.CurrentEnumerator2.Property.DisplayName);
+			Assert.Equal("a", grid.InternalGrid.SelectedEnumerator.Property.DisplayName);
 			grid.DisplayMode = PropertyGrid.DisplayModes.FlatSorted;
 			Assert.Equal(1, changed);
 
 			grid.DisplayMode = PropertyGrid.DisplayModes.Tree;
 			Assert.Equal(new[] { "B", "z", "a", "A", "m" }, Names(grid.FirstEnumerator));
-			Assert.Equal("a", grid.InternalGrid.CurrentEnumerator2.Property.DisplayName);
+			Assert.Equal("a", grid.InternalGrid.SelectedEnumerator.Property.DisplayName);
 			Assert.True(TestGrid.Find(grid, "a").Property.Selected);
 			Assert.Equal(2, changed);
 		}
@@ -179,8 +179,8 @@ namespace Tests
 			grid.SelectProperty(TestGrid.Find(grid, "Y"), false);
 			grid.DisplayMode = PropertyGrid.DisplayModes.FlatSorted;
 			Assert.Equal(new[] { "a", "m", "p", "X", "Y", "z" }, Names(grid.FirstEnumerator));
-			Assert.Equal("p", grid.InternalGrid.CurrentEnumerator2.Parent.Property.DisplayName);
-			Assert.Equal("Y", grid.InternalGrid.CurrentEnumerator2.Property.DisplayName);
+			Assert.Equal("p", grid.InternalGrid.SelectedEnumerator.Parent.Property.DisplayName);
+			Assert.Equal("Y", grid.InternalGrid.SelectedEnumerator.Property.DisplayName);
 		}
 
 		[Fact]
@@ -195,10 +195,10 @@ namespace Tests
 			int y = TestGrid.ItemRect(grid, TestGrid.Find(grid, "r25")).Y;
 			Assert.Equal(5 * grid.BasicPropertyHeight, y);
 			grid.DisplayMode = PropertyGrid.DisplayModes.Flat;
-			Assert.Equal("r25", grid.InternalGrid.CurrentEnumerator2.Property.DisplayName);
-			Assert.Equal(y, TestGrid.ItemRect(grid, grid.InternalGrid.CurrentEnumerator2).Y);
+			Assert.Equal("r25", grid.InternalGrid.SelectedEnumerator.Property.DisplayName);
+			Assert.Equal(y, TestGrid.ItemRect(grid, grid.InternalGrid.SelectedEnumerator).Y);
 			grid.DisplayMode = PropertyGrid.DisplayModes.Tree;
-			Assert.Equal(y, TestGrid.ItemRect(grid, grid.InternalGrid.CurrentEnumerator2).Y);
+			Assert.Equal(y, TestGrid.ItemRect(grid, grid.InternalGrid.SelectedEnumerator).Y);
 		}
 
 		[Fact]
@@ -298,7 +298,7 @@ namespace Tests
 			Assert.Equal("tag", z.Property.Tag);
 			Assert.Equal(2, a.Property.HeightMultiplier);
 			Assert.False(cat.Property.Expanded);
-			Assert.Equal("a", grid.InternalGrid.CurrentEnumerator2.Property.DisplayName);
+			Assert.Equal("a", grid.InternalGrid.SelectedEnumerator.Property.DisplayName);
 			Assert.False(z.Property.Selected);
 		}
 

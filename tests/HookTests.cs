@@ -70,8 +70,8 @@ namespace Tests
 		{
 			Control editor = InPlace.Select(grid, "Name");
 			editor.Text = "new";
-			Assert.True((bool)Hook("focusFlags").GetType().GetProperty("IsHooked").GetValue(Hook("focusFlags")));
-			Callback(Hook("focusFlags"), IntPtr.Zero, new Win32Calls.CWPSTRUCT { hwnd = editor.Handle, message = WM_KILLFOCUS, wParam = outside.Handle });
+			Assert.True((bool)Hook("messageHook").GetType().GetProperty("IsHooked").GetValue(Hook("messageHook")));
+			Callback(Hook("messageHook"), IntPtr.Zero, new Win32Calls.CWPSTRUCT { hwnd = editor.Handle, message = WM_KILLFOCUS, wParam = outside.Handle });
 			Assert.Equal("abc", target.Name);
 			Win32Calls.MOUSEHOOKSTRUCT press = new Win32Calls.MOUSEHOOKSTRUCT { hwnd = outside.Handle, pt = outside.PointToScreen(new Point(5, 5)), wHitTestCode = 1 };
 			// The press only completes the commit: it is eaten, and the next one passes.
@@ -138,7 +138,7 @@ namespace Tests
 		[Fact]
 		public void HooksAreSetWhileAnEditorIsShownOnly()
 		{
-			string[] hooks = { "editorState", "dragHandler", "focusFlags" };
+			string[] hooks = { "editorState", "dragHandler", "messageHook" };
 			InPlace.Select(grid, "Name");
 			foreach (string h in hooks)
 				Assert.True((bool)Hook(h).GetType().GetProperty("IsHooked").GetValue(Hook(h)), h);

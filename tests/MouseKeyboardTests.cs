@@ -55,7 +55,7 @@ namespace Tests
 			return new Point(r.X + r.Width / 2, r.Y + r.Height / 2);
 		}
 
-		private string Selected => grid.InternalGrid.CurrentEnumerator2.Property?.DisplayName;
+		private string Selected => grid.InternalGrid.SelectedEnumerator.Property?.DisplayName;
 
 		#region Job 5: select and navigate
 		[Fact]

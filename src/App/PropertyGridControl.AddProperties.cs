@@ -24,16 +24,16 @@ namespace App {
         /// is the default mode.
         /// </summary>
         public PropertyEnumerator AddManagedProperty2(PropertyEnumerator parentEnum, int id, string displayName, Type valueType, object value, string comment, params Attribute[] attributes) {
-            if ((DisplayMode != default(PropertyGrid.DisplayModes)))
+            if (DisplayMode != default(PropertyGrid.DisplayModes))
                 throw new Exception(StringTable.GetString(1726));
             Property property = new Property(id, displayName);
             property.Comment = comment;
             property.ParentGrid = propertyGrid;
             property.InternalValue = new PropertyValueManaged(propertyGrid, id, valueType, value, attributes);
             PropertyEnumerator propEnum = AddChildProperty(parentEnum, property);
-            // The new property starts disabled when HasEnabledAncestor returns true. This step
+            // The new property starts disabled when HasDisabledAncestor returns true. This step
             // needs propEnum, so it must come after the property is inserted into the tree.
-            if (HasEnabledAncestor(propEnum)) {
+            if (HasDisabledAncestor(propEnum)) {
                 property.SetEnabledState(propEnum, false, true, true);
             }
             // The layout is refreshed before PropertyCreated is raised, so handlers see the grid
@@ -48,14 +48,14 @@ namespace App {
         /// two in step when changing either one.
         /// </summary>
         public PropertyEnumerator AddManagedProperty(PropertyEnumerator targetEnum, int id, string displayName, Type valueType, object value, string comment, Attribute[] attributes) {
-            if ((DisplayMode != default(PropertyGrid.DisplayModes)))
+            if (DisplayMode != default(PropertyGrid.DisplayModes))
                 throw new Exception(StringTable.GetString(1726));
             Property property = new Property(id, displayName);
             property.Comment = comment;
             property.ParentGrid = propertyGrid;
             property.InternalValue = new PropertyValueManaged(propertyGrid, id, valueType, value, attributes);
             PropertyEnumerator propEnum = AddPropertyUnder(targetEnum, property);
-            if (HasEnabledAncestor(propEnum)) {
+            if (HasDisabledAncestor(propEnum)) {
                 property.SetEnabledState(propEnum, false, true, true);
             }
             UpdateGridLayout();
@@ -64,14 +64,14 @@ namespace App {
         }
 
         public PropertyEnumerator AddHyperLink(PropertyEnumerator parentEnum, int id, string displayName, string comment) {
-            if ((DisplayMode != default(PropertyGrid.DisplayModes)))
+            if (DisplayMode != default(PropertyGrid.DisplayModes))
                 throw new Exception(StringTable.GetString(1726));
             Property property = new PropertyHyperLink(id);
             property.DisplayName = displayName;
             property.Comment = comment;
             property.ParentGrid = propertyGrid;
             PropertyEnumerator propEnum = AddChildProperty(parentEnum, property);
-            if (HasEnabledAncestor(propEnum)) {
+            if (HasDisabledAncestor(propEnum)) {
                 property.SetEnabledState(propEnum, false, true, true);
             }
             UpdateGridLayout();
@@ -80,14 +80,14 @@ namespace App {
         }
 
         public PropertyEnumerator AddHyperLink2(PropertyEnumerator targetEnum, int id, string displayName, string comment) {
-            if ((DisplayMode != default(PropertyGrid.DisplayModes)))
+            if (DisplayMode != default(PropertyGrid.DisplayModes))
                 throw new Exception(StringTable.GetString(1726));
             Property property = new PropertyHyperLink(id);
             property.DisplayName = displayName;
             property.Comment = comment;
             property.ParentGrid = propertyGrid;
             PropertyEnumerator propEnum = AddPropertyUnder(targetEnum, property);
-            if (HasEnabledAncestor(propEnum)) {
+            if (HasDisabledAncestor(propEnum)) {
                 property.SetEnabledState(propEnum, false, true, true);
             }
             UpdateGridLayout();
@@ -96,15 +96,15 @@ namespace App {
         }
 
         public PropertyEnumerator AddSubCategory2(PropertyEnumerator parentEnum, int id, string name) {
-            if ((DisplayMode != default(PropertyGrid.DisplayModes)))
+            if (DisplayMode != default(PropertyGrid.DisplayModes))
                 throw new Exception(StringTable.GetString(1726));
             // A null name becomes empty before the SubCategory is built.
-            if ((name == null))
+            if (name == null)
                 name = string.Empty;
             SubCategory property = new SubCategory(id, name);
             property.ParentGrid = propertyGrid;
             PropertyEnumerator propEnum = AddChildProperty(parentEnum, property);
-            if (HasEnabledAncestor(propEnum)) {
+            if (HasDisabledAncestor(propEnum)) {
                 property.SetEnabledState(propEnum, false, true, true);
             }
             UpdateGridLayout();
@@ -113,14 +113,14 @@ namespace App {
         }
 
         public PropertyEnumerator AddSubCategory(PropertyEnumerator targetEnum, int id, string name) {
-            if ((DisplayMode != default(PropertyGrid.DisplayModes)))
+            if (DisplayMode != default(PropertyGrid.DisplayModes))
                 throw new Exception(StringTable.GetString(1726));
-            if ((name == null))
+            if (name == null)
                 name = string.Empty;
             SubCategory property = new SubCategory(id, name);
             property.ParentGrid = propertyGrid;
             PropertyEnumerator propEnum = AddPropertyUnder(targetEnum, property);
-            if (HasEnabledAncestor(propEnum)) {
+            if (HasDisabledAncestor(propEnum)) {
                 property.SetEnabledState(propEnum, false, true, true);
             }
             UpdateGridLayout();
@@ -134,9 +134,9 @@ namespace App {
         /// its own ancestors), even if nearer ones are enabled; a top-level property with no real
         /// ancestor returns false.
         /// </summary>
-        internal bool HasEnabledAncestor(PropertyEnumerator propEnum) {
+        internal bool HasDisabledAncestor(PropertyEnumerator propEnum) {
             PropertyEnumerator ancestor = propEnum.Parent;
-            while ((ancestor != ancestor.RightBound)) {
+            while (ancestor != ancestor.RightBound) {
                 if (!ancestor.Property.Enabled) {
                     return true;
                 }
@@ -146,12 +146,12 @@ namespace App {
         }
 
         /// <summary>
-        /// Like HasEnabledAncestor, but only the manual switch of ancestors whose property can be
+        /// Like HasDisabledAncestor, but only the manual switch of ancestors whose property can be
         /// disabled manually is considered; the others are skipped without ending the walk.
         /// </summary>
-        internal bool HasManuallyEnabledAncestor(PropertyEnumerator propEnum) {
+        internal bool HasManuallyDisabledAncestor(PropertyEnumerator propEnum) {
             PropertyEnumerator ancestor = propEnum.Parent;
-            while ((ancestor != ancestor.RightBound)) {
+            while (ancestor != ancestor.RightBound) {
                 if (ancestor.Property.CanBeDisabledManually) {
                     if (!ancestor.Property.GetManuallyDisabledVariable()) {
                         return true;

@@ -17,16 +17,16 @@ namespace App
 			Control control = Control.FromHandle(hWnd);
 			// The editor hears the press itself only when it is the live in-place control for the
 			// current row and the point falls within its editor bounds.
-			if (this.CurrentEnumerator2.Property.InPlaceCtrlInAction == this.inPlaceControl && control == this.inPlaceControl && this.IsInEditorBounds(this.inPlaceControl.PointToClient(pt)) && control is RenbeTra.SmartPropertyGrid.IMouseHookListener)
+			if (this.SelectedEnumerator.Property.InPlaceCtrlInAction == this.inPlaceControl && control == this.inPlaceControl && this.IsInEditorBounds(this.inPlaceControl.PointToClient(pt)) && control is RenbeTra.SmartPropertyGrid.IMouseHookListener)
 			{
 				(control as RenbeTra.SmartPropertyGrid.IMouseHookListener).OnListenMouseHook(control, message, pt, hitTest);
 			}
 			// A commit was deferred until the next click. Focus is put back on the editor first,
 			// with focus tracking switched off, so the commit and any re-selection of text act on
 			// the editor rather than on whatever was clicked.
-			if (this.committingChange)
+			if (this.commitPending)
 			{
-				this.focusFlags.Enabled = false;
+				this.messageHook.Enabled = false;
 				if ((this.inPlaceControl as RenbeTra.SmartPropertyGrid.IInPlaceControl).TextBox == null)
 				{
 					this.inPlaceControl.Focus();
@@ -37,13 +37,13 @@ namespace App
 				}
 				// The flag is cleared before committing so that a re-entrant hook call during the
 				// commit cannot commit twice.
-				this.committingChange = false;
+				this.commitPending = false;
 				RenbeTra.SmartPropertyGrid.PropertyValue.ValueValidationResult valueValidationResult = (this.inPlaceControl as RenbeTra.SmartPropertyGrid.IInPlaceControl).CommitChanges(true);
 				if ((valueValidationResult & RenbeTra.SmartPropertyGrid.PropertyValue.ValueValidationResult.ErrorCode) != RenbeTra.SmartPropertyGrid.PropertyValue.ValueValidationResult.None && this.propertyGrid.ValueNotValidBehaviorMode == RenbeTra.SmartPropertyGrid.PropertyGrid.ValueNotValidBehaviorModes.KeepFocus)
 				{
 					this.SelectAllInPlaceText();
 				}
-				this.focusFlags.Enabled = true;
+				this.messageHook.Enabled = true;
 				// Returning true swallows the click, so a click that only completes a pending
 				// commit never reaches its target.
 				return true;
@@ -137,7 +137,7 @@ namespace App
 						isSpecialWindowClass = true;
 					}
 				}
-				RenbeTra.SmartPropertyGrid.PropertyEnumerator ownerPropertyEnumerator2 = (this.inPlaceControl as RenbeTra.SmartPropertyGrid.IInPlaceControl).OwnerPropertyEnumerator;
+				RenbeTra.SmartPropertyGrid.PropertyEnumerator ownerPropertyEnumerator = (this.inPlaceControl as RenbeTra.SmartPropertyGrid.IInPlaceControl).OwnerPropertyEnumerator;
 				// A click on an unrelated window commits the edit. Under KeepFocus an invalid
 				// value swallows the click, so the user stays in the editor.
 				if (ownerControl == null && !isSpecialWindowClass)
@@ -151,7 +151,7 @@ namespace App
 				}
 				// This marks a drag that started from the editor or from the grid while the editor
 				// is active. HandleTabNavigation reads the mark.
-				if (ownerPropertyEnumerator2.Property.InPlaceCtrlInAction != null && (control == this || this.inPlaceControl.Contains(control)))
+				if (ownerPropertyEnumerator.Property.InPlaceCtrlInAction != null && (control == this || this.inPlaceControl.Contains(control)))
 				{
 					this.isDragging = true;
 				}
@@ -162,8 +162,7 @@ namespace App
 		public bool OnMessageHooked(Control control, uint message, IntPtr wParam, IntPtr lParam)
 		{
 		bool isInFocusedControl = false;
-		Control focused = this.focusedControl;
-		if (focused != null && focused.Contains(control))
+		if (this.focusedControl != null && this.focusedControl.Contains(control))
 		{
 			isInFocusedControl = true;
 		}
@@ -179,9 +178,9 @@ namespace App
 		// done here.
 		if (message == 6U)
 		{
-			if (this.committingChange)
+			if (this.commitPending)
 			{
-				this.committingChange = false;
+				this.commitPending = false;
 				RenbeTra.SmartPropertyGrid.PropertyValue.ValueValidationResult valueValidationResult = (this.inPlaceControl as RenbeTra.SmartPropertyGrid.IInPlaceControl).CommitChanges(true);
 				if ((valueValidationResult & RenbeTra.SmartPropertyGrid.PropertyValue.ValueValidationResult.ErrorCode) != RenbeTra.SmartPropertyGrid.PropertyValue.ValueValidationResult.None && this.propertyGrid.ValueNotValidBehaviorMode == RenbeTra.SmartPropertyGrid.PropertyGrid.ValueNotValidBehaviorModes.KeepFocus)
 				{
@@ -191,15 +190,15 @@ namespace App
 		}
 		else if (message == 8U)
 		{
-			this.mouseOverControl = Control.FromHandle(wParam);
-			if (this.inPlaceControl == control || (this.inPlaceControl != null && (this.inPlaceControl.Contains(control) || (isInFocusedControl && this.mouseOverControl == null))))
+			this.newFocusControl = Control.FromHandle(wParam);
+			if (this.inPlaceControl == control || (this.inPlaceControl != null && (this.inPlaceControl.Contains(control) || (isInFocusedControl && this.newFocusControl == null))))
 			{
 				if (this.inPlaceControl != null)
 				{
 					this.inPlaceControl.Invalidate();
 					// Focus moving inside the editor does not count as a focus change; only
 					// leaving it does.
-					if (this.inPlaceControl != this.mouseOverControl && !this.inPlaceControl.Contains(this.mouseOverControl))
+					if (this.inPlaceControl != this.newFocusControl && !this.inPlaceControl.Contains(this.newFocusControl))
 					{
 						this.OnFocusChanged();
 					}
@@ -247,13 +246,13 @@ namespace App
 		return false;
 		}
 		/// <summary>
-		/// Nothing changes while the read-only flag is set. Full and NoPropertySelection both move
+		/// Nothing changes while AllowSelectWhenDisabled is set. Full and NoPropertySelection both move
 		/// the selection to the end enumerator, and the latter also removes the grid from tab
 		/// order.
 		/// </summary>
 		private void ApplyDisableMode()
 		{
-		if (!this.readOnlyFlag)
+		if (!this.allowSelectWhenDisabled)
 		{
 			base.TabStop = true;
 			if (this.disableMode == RenbeTra.SmartPropertyGrid.PropertyGrid.DisableModes.Full)
@@ -294,9 +293,9 @@ namespace App
 				if (offset == 0)
 				{
 					// The first visible property may be partly scrolled off. Only its rows from
-					// deepEnumeratorStage onward are counted. For example, HeightMultiplier 3 at
+					// firstVisibleStage onward are counted. For example, HeightMultiplier 3 at
 					// stage 1 adds 3.
-					offset += propertyEnumerator.Property.HeightMultiplier - this.deepEnumeratorStage + 1;
+					offset += propertyEnumerator.Property.HeightMultiplier - this.firstVisibleStage + 1;
 				}
 				else
 				{
@@ -317,8 +316,8 @@ namespace App
 			int hashCode = this.propertyGrid.GetPropertyHashCode(enumerator);
 			if (enumerator == this.VisibleDeepEnumerator)
 			{
-				propertiesStates.PreviousIndex = hashCode;
-				propertiesStates.Level = this.deepEnumeratorStage;
+				propertiesStates.FirstVisibleHashCode = hashCode;
+				propertiesStates.FirstVisibleStage = this.firstVisibleStage;
 			}
 			RenbeTra.SmartPropertyGrid.Property property = enumerator.Property;
 			RenbeTra.SmartPropertyGrid.PropertyValue value = enumerator.Property.Value;
@@ -326,11 +325,11 @@ namespace App
 			{
 				// For the selected row, this records its screen offset, the active in-place
 				// control, and whether the editor had focus.
-				propertiesStates.CurrentIndex = this.GetPropertyOffset(enumerator);
-				propertiesStates.OwnerControl = property.InPlaceCtrlInAction;
+				propertiesStates.SelectedOffset = this.GetPropertyOffset(enumerator);
+				propertiesStates.InPlaceCtrlInAction = property.InPlaceCtrlInAction;
 				if (this.EditorControl != null)
 				{
-					propertiesStates.IsDirty = this.EditorControl.ContainsFocus;
+					propertiesStates.EditorFocused = this.EditorControl.ContainsFocus;
 				}
 			}
 			RenbeTra.SmartPropertyGrid.PropertiesStates.PropertyStyle style = new RenbeTra.SmartPropertyGrid.PropertiesStates.PropertyStyle(property.Selected, property.Visible, property.Expanded, property.HeightMultiplier, property.Tag, (value == null) ? null : value.Tag);
@@ -338,7 +337,7 @@ namespace App
 			// Equal hash codes are spread by XOR with a growing step. For example, 12 taken
 			// becomes 12^1=13, and 13 taken becomes 13^2=15. RestoreState probes in the same
 			// order, so rows must be captured and restored in the same sequence.
-			while (propertiesStates.ValueCache.Contains(hashCode))
+			while (propertiesStates.RowStates.Contains(hashCode))
 			{
 				hashCode ^= step++;
 			}
@@ -354,29 +353,29 @@ namespace App
 				}
 				if (property.IsSetDisabledForeColor)
 				{
-					style.SelectionBackColor = property.DisabledForeColor;
+					style.DisabledForeColor = property.DisabledForeColor;
 				}
 				if (property.IsSetReadOnlyForeColor)
 				{
-					style.SelectionForeColor = property.ReadOnlyForeColor;
+					style.ReadOnlyForeColor = property.ReadOnlyForeColor;
 				}
 				if (value != null)
 				{
 					if (value.IsSetBackColor)
 					{
-						style.CategoryBackColor = value.BackColor;
+						style.ValueBackColor = value.BackColor;
 					}
 					if (value.IsSetForeColor)
 					{
-						style.CategoryForeColor = value.ForeColor;
+						style.ValueForeColor = value.ForeColor;
 					}
 					if (value.IsSetDisabledForeColor)
 					{
-						style.BorderColor = value.DisabledForeColor;
+						style.ValueDisabledForeColor = value.DisabledForeColor;
 					}
 					if (value.IsSetReadOnlyForeColor)
 					{
-						style.LineColor = value.ReadOnlyForeColor;
+						style.ValueReadOnlyForeColor = value.ReadOnlyForeColor;
 					}
 				}
 			}
@@ -388,7 +387,7 @@ namespace App
 				}
 				if (value != null && value.IsSetFont)
 				{
-					style.BoldFont = value.Font;
+					style.ValueFont = value.Font;
 				}
 			}
 			if ((flags & RenbeTra.SmartPropertyGrid.PropertyGrid.PropertyStateFlags.Icons) != RenbeTra.SmartPropertyGrid.PropertyGrid.PropertyStateFlags.None)
@@ -400,22 +399,22 @@ namespace App
 					style.ImageSize = value.ImageSize;
 					style.ImageIndex = value.ImageIndex;
 				}
-				style.RowHeight = property.ImageIndex;
+				style.PropertyImageIndex = property.ImageIndex;
 			}
-			style.IsCollapsed = property.CanBeDisabledManually;
+			style.CanBeDisabledManually = property.CanBeDisabledManually;
 			if (property.CanBeDisabledManually)
 			{
-				style.IsModified = property.GetManuallyDisabledVariable();
+				style.ManuallyEnabled = property.GetManuallyDisabledVariable();
 				if (property.HasDisabledBinding)
 				{
 					string memberName;
 					object target;
 					property.GetDisabledBinding(out target, out memberName);
-					style.Tag = target;
-					style.Label = memberName;
+					style.BindingTarget = target;
+					style.BindingMember = memberName;
 				}
 			}
-			propertiesStates.ValueCache[hashCode] = style;
+			propertiesStates.RowStates[hashCode] = style;
 			enumerator.MoveNext();
 		}
 		return propertiesStates;
@@ -425,46 +424,46 @@ namespace App
 		// The entry found is cleared after use, so the next row with the same hash code probes on
 		// to its own slot.
 		int hashCode = this.propertyGrid.GetPropertyHashCode(enumerator);
-		isFirstVisible = (hashCode == states.PreviousIndex);
-		object cached = states.ValueCache[hashCode];
+		isFirstVisible = (hashCode == states.FirstVisibleHashCode);
+		object cached = states.RowStates[hashCode];
 		if (cached == null)
 		{
 			int step = 1;
-			while (states.ValueCache.Contains(hashCode) && (cached = states.ValueCache[hashCode]) == null)
+			while (states.RowStates.Contains(hashCode) && (cached = states.RowStates[hashCode]) == null)
 			{
 				hashCode ^= step++;
 			}
 		}
 		if (cached != null)
 		{
-			states.ValueCache[hashCode] = null;
+			states.RowStates[hashCode] = null;
 			RenbeTra.SmartPropertyGrid.PropertiesStates.PropertyStyle style = (RenbeTra.SmartPropertyGrid.PropertiesStates.PropertyStyle)cached;
 			RenbeTra.SmartPropertyGrid.Property property = enumerator.Property;
 			RenbeTra.SmartPropertyGrid.PropertyValue value = property.Value;
 			if ((states.StateFlags & RenbeTra.SmartPropertyGrid.PropertyGrid.PropertyStateFlags.HeightMultiplier) != RenbeTra.SmartPropertyGrid.PropertyGrid.PropertyStateFlags.None)
 			{
-				property.HeightMultiplier = style.Indent;
+				property.HeightMultiplier = style.HeightMultiplier;
 			}
 			if ((states.StateFlags & RenbeTra.SmartPropertyGrid.PropertyGrid.PropertyStateFlags.Tags) != RenbeTra.SmartPropertyGrid.PropertyGrid.PropertyStateFlags.None)
 			{
-				property.Tag = style.Value;
+				property.Tag = style.PropertyTag;
 				if (value != null)
 				{
-					value.Tag = style.DefaultValue;
+					value.Tag = style.ValueTag;
 				}
 			}
 			if ((states.StateFlags & RenbeTra.SmartPropertyGrid.PropertyGrid.PropertyStateFlags.Colors) != RenbeTra.SmartPropertyGrid.PropertyGrid.PropertyStateFlags.None)
 			{
 				property.BackColor = style.BackColor;
 				property.ForeColor = style.ForeColor;
-				property.DisabledForeColor = style.SelectionBackColor;
-				property.ReadOnlyForeColor = style.SelectionForeColor;
+				property.DisabledForeColor = style.DisabledForeColor;
+				property.ReadOnlyForeColor = style.ReadOnlyForeColor;
 				if (value != null)
 				{
-					value.BackColor = style.CategoryBackColor;
-					value.ForeColor = style.CategoryForeColor;
-					value.DisabledForeColor = style.BorderColor;
-					value.ReadOnlyForeColor = style.LineColor;
+					value.BackColor = style.ValueBackColor;
+					value.ForeColor = style.ValueForeColor;
+					value.DisabledForeColor = style.ValueDisabledForeColor;
+					value.ReadOnlyForeColor = style.ValueReadOnlyForeColor;
 				}
 			}
 			if ((states.StateFlags & RenbeTra.SmartPropertyGrid.PropertyGrid.PropertyStateFlags.Fonts) != RenbeTra.SmartPropertyGrid.PropertyGrid.PropertyStateFlags.None)
@@ -473,7 +472,7 @@ namespace App
 				// The value font is restored only when default values are not shown.
 				if (value != null && !this.propertyGrid.ShowDefaultValues)
 				{
-					value.Font = style.BoldFont;
+					value.Font = style.ValueFont;
 				}
 			}
 			if ((states.StateFlags & RenbeTra.SmartPropertyGrid.PropertyGrid.PropertyStateFlags.Icons) != RenbeTra.SmartPropertyGrid.PropertyGrid.PropertyStateFlags.None)
@@ -485,38 +484,38 @@ namespace App
 					value.ImageList = style.Images;
 					value.ImageSize = style.ImageSize;
 				}
-				property.ImageIndex = style.RowHeight;
+				property.ImageIndex = style.PropertyImageIndex;
 			}
-			if (style.IsCollapsed)
+			if (style.CanBeDisabledManually)
 			{
-				if (style.Tag != null)
+				if (style.BindingTarget != null)
 				{
-					enumerator.Property.SetDisabledBinding(enumerator, style.Tag, style.Label);
+					enumerator.Property.SetDisabledBinding(enumerator, style.BindingTarget, style.BindingMember);
 				}
 				else
 				{
-					this.SetManuallyDisabled(enumerator, style.IsModified);
+					this.SetManuallyDisabled(enumerator, style.ManuallyEnabled);
 					enumerator.Property.SetDisabledBinding(enumerator, true);
 				}
 			}
-			if (!style.IsExpandable)
+			if (!style.Visible)
 			{
 				this.ShowProperty(enumerator, false);
 			}
 			else
 			{
-				this.ExpandProperty(enumerator, style.IsReadOnly);
-				if (style.IsEnabled)
+				this.ExpandProperty(enumerator, style.Expanded);
+				if (style.Selected)
 				{
 					this.SelectPropertyCore(enumerator);
 					if (this.EditorControl != null && (this.EditorControl as RenbeTra.SmartPropertyGrid.IInPlaceControl).OwnerPropertyEnumerator != enumerator)
 					{
 						(this.EditorControl as RenbeTra.SmartPropertyGrid.IInPlaceControl).OwnerPropertyEnumerator = enumerator;
-						enumerator.Property.InPlaceCtrlInAction = states.OwnerControl;
+						enumerator.Property.InPlaceCtrlInAction = states.InPlaceCtrlInAction;
 					}
 					// Focus is returned to the editor only if it had focus when the state was
 					// captured.
-					if (this.EditorControl != null && states.IsDirty)
+					if (this.EditorControl != null && states.EditorFocused)
 					{
 						this.propertyGrid.ActiveControl = this.EditorControl;
 						this.propertyGrid.ActiveControl.Focus();

@@ -49,14 +49,6 @@ namespace App
 		}
 
 		/// <summary>
-		/// The tooltip window, which follows the grid's font.
-		/// </summary>
-		private Control EditorHost
-		{
-			get {return toolTipHost;}
-		}
-
-		/// <summary>
 		/// Target objects given to every indirect property added from now on (multi-selection).
 		/// </summary>
 		internal object[] DefaultTargetInstances
@@ -73,9 +65,9 @@ namespace App
 			flatHiddenItems.Clear();
 			emptyHiddenCategories.Clear();
 			mouseOverEnumerator=null;
-			lastVisibleEnumerator=EndEnumerator.GetVisibleDeepEnumerator();
+			firstVisibleEnumerator=EndEnumerator.GetVisibleDeepEnumerator();
 			currentEnumerator=EndEnumerator.GetVisibleDeepEnumerator();
-			deepEnumeratorStage=1;
+			firstVisibleStage=1;
 			RefreshLayout();
 		}
 
@@ -132,24 +124,24 @@ namespace App
 		/// </summary>
 		private void UpdateVisibleItems()
 		{
-			if (lastVisibleEnumerator==lastVisibleEnumerator.RightBound)
+			if (firstVisibleEnumerator==firstVisibleEnumerator.RightBound)
 			{
-				lastVisibleEnumerator=propertyTree.GetVisibleEnumerator();
-				deepEnumeratorStage=1;
+				firstVisibleEnumerator=propertyTree.GetVisibleEnumerator();
+				firstVisibleStage=1;
 			}
-			else if (!IsRowVisible(lastVisibleEnumerator))
+			else if (!IsRowVisible(firstVisibleEnumerator))
 			{
-				PropertyEnumerator p=lastVisibleEnumerator.Parent;
+				PropertyEnumerator p=firstVisibleEnumerator.Parent;
 				while (p!=p.RightBound && !IsRowVisible(p))
 				{
 					p=p.Parent;
 				}
-				lastVisibleEnumerator=p!=p.RightBound ? p.GetVisibleDeepEnumerator() : propertyTree.GetVisibleEnumerator();
-				deepEnumeratorStage=1;
+				firstVisibleEnumerator=p!=p.RightBound ? p.GetVisibleDeepEnumerator() : propertyTree.GetVisibleEnumerator();
+				firstVisibleStage=1;
 			}
-			if (lastVisibleEnumerator.Property!=null && deepEnumeratorStage>lastVisibleEnumerator.Property.HeightMultiplier)
+			if (firstVisibleEnumerator.Property!=null && firstVisibleStage>firstVisibleEnumerator.Property.HeightMultiplier)
 			{
-				deepEnumeratorStage=1;
+				firstVisibleStage=1;
 			}
 		}
 
@@ -317,7 +309,7 @@ namespace App
 		private int GetTopUnit()
 		{
 			bool found;
-			return UnitsBefore(lastVisibleEnumerator,out found)+deepEnumeratorStage-1;
+			return UnitsBefore(firstVisibleEnumerator,out found)+firstVisibleStage-1;
 		}
 
 		private void SetTopUnit(int top)
@@ -328,8 +320,8 @@ namespace App
 				top-=e.Property.HeightMultiplier;
 				e.MoveNext();
 			}
-			lastVisibleEnumerator=e;
-			deepEnumeratorStage=e==e.RightBound ? 1 : Math.Max(0,top)+1;
+			firstVisibleEnumerator=e;
+			firstVisibleStage=e==e.RightBound ? 1 : Math.Max(0,top)+1;
 		}
 
 		private void ScrollTo(int top)
@@ -381,7 +373,7 @@ namespace App
 		private Rectangle GetItemRect(PropertyEnumerator propEnum)
 		{
 			int width=ClientRectangle.Width;
-			int topY=-(deepEnumeratorStage-1)*rowHeight;
+			int topY=-(firstVisibleStage-1)*rowHeight;
 			int y=topY;
 			for (PropertyEnumerator e=VisibleDeepEnumerator; e!=e.RightBound; e.MoveNext())
 			{
@@ -396,7 +388,7 @@ namespace App
 			int position=0;
 			int found=int.MinValue;
 			PropertyEnumerator d=propertyTree.GetVisibleEnumerator();
-			for (; d!=d.RightBound && d!=lastVisibleEnumerator; d.MoveNext())
+			for (; d!=d.RightBound && d!=firstVisibleEnumerator; d.MoveNext())
 			{
 				if (d==propEnum)
 				{
@@ -416,10 +408,10 @@ namespace App
 		/// </summary>
 		private void MoveEditor()
 		{
-			if (inPlaceControl!=null && CurrentEnumerator2.Property!=null && CurrentEnumerator2.Property.Feel!=null)
+			if (inPlaceControl!=null && SelectedEnumerator.Property!=null && SelectedEnumerator.Property.Feel!=null)
 			{
-				Property p=CurrentEnumerator2.Property;
-				p.Feel.MoveControl(p.GetValueRect(GetItemRect(CurrentEnumerator2)),CurrentEnumerator2);
+				Property p=SelectedEnumerator.Property;
+				p.Feel.MoveControl(p.GetValueRect(GetItemRect(SelectedEnumerator)),SelectedEnumerator);
 			}
 		}
 
@@ -446,7 +438,7 @@ namespace App
 		{
 			if (disposing)
 			{
-				focusFlags.Release();
+				messageHook.Release();
 				editorState.Release();
 				dragHandler.Release();
 			}
@@ -510,7 +502,7 @@ namespace App
 
 		private void HideDisabledEditor()
 		{
-			if (inPlaceControl!=null && CurrentEnumerator2.Property!=null && !CurrentEnumerator2.Property.Enabled)
+			if (inPlaceControl!=null && SelectedEnumerator.Property!=null && !SelectedEnumerator.Property.Enabled)
 			{
 				HideInPlaceControl();
 			}
@@ -649,9 +641,9 @@ namespace App
 		/// <summary>
 		/// The editor got the focus: its row is brought into view and repainted as focused.
 		/// </summary>
-		private void OnEditorHidden(object sender, EventArgs e)
+		private void OnEditorGotFocus(object sender, EventArgs e)
 		{
-			EnsureVisible(CurrentEnumerator2);
+			EnsureVisible(SelectedEnumerator);
 			Invalidate();
 		}
 
@@ -684,11 +676,11 @@ namespace App
 			{
 				return;
 			}
-			if (mouseOverControl!=null && (mouseOverControl==this || propertyGrid.Contains(mouseOverControl)))
+			if (newFocusControl!=null && (newFocusControl==this || propertyGrid.Contains(newFocusControl)))
 			{
 				return;
 			}
-			committingChange=true;
+			commitPending=true;
 		}
 
 		/// <summary>
@@ -735,7 +727,7 @@ namespace App
 		{
 			row=null;
 			rowRect=Rectangle.Empty;
-			int y=-(deepEnumeratorStage-1)*rowHeight;
+			int y=-(firstVisibleStage-1)*rowHeight;
 			for (PropertyVisibleDeepEnumerator e=VisibleDeepEnumerator; e!=e.RightBound && y<=point.Y; e.MoveNext())
 			{
 				int height=CustomDraw.GetPropertyHeight(e.Property);

@@ -113,12 +113,12 @@ namespace App
             get {
                 // A clone is returned so callers can move it without changing the grid's scroll
                 // position.
-                return (PropertyVisibleDeepEnumerator)lastVisibleEnumerator.Clone ();
+                return (PropertyVisibleDeepEnumerator)firstVisibleEnumerator.Clone ();
             }
             set {
                 // A fresh enumerator is built from the node, so the caller's instance is not kept.
                 // Scroll bars and painting are refreshed only when a window exists.
-                lastVisibleEnumerator = new PropertyVisibleDeepEnumerator (value.Node);
+                firstVisibleEnumerator = new PropertyVisibleDeepEnumerator (value.Node);
                 if (IsHandleCreated) {
                     Rectangle b = ClientRectangle;
                     UpdateScrollBars (b.Width, b.Height);
@@ -131,7 +131,7 @@ namespace App
         {
             // Each paint pass gets a new index. Rows drawn in this pass are stamped with it, so a
             // stale LastPaintIndex marks a row that was not painted this time.
-            hoverIndex++;
+            paintIndex++;
             Rectangle clientRect = ClientRectangle;
             CustomDraw.DrawGridBackground (e.Graphics, clientRect);
             Rectangle leftColumnRect = clientRect;
@@ -139,13 +139,12 @@ namespace App
             Rectangle clipRectangle = ClientRectangle;
             // Rows start above the client area by (stage - 1) rows. For example, stage 3 with 16
             // px rows begins drawing at Y = -32, so the first visible row lines up with the top.
-            clipRectangle.Y = clipRectangle.Y - (deepEnumeratorStage - 1) * rowHeight;
-            PropertyVisibleDeepEnumerator ce = null;
+            clipRectangle.Y = clipRectangle.Y - (firstVisibleStage - 1) * rowHeight;
+            PropertyVisibleDeepEnumerator selectedEnumerator = null;
             Rectangle selectedArea = Rectangle.Empty;
             PropertyVisibleDeepEnumerator d = VisibleDeepEnumerator;
             while (d != d.RightBound) {
-                var propertyVisibleDeepEnumerator = d;
-                Property p = propertyVisibleDeepEnumerator.Property;
+                Property p = d.Property;
                 int height = propertyGrid.DrawManager.GetPropertyHeight(p);
                 clipRectangle.Height = height;
                 // Rows below the invalidated region can't need drawing, so the loop stops early.
@@ -160,13 +159,13 @@ namespace App
                     // The selected row is postponed and drawn after all the others so nothing
                     // painted later overlaps it.
                     if (p.Selected) {
-                        ce = (PropertyVisibleDeepEnumerator)d.Clone ();
+                        selectedEnumerator = (PropertyVisibleDeepEnumerator)d.Clone ();
                         selectedArea = clipRectangle;
                     }
                     else {
                         p.Draw (e.Graphics, clipRectangle, d);
                         p.LastDrawnRect = clipRectangle;
-                        p.LastPaintIndex = hoverIndex;
+                        p.LastPaintIndex = paintIndex;
                     }
                 }
                 clipRectangle.Offset (0, height);
@@ -174,13 +173,13 @@ namespace App
                 if (clipRectangle.Top > clientRect.Bottom) {
                     break;
                 }
-                var propertyVisibleDeepEnumerator10 = d.MoveNext();
+                d.MoveNext();
             }
-            if (ce != null) {
-                Property p = ce.Property;
-                p.Draw (e.Graphics, selectedArea, ce);
+            if (selectedEnumerator != null) {
+                Property p = selectedEnumerator.Property;
+                p.Draw (e.Graphics, selectedArea, selectedEnumerator);
                 p.LastDrawnRect = selectedArea;
-                p.LastPaintIndex = hoverIndex;
+                p.LastPaintIndex = paintIndex;
             }
             // Trial and expired licenses get a cross drawn over the label column plus ExtraWidth,
             // on top of all the rows.
@@ -202,25 +201,25 @@ namespace App
 
         public int LabelWidth
         {
-            get { return hoverColumn; }
+            get { return labelWidth; }
             set {
-                hoverColumn = value;
+                labelWidth = value;
                 Invalidate ();
                 // An open in-place editor is moved so it follows the new splitter position.
                 if (inPlaceControl != null) {
-                    Property p = CurrentEnumerator2.Property;
-                    Rectangle r = GetItemRect (CurrentEnumerator2);
+                    Property p = SelectedEnumerator.Property;
+                    Rectangle r = GetItemRect (SelectedEnumerator);
                     r = p.GetValueRect (r);
                     var f = p.Feel;
-                    f.MoveControl (r, CurrentEnumerator2);
+                    f.MoveControl (r, SelectedEnumerator);
                 }
             }
         }
 
         public Color DefaultLineColor
         {
-            get { return categoryColor; }
-            set { categoryColor = value; Refresh (); }
+            get { return defaultLineColor; }
+            set { defaultLineColor = value; Refresh (); }
         }
 
         public Color CaptionColor
@@ -233,18 +232,18 @@ namespace App
         {
             get {
                 // Color.Empty means no custom value was set, so the default line color is used.
-                if (customSelectionColor == Color.Empty) {
+                if (lineColor == Color.Empty) {
                     return DefaultLineColor;
                 }
-                return customSelectionColor;
+                return lineColor;
             }
-            set { customSelectionColor = value; Refresh (); }
+            set { lineColor = value; Refresh (); }
         }
 
         public Color TitleColor
         {
-            get { return selectionTextColor; }
-            set { selectionTextColor = value; Refresh (); }
+            get { return titleColor; }
+            set { titleColor = value; Refresh (); }
         }
 
         void RecalculateRowHeight ()
@@ -306,9 +305,9 @@ namespace App
 
         public Color EditorBackColor
         {
-            get { return customTextColor; }
+            get { return editorBackColor; }
             set {
-                customTextColor = value;
+                editorBackColor = value;
                 if (inPlaceControl != null) {
                     if (inPlaceControl.Visible)
                         inPlaceControl.BackColor = value;
@@ -319,19 +318,19 @@ namespace App
 
         internal bool HasEditorBackColor
         {
-            get { return customTextColor != Color.Empty; }
+            get { return editorBackColor != Color.Empty; }
         }
 
         public Color SelectionBackColor
         {
-            get { return readOnlyTextColor; }
-            set { readOnlyTextColor = value; Refresh (); }
+            get { return selectionBackColor; }
+            set { selectionBackColor = value; Refresh (); }
         }
 
         public Color SelectionForeColor
         {
-            get { return readOnlyBorderColor; }
-            set { readOnlyBorderColor = value; Refresh (); }
+            get { return selectionForeColor; }
+            set { selectionForeColor = value; Refresh (); }
         }
 
         public bool AllowUserEdits
@@ -350,8 +349,8 @@ namespace App
                     RefreshCategoryVisibility ();
                     // A change of mode can hide the rows under the old position, so enumeration
                     // restarts from the first visible row.
-                    lastVisibleEnumerator = propertyTree.GetVisibleEnumerator();
-                    lastVisibleEnumerator.MoveFirst ();
+                    firstVisibleEnumerator = propertyTree.GetVisibleEnumerator();
+                    firstVisibleEnumerator.MoveFirst ();
                 }
             }
         }
@@ -371,7 +370,7 @@ namespace App
                     if (pd.Property.Visible) {
                         visibleCatCount++;
                     }
-                    var propertyEnumerator = pd.MoveNext();
+                    pd.MoveNext();
                 }
                 return visibleCatCount - rootCategoryToHide == 1;
             }
@@ -396,7 +395,7 @@ namespace App
                 }
                 UpdateEditorFont();
                 if (needUpdateSize) {
-                    ShowInPlaceControl(CurrentEnumerator2);
+                    ShowInPlaceControl(SelectedEnumerator);
                 }
                 RefreshLayout ();
             }
@@ -404,8 +403,8 @@ namespace App
 
         void UpdateEditorFont ()
         {
-            if (EditorHost != null) {
-                EditorHost.Font = Font;
+            if (toolTipHost != null) {
+                toolTipHost.Font = Font;
             }
             RecalculateRowHeight();
             // A throwaway TextBox measures the margin the system uses for this font. The global
@@ -420,7 +419,7 @@ namespace App
             }
         }
 
-        bool HasExtendedStyle ()
+        bool HasVerticalScrollStyle ()
         {
             // Tests a single bit of the window style value.
             return !((Win32Calls.GetWindowLong32(Handle, -16) & 0x200000) == 0);
@@ -430,7 +429,7 @@ namespace App
         {
             // All three hooks are turned off before the handle goes away, so none of them receives
             // messages for a destroyed window.
-            focusFlags.IsHooked = false;
+            messageHook.IsHooked = false;
             editorState.IsHooked = false;
             dragHandler.IsHooked = false;
             base.OnHandleDestroyed(e);

@@ -55,7 +55,7 @@ namespace App
 				return false;
 			}
 			RenbeTra.SmartPropertyGrid.ShowChildPropertiesAttribute showChildAttribute;
-			if(!propertyValue.TypeConverter.GetPropertiesSupported((System.ComponentModel.ITypeDescriptorContext)propertyValue.GetTypeDescriptorContext(propertyEnumerator)))
+			if(!propertyValue.TypeConverter.GetPropertiesSupported(propertyValue.GetTypeDescriptorContext(propertyEnumerator)))
 			{
 				showChildAttribute = (RenbeTra.SmartPropertyGrid.ShowChildPropertiesAttribute)propertyEnumerator.Property.Value.GetAttribute(typeof(RenbeTra.SmartPropertyGrid.ShowChildPropertiesAttribute));
 				if(showChildAttribute == null || !showChildAttribute.ShowChildProperties)
@@ -177,18 +177,18 @@ namespace App
 					}
 					if(!hidden)
 					{
-						RenbeTra.SmartPropertyGrid.ValueAddedToPropertyAttribute AddedToPropertyAttribute = (RenbeTra.SmartPropertyGrid.ValueAddedToPropertyAttribute)childValue.GetAttribute(typeof(RenbeTra.SmartPropertyGrid.ValueAddedToPropertyAttribute));
-						if(AddedToPropertyAttribute != null)
+						RenbeTra.SmartPropertyGrid.ValueAddedToPropertyAttribute addedToPropertyAttribute = (RenbeTra.SmartPropertyGrid.ValueAddedToPropertyAttribute)childValue.GetAttribute(typeof(RenbeTra.SmartPropertyGrid.ValueAddedToPropertyAttribute));
+						if(addedToPropertyAttribute != null)
 						{
 							// Values tagged with ValueAddedToPropertyAttribute get no row of their
 							// own; they are attached to the sibling with that name after all rows
 							// exist. Several values may name the same sibling, each with its key.
-							System.Collections.ArrayList pairs = (System.Collections.ArrayList)addedValues[AddedToPropertyAttribute.PropertyName];
+							System.Collections.ArrayList pairs = (System.Collections.ArrayList)addedValues[addedToPropertyAttribute.PropertyName];
 							if(pairs == null)
 							{
-								addedValues[AddedToPropertyAttribute.PropertyName] = pairs = new System.Collections.ArrayList();
+								addedValues[addedToPropertyAttribute.PropertyName] = pairs = new System.Collections.ArrayList();
 							}
-							pairs.Add(new RenbeTra.SmartPropertyGrid.KeyValuePair(AddedToPropertyAttribute.ValueKey, childValue));
+							pairs.Add(new RenbeTra.SmartPropertyGrid.KeyValuePair(addedToPropertyAttribute.ValueKey, childValue));
 						}
 						else
 						{
@@ -208,10 +208,10 @@ namespace App
 								childProperty.Comment = childProperty.Value.PropertyDescriptor.Description;
 							}
 							RenbeTra.SmartPropertyGrid.PropertyEnumerator childEnumerator = AddChildProperty(propertyEnumerator, childProperty);
-							// A child under an ancestor matched by HasManuallyEnabledAncestor is
+							// A child under an ancestor matched by HasManuallyDisabledAncestor is
 							// disabled at once, and the parent's per-child disable attributes are
 							// not checked.
-							if(HasManuallyEnabledAncestor(childEnumerator))
+							if(HasManuallyDisabledAncestor(childEnumerator))
 							{
 								EnableProperty(childEnumerator, false);
 							}
@@ -276,9 +276,9 @@ namespace App
 			RenbeTra.SmartPropertyGrid.PropertyEnumerator enumerator = propertyTree.InsertBefore(beforeEnumerator, property);
 			// If the visible deep enumerator sat at the end of the tree, as it does while the tree
 			// has no visible rows, it is moved to the new row so drawing starts there.
-			if((RenbeTra.SmartPropertyGrid.PropertyEnumerator) VisibleDeepEnumerator == propertyTree.GetVisibleEnumerator().RightBound)
+			if(VisibleDeepEnumerator == propertyTree.GetVisibleEnumerator().RightBound)
 			{
-				deepEnumeratorStage = 1;
+				firstVisibleStage = 1;
 				VisibleDeepEnumerator = enumerator.GetVisibleDeepEnumerator();
 			}
 			AddExtraTargetInstances(enumerator, null, null);
@@ -545,7 +545,7 @@ namespace App
 			RenbeTra.SmartPropertyGrid.PropertyEnumerator enumerator = AddChildProperty(parentEnumerator, property);
 			// Under a disabled ancestor the new row starts disabled; this is done after insertion,
 			// since it was built before its final place in the tree was known.
-			if(HasEnabledAncestor(enumerator))
+			if(HasDisabledAncestor(enumerator))
 			{
 				property.SetEnabledState(enumerator, false, true, true);
 			}
@@ -569,7 +569,7 @@ namespace App
 			property.ParentGrid = propertyGrid;
 			property.InternalValue = new RenbeTra.SmartPropertyGrid.PropertyValueIndirect(propertyGrid, null, target, descriptor, attributes);
 			RenbeTra.SmartPropertyGrid.PropertyEnumerator enumerator = AddPropertyUnder(beforeEnumerator, property);
-			if(HasEnabledAncestor(enumerator))
+			if(HasDisabledAncestor(enumerator))
 			{
 				property.SetEnabledState(enumerator, false, true, true);
 			}

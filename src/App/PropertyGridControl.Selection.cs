@@ -24,7 +24,7 @@ namespace App {
       // skipped while a value update is in progress, so committing an edit keeps the marks.
       if (!isUpdatingValue && (changedItems.Count > 0)) {
         foreach (PropertyVisibleDeepEnumerator item in changedItems) {
-          if ((PropertyEnumerator)item != currentEnumerator) {
+          if (item != currentEnumerator) {
             item.Property.Selected = false;
           }
         }
@@ -119,20 +119,20 @@ namespace App {
       
       if (propEnumerator.Property != null) {
         if (EditorControl != null) {
-          TextBox textBoxBase = (EditorControl as IInPlaceControl).TextBox;
+          TextBox textBox = (EditorControl as IInPlaceControl).TextBox;
           if (!EditorControl.ContainsFocus) {
             propertyGrid.ActiveControl = EditorControl;
           }
-          else if (textBoxBase != null && !textBoxBase.Focused) {
-            textBoxBase.Focus();
+          else if (textBox != null && !textBox.Focused) {
+            textBox.Focus();
           }
           if (selectAll) {
             SelectAllInPlaceText();
           }
           else {
-            if (textBoxBase != null) {
+            if (textBox != null) {
               // Without select-all, the caret is placed after the last character.
-              textBoxBase.Select(textBoxBase.Text.Length,0);
+              textBox.Select(textBox.Text.Length,0);
             }
           }
         }
@@ -156,12 +156,12 @@ namespace App {
         inPlaceControl.Hide();
         // The handler is detached before the reference is dropped, so the old editor cannot call
         // back later.
-        inPlaceControl.GotFocus -= new EventHandler(OnEditorHidden);
+        inPlaceControl.GotFocus -= new EventHandler(OnEditorGotFocus);
         this.propertyGrid.OnInPlaceCtrlHidden(new InPlaceCtrlVisibleEventArgs((inPlaceControl as IInPlaceControl).OwnerPropertyEnumerator, inPlaceControl));
         inPlaceControl = null;
         this.editorState.IsHooked = false;
         this.dragHandler.IsHooked = false;
-        this.focusFlags.IsHooked = false;
+        this.messageHook.IsHooked = false;
       }
       hideInProgress = false;
     }
@@ -200,17 +200,17 @@ namespace App {
             if ((propEnumerator.Property.Feel != null) && (propEnumerator.Property.Feel != PropertyFeel.Empty)) {
               this.dragHandler.IsHooked  = true;
               this.editorState.IsHooked  = true;
-              this.focusFlags.IsHooked   = true;
+              this.messageHook.IsHooked   = true;
               inPlaceControl = propEnumerator.Property.Feel.ShowControl(propertyRectValue, propEnumerator);
               if (inPlaceControl != null) {
                 this.propertyGrid.OnInPlaceCtrlVisible(new InPlaceCtrlVisibleEventArgs(propEnumerator, inPlaceControl));
-                inPlaceControl.GotFocus += new EventHandler(OnEditorHidden);
+                inPlaceControl.GotFocus += new EventHandler(OnEditorGotFocus);
               }
               else {
                 // The feel returned no control, so the hooks set just before are undone.
                 this.dragHandler.IsHooked  = false;
                 this.editorState.IsHooked  = false;
-                this.focusFlags.IsHooked   = false;
+                this.messageHook.IsHooked   = false;
               }
               if (!this.keepsSelection) {
                 if ((this.propertyGrid.NavigationKeyMode == PropertyGrid.NavigationKeyModes.TabKey) &&

@@ -22,22 +22,22 @@ namespace App
 		/// <summary>
 		/// 
 		/// </summary>
-		/// <param name="pg1"></param>
-		public PropertyGridControl(PropertyGrid pg1)
+		/// <param name="grid"></param>
+		public PropertyGridControl(PropertyGrid grid)
 		{
-			propertyGrid=pg1;
+			propertyGrid=grid;
 			ValidateLicense();
 			SetStyle (ControlStyles.AllPaintingInWmPaint|ControlStyles.UserPaint|ControlStyles.OptimizedDoubleBuffer|ControlStyles.Opaque,true);
 			UpdateStyles ();					
 			LabelWidth=16;
 			DefaultLineColor=SystemColors.ActiveBorder;							
 			propertyTree=categoryRoot;		
-			lastVisibleEnumerator=propertyTree.GetVisibleEnumerator().RightBound.GetVisibleDeepEnumerator();
+			firstVisibleEnumerator=propertyTree.GetVisibleEnumerator().RightBound.GetVisibleDeepEnumerator();
 			currentEnumerator=propertyTree.GetVisibleEnumerator().RightBound.GetVisibleDeepEnumerator();			
 			TabStop=true;
 			BackColor=SystemColors.Window;
 			editorState=new EditorState(this,this);
-			focusFlags=new ControlMessageHook(this,this);
+			messageHook=new ControlMessageHook(this,this);
 			dragHandler=new DragHandler(this,this);
 		}
 		#endregion constructor
@@ -51,9 +51,9 @@ namespace App
 		#region paint
 		private static int instanceCount=0;
 
-		internal bool IsInitialized
+		internal bool IsCommitPending
 		{
-			get { return committingChange; }
+			get { return commitPending; }
 		}
 		#endregion
 
@@ -88,20 +88,20 @@ namespace App
 				// The split fraction applies only to the area right of the label margin, then is
 				// clamped so each column keeps MinSplitWidth. Example: width 216, LabelWidth 16,
 				// fraction 0.5 gives 100; fraction 0.05 gives 10, raised to 20.
-				int r2=(int)Math.Round(splitFraction*(r.Width-LabelWidth));				
+				int width=(int)Math.Round(splitFraction*(r.Width-LabelWidth));				
 				
-				if (r2<MinSplitWidth)
+				if (width<MinSplitWidth)
 				{										
-					r2=MinSplitWidth;
+					width=MinSplitWidth;
 				}			
-				else if ((LabelWidth+r2+MinSplitWidth)>r.Width)
+				else if ((LabelWidth+width+MinSplitWidth)>r.Width)
 				{				
 					// When the client area is too narrow for both minimums this branch can return
 					// less than MinSplitWidth, even a negative width.
-					r2=r.Width-LabelWidth-MinSplitWidth;					
+					width=r.Width-LabelWidth-MinSplitWidth;					
 				}		
 
-				return r2;				
+				return width;				
 			}
 		}
 
@@ -153,11 +153,11 @@ namespace App
 					// it must be moved once the new fraction is in place.
 					if (inPlaceControl!=null)
 					{
-						Property p=CurrentEnumerator2.Property;
-						Rectangle valueRect=GetItemRect(CurrentEnumerator2);
+						Property p=SelectedEnumerator.Property;
+						Rectangle valueRect=GetItemRect(SelectedEnumerator);
 						valueRect=p.GetValueRect(valueRect);
 						PropertyFeel feel=p.Feel;
-						feel.MoveControl(valueRect,CurrentEnumerator2);
+						feel.MoveControl(valueRect,SelectedEnumerator);
 					}
 
 					if (oldWidth<ExtraWidth)
@@ -185,28 +185,28 @@ namespace App
 		/// <summary>
 		/// Modifies the grid proportions between the two columns while keeping the minimum width
 		/// </summary>
-		/// <param name="param1">Requested ratio</param>
-		internal void SetSplitRatioClamped(double param1)
+		/// <param name="ratio">Requested ratio</param>
+		internal void SetSplitRatioClamped(double ratio)
 		{
 			Rectangle r=ClientRectangle;
 			// Converts the requested ratio to pixels first so both column minimums can be checked
 			// before SplitRatio is assigned.
-			int count1=(int)Math.Round(param1*(r.Width-LabelWidth));
-			if (count1<MinSplitWidth)
+			int width=(int)Math.Round(ratio*(r.Width-LabelWidth));
+			if (width<MinSplitWidth)
 			{				
 				// This keeps the requested fraction, so the name column can still end up narrower
 				// than MinSplitWidth; ExtraWidth then clamps it when read.
-				SplitRatio=((double)count1)/((double)(r.Width-LabelWidth));
+				SplitRatio=(double)width/(r.Width-LabelWidth);
 			}
-			else if (r.Width-LabelWidth-count1<MinSplitWidth)
+			else if (r.Width-LabelWidth-width<MinSplitWidth)
 			{				
 				// Pulls the ratio back so the value column keeps exactly MinSplitWidth. Example:
 				// width 216, LabelWidth 16, request 0.95 gives (200-20)/200 = 0.9.
-				SplitRatio=(r.Width-LabelWidth-(double)MinSplitWidth)/((double)(r.Width-LabelWidth));
+				SplitRatio=(r.Width-LabelWidth-(double)MinSplitWidth)/(r.Width-LabelWidth);
 			}
 			else
 			{				
-				SplitRatio=param1;
+				SplitRatio=ratio;
 			}
 		}
 
@@ -252,10 +252,10 @@ namespace App
 
 		public bool AllowSelectWhenDisabled
 		{
-			get {return readOnlyFlag;}
+			get {return allowSelectWhenDisabled;}
 			set
 			{
-				readOnlyFlag=value;
+				allowSelectWhenDisabled=value;
 				Invalidate();
 				ApplyDisableMode();
 			}
@@ -396,17 +396,17 @@ namespace App
 
 			while (fenumchild!=fenumchild.RightBound)
 			{				
-				PropertyEnumerator m1=AddChildProperty(property,fenumchild.Property);													
-				m1.CategorizedPropertyEnumerator=fenumchild;
+				PropertyEnumerator flatChild=AddChildProperty(property,fenumchild.Property);													
+				flatChild.CategorizedPropertyEnumerator=fenumchild;
 									
 				if (fenumchild.Property==previouslySelectedProperty)
 				{
-					newSelectedPropertyEnum=m1;												
+					newSelectedPropertyEnum=flatChild;												
 				}
 
 				// Each flat child keeps a link back to its categorized node, and recursion goes
 				// depth first so grandchildren follow their parent.
-				fenumparent=AddChildEnumerators(fenumchild,m1,previouslySelectedProperty,ref newSelectedPropertyEnum).GetDeepEnumerator();
+				fenumparent=AddChildEnumerators(fenumchild,flatChild,previouslySelectedProperty,ref newSelectedPropertyEnum).GetDeepEnumerator();
 
 				fenumchild.MoveNext();
 			}
@@ -451,9 +451,9 @@ namespace App
 				int oldSelectedOffset=-1;
 				// The selected row's offset is kept so the selection can be shown at the same
 				// vertical place after the switch.
-				if (CurrentEnumerator2!=EndEnumerator)
+				if (SelectedEnumerator!=EndEnumerator)
 				{
-					oldSelectedOffset=GetPropertyOffset(CurrentEnumerator2);	
+					oldSelectedOffset=GetPropertyOffset(SelectedEnumerator);	
 				}
 
 				if (displayMode==PropertyGrid.DisplayModes.Tree)
@@ -462,43 +462,43 @@ namespace App
 					
 					propertyTree=categoryRoot;							
 					
-					PropertyEnumerator fenum2=propertyTree.GetDeepEnumerator().MoveFirst();
+					PropertyEnumerator fenum=propertyTree.GetDeepEnumerator().MoveFirst();
 
 					// Moving back to the categorized tree, value owners, the current selection and
 					// the hover enumerator are pointed back at its nodes before the flat list is
 					// cleared.
-					while (fenum2!=fenum2.RightBound)
+					while (fenum!=fenum.RightBound)
 					{
-						Property p=fenum2.Property;
+						Property p=fenum.Property;
 						if (p!=null)
 						{
 							if (p.Value!=null)
 							{
-								p.Value.OwnerEnumerator=fenum2;
+								p.Value.OwnerEnumerator=fenum;
 							}
 						
 							if (p.Selected)
 							{
-								currentEnumerator=fenum2.GetVisibleDeepEnumerator();
+								currentEnumerator=fenum.GetVisibleDeepEnumerator();
 							}
 
 							if (mouseOverEnumerator!=null)
 							{
 								if (mouseOverEnumerator.Property==p)
 								{
-									mouseOverEnumerator=(PropertyEnumerator)fenum2.Clone();									
+									mouseOverEnumerator=(PropertyEnumerator)fenum.Clone();									
 								}
 							}
 						}
 						
-						fenum2.MoveNext();
+						fenum.MoveNext();
 					}
 					
-					lastVisibleEnumerator=propertyTree.GetVisibleEnumerator();
+					firstVisibleEnumerator=propertyTree.GetVisibleEnumerator();
 
-					deepEnumeratorStage=1;
+					firstVisibleStage=1;
 						
-					lastVisibleEnumerator.MoveFirst();
+					firstVisibleEnumerator.MoveFirst();
 					
 					flatRoot.Clear();						 
 				}																
@@ -520,8 +520,8 @@ namespace App
 					flatRoot.Clear();
 					propertyTree=flatRoot;
 				
-					lastVisibleEnumerator=propertyTree.GetVisibleEnumerator().RightBound.GetVisibleDeepEnumerator();
-					currentEnumerator=lastVisibleEnumerator;
+					firstVisibleEnumerator=propertyTree.GetVisibleEnumerator().RightBound.GetVisibleDeepEnumerator();
+					currentEnumerator=firstVisibleEnumerator;
 
 					FillListTrueList();										
 
@@ -544,28 +544,28 @@ namespace App
 						{													
 							if (flatListenum.Parent.Property.Value==null)
 							{
-								PropertyEnumerator m1=AddPropertyUnder(flatRoot.GetDeepEnumerator().RightBound,p);													
-								m1.CategorizedPropertyEnumerator=flatListenum;
+								PropertyEnumerator flatEnum=AddPropertyUnder(flatRoot.GetDeepEnumerator().RightBound,p);													
+								flatEnum.CategorizedPropertyEnumerator=flatListenum;
 								
 								// Items whose category is hidden stay hidden in the flat list as
 								// well.
 								if (!flatListenum.Parent.Property.Visible)
 								{
-									AffectVisibleToItems(m1,false);
+									AffectVisibleToItems(flatEnum,false);
 								}
 
-								flatListenum=AddChildEnumerators(flatListenum,m1,previouslySelectedProperty,ref newSelectedPropertyEnum);
+								flatListenum=AddChildEnumerators(flatListenum,flatEnum,previouslySelectedProperty,ref newSelectedPropertyEnum);
 
 								if (p==previouslySelectedProperty)
 								{
-									newSelectedPropertyEnum=m1;
+									newSelectedPropertyEnum=flatEnum;
 								}
 		
 								if (mouseOverEnumerator!=null)
 								{
 									if (mouseOverEnumerator.Property==p)
 									{										
-										mouseOverEnumerator=(PropertyEnumerator)m1.Clone();									
+										mouseOverEnumerator=(PropertyEnumerator)flatEnum.Clone();									
 									}
 								}							
 							}							
@@ -588,10 +588,10 @@ namespace App
 						}
 					}
 
-					lastVisibleEnumerator=flatRoot.GetVisibleEnumerator();
-					deepEnumeratorStage=1;
+					firstVisibleEnumerator=flatRoot.GetVisibleEnumerator();
+					firstVisibleStage=1;
 						
-					lastVisibleEnumerator.MoveFirst();
+					firstVisibleEnumerator.MoveFirst();
 
 					// The previously selected property is selected again when it made it into the
 					// flat list; otherwise the first visible row is selected.
@@ -601,7 +601,7 @@ namespace App
 					}
 					else
 					{
-						SelectPropertyCore(lastVisibleEnumerator);
+						SelectPropertyCore(firstVisibleEnumerator);
 					}
 
 					isRebuilding=false;
@@ -611,11 +611,11 @@ namespace App
 
 				if (oldSelectedOffset!=-1)
 				{
-					SelectPropertyRow(CurrentEnumerator2,oldSelectedOffset,false);
+					SelectPropertyRow(SelectedEnumerator,oldSelectedOffset,false);
 				}
 				else
 				{
-					EnsureVisible(CurrentEnumerator2);
+					EnsureVisible(SelectedEnumerator);
 				}
 
 				ApplyDisableMode();
@@ -629,7 +629,7 @@ namespace App
 				{
 					if ((propertyGrid.TabKeyNavigationMode&PropertyGrid.TabKeyNavigationModes.TabKeyWithAutoFocus)!=0)
 					{
-						ShowInPlaceControl(CurrentEnumerator2);						
+						ShowInPlaceControl(SelectedEnumerator);						
 					}					
 				}
 
@@ -668,7 +668,7 @@ namespace App
 		/// <summary>
 		/// Property used to access the enumerator which determines the current selected row.
 		/// </summary>
-		public PropertyVisibleDeepEnumerator CurrentEnumerator2
+		public PropertyVisibleDeepEnumerator SelectedEnumerator
 		{
 			get {return currentEnumerator;}
 		}		
@@ -702,13 +702,13 @@ namespace App
 		#region private variables
 		private const int MinSplitWidth=20;
 
-		private bool committingChange;
+		private bool commitPending;
 		private int dragOffset;
 		private EditorState editorState;
-		private ControlMessageHook focusFlags;
+		private ControlMessageHook messageHook;
 		private DragHandler dragHandler;
 		private Keys pendingKey;
-		private Control mouseOverControl;
+		private Control newFocusControl;
 		private Control focusedControl;
 		private long lastClickTicks;
 		private long lastHoverTicks;
@@ -726,15 +726,14 @@ namespace App
 		private PropertyTree propertyTree;
 		private bool isPropertyEditing;
 		private int scrollOffset;
-		private int labelWidth;
-		private int hoverIndex;
+		private int paintIndex;
 		private ImageList imageList;
 		private TooltipHostControl toolTipHost;
 		private PropertyEnumerator mouseOverEnumerator;
 		static private string defaultTextFormat;
-		private PropertyVisibleDeepEnumerator lastVisibleEnumerator;
-		private int hoverColumn;
-		private Color categoryColor;
+		private PropertyVisibleDeepEnumerator firstVisibleEnumerator;
+		private int labelWidth;
+		private Color defaultLineColor;
 		private PropertyGrid.HideCategoriesModes hideCategoriesMode;
 		private bool keepsSelection;
 		private object[] defaultTargetInstances;
@@ -755,17 +754,17 @@ namespace App
 		private PropertyTree categoryRoot=new PropertyTree(0);
 		private PropertyTree flatRoot=new PropertyTree(1);
 
-		private int deepEnumeratorStage=1;
+		private int firstVisibleStage=1;
 		private int rowHeight=-1;
 		private ArrayList changedItems=new ArrayList();
 		#endregion private variables
 
 		#region colors
-		private Color readOnlyTextColor=SystemColors.GrayText;
-		private Color readOnlyBorderColor=SystemColors.GrayText;
+		private Color selectionBackColor=SystemColors.GrayText;
+		private Color selectionForeColor=SystemColors.GrayText;
 
 		private Color categoryBackColor=Color.Empty;
-		private Color customTextColor=Color.Empty;
+		private Color editorBackColor=Color.Empty;
 		#endregion colors
 
 		#region Separator
@@ -780,7 +779,7 @@ namespace App
 		private PropertyGrid.DisableModes disableMode=PropertyGrid.DisableModes.Simple;
 
 		private bool showToolbar=true;
-		private bool readOnlyFlag=true;
+		private bool allowSelectWhenDisabled=true;
 		private bool showHelpText=true;
 
 		private PropertyGrid.ReadOnlyVisuals readOnlyVisual=PropertyGrid.ReadOnlyVisuals.Disabled;
@@ -790,11 +789,11 @@ namespace App
 
 		#region border
 		private Color captionColor=SystemColors.Highlight;
-		private Color customSelectionColor=Color.Empty;
+		private Color lineColor=Color.Empty;
 		#endregion border
 
 		#region text
-		private Color selectionTextColor=SystemColors.HighlightText;
+		private Color titleColor=SystemColors.HighlightText;
 		#endregion text
 
 		#endregion focus

@@ -16,29 +16,29 @@ namespace RenbeTra.SmartPropertyGrid
 		/// </summary>
 		internal PropertyGrid.PropertyStateFlags StateFlags;
 		/// <summary>
-		/// Current property
+		/// Row offset of the selected property
 		/// </summary>
-		internal int CurrentIndex;
+		internal int SelectedOffset;
 		/// <summary>
-		/// Previous Selected property
+		/// Hash code of the first visible property
 		/// </summary>
-		internal int PreviousIndex;
+		internal int FirstVisibleHashCode;
 		/// <summary>
-		/// Level
+		/// Row of the first visible property shown at the top
 		/// </summary>
-		internal int Level;
+		internal int FirstVisibleStage;
 		/// <summary>
-		/// Owner control
+		/// In-place control of the selected property
 		/// </summary>
-		internal Control OwnerControl;
+		internal Control InPlaceCtrlInAction;
 		/// <summary>
-		/// Dirty flag
+		/// True when the in-place editor had the focus
 		/// </summary>
-		internal bool IsDirty;
+		internal bool EditorFocused;
 		/// <summary>
-		/// Value cache
+		/// State of each property by its hash code
 		/// </summary>
-		internal Hashtable ValueCache = new Hashtable();
+		internal Hashtable RowStates = new Hashtable();
 
 		/// <summary>
 		/// Constructor of the PropertiesStates class
@@ -47,8 +47,8 @@ namespace RenbeTra.SmartPropertyGrid
 		public PropertiesStates(PropertyGrid.PropertyStateFlags flags)
 		{
 			this.StateFlags = flags;
-			// -1 means no property is current yet.
-			CurrentIndex = -1;
+			// -1 means no property is selected yet.
+			SelectedOffset = -1;
 		}
 
 		/// <summary>
@@ -56,44 +56,44 @@ namespace RenbeTra.SmartPropertyGrid
 		/// </summary>
 		internal class PropertyStyle
 		{
-			public bool IsEnabled;
-			public bool IsExpandable;
-			public bool IsReadOnly;
-			public int Indent;
-			public object Value;
-			public object DefaultValue;
+			public bool Selected;
+			public bool Visible;
+			public bool Expanded;
+			public int HeightMultiplier;
+			public object PropertyTag;
+			public object ValueTag;
 			public Color BackColor;
 			public Color ForeColor;
-			public Color SelectionBackColor;
-			public Color SelectionForeColor;
+			public Color DisabledForeColor;
+			public Color ReadOnlyForeColor;
 			public Font Font;
-			public Color CategoryBackColor;
-			public Color CategoryForeColor;
-			public Color BorderColor;
-			public Color LineColor;
-			public Font BoldFont;
+			public Color ValueBackColor;
+			public Color ValueForeColor;
+			public Color ValueDisabledForeColor;
+			public Color ValueReadOnlyForeColor;
+			public Font ValueFont;
 			public PropertyGrid.ImageSources ImageSource;
 			public ImageList Images;
 			public int ImageIndex;
 			public Size ImageSize;
-			public int RowHeight;
-			public bool IsCollapsed;
-			public bool IsModified;
-			public object Tag;
-			public string Label;
+			public int PropertyImageIndex;
+			public bool CanBeDisabledManually;
+			public bool ManuallyEnabled;
+			public object BindingTarget;
+			public string BindingMember;
 			
 			/// <summary>
-			/// Only these six fields are set here; colors, fonts, images, sizes and the label keep
+			/// Only these six fields are set here; colors, fonts, images, the manual switch and its binding keep
 			/// their defaults (Color.Empty, null or 0) until assigned.
 			/// </summary>
-			public PropertyStyle(bool isEnabled, bool isExpandable, bool isReadOnly, int indent, object value, object defaultValue)
+			public PropertyStyle(bool selected, bool visible, bool expanded, int heightMultiplier, object propertyTag, object valueTag)
 			{
-				this.IsEnabled = isEnabled;
-				this.IsExpandable = isExpandable;
-				this.IsReadOnly = isReadOnly;
-				this.Indent = indent;
-				this.Value = value;
-				this.DefaultValue = defaultValue;
+				this.Selected = selected;
+				this.Visible = visible;
+				this.Expanded = expanded;
+				this.HeightMultiplier = heightMultiplier;
+				this.PropertyTag = propertyTag;
+				this.ValueTag = valueTag;
 			}
 		}
 	}

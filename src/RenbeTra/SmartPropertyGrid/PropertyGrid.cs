@@ -203,7 +203,7 @@ namespace RenbeTra.SmartPropertyGrid
 		/// </summary>
 		public void SelectNextProperty()
 		{
-			PropertyEnumerator e = (PropertyEnumerator)InternalGrid.CurrentEnumerator2.Clone();
+			PropertyEnumerator e = (PropertyEnumerator)InternalGrid.SelectedEnumerator.Clone();
 			if (e == e.RightBound)
 				return;
 			do
@@ -578,7 +578,7 @@ namespace RenbeTra.SmartPropertyGrid
 		{
 			base.OnPaint(e);
 			Rectangle r = CommentsRect;
-			Property p = InternalGrid.CurrentEnumerator2.Property;
+			Property p = InternalGrid.SelectedEnumerator.Property;
 			if (r.Height == 0 || p == null)
 				return;
 			r.Inflate(-3, -3);
