@@ -46,7 +46,7 @@ namespace RenbeTra.SmartPropertyGrid
         /// True while several selected objects disagree on the value. Boxes then draw as
         /// indeterminate until the first toggle clears this flag.
         /// </summary>
-        private bool mIsRadio = false;
+        private bool mHasMultipleValues = false;
         private PropertyEnumerator mPropertyEnumerator = null;
         /// <summary>
         /// Result of the last commit. An error here makes Return force a commit even in realtime
@@ -101,7 +101,7 @@ namespace RenbeTra.SmartPropertyGrid
         private void InitializeMemberType()
         {
             MetaValue metavalue = mPropertyEnumerator.Property.Value.MetaValue;
-            mIsRadio = metavalue.HasMultipleValues;
+            mHasMultipleValues = metavalue.HasMultipleValues;
             mTextValue = null;
             if (MemberIsBool)
             {
@@ -112,7 +112,7 @@ namespace RenbeTra.SmartPropertyGrid
                         mNullableBoolValueChecked = new NullableBool();
                     // With several disagreeing objects, or a null value, the box shows the
                     // indeterminate state.
-                    if (mIsRadio || Value == null)
+                    if (mHasMultipleValues || Value == null)
                         mNullableBoolValueChecked.IsNull = true;
                     else
                         mNullableBoolValueChecked.Value = (bool)Value;
@@ -132,7 +132,7 @@ namespace RenbeTra.SmartPropertyGrid
 
                 // With disagreeing objects the value starts as zero, built from the string "0"
                 // through the property's own converter and culture.
-                if (mIsRadio)
+                if (mHasMultipleValues)
                     mEnumValueChecked = (Enum)mPropertyEnumerator.Property.Value.TypeConverter.ConvertFromString(
                             mPropertyEnumerator.Property.Value.GetTypeDescriptorContext(mPropertyEnumerator), mPropertyEnumerator.Property.Value.CultureInfo, "0"
                         );
@@ -146,7 +146,7 @@ namespace RenbeTra.SmartPropertyGrid
             }
             else if (MemberIsCollection)
             {
-                if (mIsRadio)
+                if (mHasMultipleValues)
                     mCollectionValueChecked = (ArrayList)Activator.CreateInstance(mPropertyEnumerator.Property.Value.UnderlyingType);
                 else if (!metavalue.IsException)
                 {
@@ -161,7 +161,7 @@ namespace RenbeTra.SmartPropertyGrid
                     mTextValue = metavalue.Text;
                 }
             }
-            else if (MemberIsBoolean)
+            else if (MemberHasTwoValues)
             {
                 if (!metavalue.IsException)
                     mValue = metavalue.Value;
@@ -198,7 +198,7 @@ namespace RenbeTra.SmartPropertyGrid
             }
         }
 
-        private bool MemberIsBoolean
+        private bool MemberHasTwoValues
         {
             get
             {
@@ -276,7 +276,7 @@ namespace RenbeTra.SmartPropertyGrid
                 chkRect.Width = 13;
 
                 string displayedValue = null;
-                if (mIsRadio || mNullableBoolValueChecked == null || mNullableBoolValueChecked.IsNull)
+                if (mHasMultipleValues || mNullableBoolValueChecked == null || mNullableBoolValueChecked.IsNull)
                 {
                     PG.DrawManager.DrawCheckBoxIndeterminate(e.Graphics, PG.FocusedControl,
                         PG.TransformRectIfRTL(chkRect, ClientSize.Width), mPropertyEnumerator.Property.Enabled, PropertyValue.DrawValueIn.InPlaceCtrl);
@@ -289,20 +289,20 @@ namespace RenbeTra.SmartPropertyGrid
                 {
                     PG.DrawManager.DrawCheckBox(e.Graphics, this, PG.TransformRectIfRTL(chkRect, ClientSize.Width), mNullableBoolValueChecked.Value,
                         mPropertyEnumerator.Property.Enabled, PropertyValue.DrawValueIn.InPlaceCtrl);
-                    displayedValue = mPropertyEnumerator.Property.Value.ConvertValueToDisplayedString((bool)mNullableBoolValueChecked.Value);
+                    displayedValue = mPropertyEnumerator.Property.Value.ConvertValueToDisplayedString(mNullableBoolValueChecked.Value);
                 }
 
-                Rectangle textRect0 = rect;
-                textRect0.X = chkRect.Right + margin;
-                textRect0.Width = rect.Right - textRect0.Left;
+                Rectangle textRect = rect;
+                textRect.X = chkRect.Right + margin;
+                textRect.Width = rect.Right - textRect.Left;
 
-                textRect0.Y += PG.PropertyVerticalMargin / 2 + PG.PropertyVerticalMargin % 2;
-                textRect0.Height -= PG.PropertyVerticalMargin;
+                textRect.Y += PG.PropertyVerticalMargin / 2 + PG.PropertyVerticalMargin % 2;
+                textRect.Height -= PG.PropertyVerticalMargin;
                 // The text rectangle is mirrored for right-to-left here, and the focus code
                 // mirrors it back before its own adjustment.
-                textRect0 = PG.TransformRectIfRTL(textRect0, ClientSize.Width);
+                textRect = PG.TransformRectIfRTL(textRect, ClientSize.Width);
 
-                Win32Calls.DrawText(e.Graphics, displayedValue, ref textRect0, Font, foreColor,
+                Win32Calls.DrawText(e.Graphics, displayedValue, ref textRect, Font, foreColor,
                     Win32Calls.DT.DT_WORD_ELLIPSIS | Win32Calls.DT.DT_NOPREFIX | Win32Calls.DT.DT_VCENTER | Win32Calls.DT.DT_SINGLELINE | (PG.RightToLeft == RightToLeft.Yes ? Win32Calls.DT.DT_RTLREADING | Win32Calls.DT.DT_RIGHT : 0));
 
                 if (Focused)
@@ -313,7 +313,7 @@ namespace RenbeTra.SmartPropertyGrid
                         // The rectangle is mirrored back to logical coordinates, widened 2 pixels
                         // to the left, then mirrored again. This keeps the widening on the box
                         // side in both reading directions.
-                        Rectangle rectfocus = PG.TransformRectIfRTL(textRect0, ClientSize.Width);
+                        Rectangle rectfocus = PG.TransformRectIfRTL(textRect, ClientSize.Width);
                         rectfocus.X -= 2;
                         rectfocus.Width += 2;
                         ControlPaint.DrawFocusRectangle(e.Graphics, PG.TransformRectIfRTL(rectfocus, ClientSize.Width));
@@ -342,7 +342,7 @@ namespace RenbeTra.SmartPropertyGrid
                         chkRect.Height = 13;
                         chkRect.Width = 13;
 
-                        if (mIsRadio || mEnumValueChecked == null)
+                        if (mHasMultipleValues || mEnumValueChecked == null)
                             PG.DrawManager.DrawCheckBoxIndeterminate(e.Graphics, this, PG.TransformRectIfRTL(chkRect, ClientSize.Width),
                                 mPropertyEnumerator.Property.Enabled, PropertyValue.DrawValueIn.InPlaceCtrl);
                         else
@@ -355,14 +355,14 @@ namespace RenbeTra.SmartPropertyGrid
                                 isChecked, mPropertyEnumerator.Property.Enabled, PropertyValue.DrawValueIn.InPlaceCtrl);
                         }
 
-                        Rectangle textRect2 = boxrect;
-                        textRect2.X = chkRect.Right + margin;
-                        textRect2.Width = boxrect.Right - textRect2.Left;
-                        textRect2.Y += PG.PropertyVerticalMargin / 2 + PG.PropertyVerticalMargin % 2;
-                        textRect2.Height -= PG.PropertyVerticalMargin;
-                        textRect2 = PG.TransformRectIfRTL(textRect2, ClientSize.Width);
+                        Rectangle textRect = boxrect;
+                        textRect.X = chkRect.Right + margin;
+                        textRect.Width = boxrect.Right - textRect.Left;
+                        textRect.Y += PG.PropertyVerticalMargin / 2 + PG.PropertyVerticalMargin % 2;
+                        textRect.Height -= PG.PropertyVerticalMargin;
+                        textRect = PG.TransformRectIfRTL(textRect, ClientSize.Width);
 
-                        int textY = Win32Calls.DrawText(e.Graphics, value, ref textRect2, Font, foreColor,
+                        Win32Calls.DrawText(e.Graphics, value, ref textRect, Font, foreColor,
                             Win32Calls.DT.DT_WORD_ELLIPSIS | Win32Calls.DT.DT_NOPREFIX | Win32Calls.DT.DT_VCENTER | Win32Calls.DT.DT_SINGLELINE | (PG.RightToLeft == RightToLeft.Yes ? Win32Calls.DT.DT_RTLREADING | Win32Calls.DT.DT_RIGHT : 0));
 
                         if (Focused)
@@ -370,7 +370,7 @@ namespace RenbeTra.SmartPropertyGrid
                             // Find / Draw focus rectangle
                             if (mSelectedRow == i)
                             {
-                                Rectangle rectfocus = PG.TransformRectIfRTL(textRect2, ClientSize.Width);
+                                Rectangle rectfocus = PG.TransformRectIfRTL(textRect, ClientSize.Width);
                                 rectfocus.X -= 2;
                                 rectfocus.Width += 2;
                                 ControlPaint.DrawFocusRectangle(e.Graphics, PG.TransformRectIfRTL(rectfocus, ClientSize.Width));
@@ -384,7 +384,7 @@ namespace RenbeTra.SmartPropertyGrid
             }
             else if (MemberIsCollection)
             {
-                // Any checkbox in the enum ? If yes, find location of the focused checkbox
+                // Any checkbox in the collection ? If yes, find location of the focused checkbox
                 string[] values = mPropertyEnumerator.Property.Value.GetDisplayedValues();
                 if (values.Length > 0)
                 {
@@ -400,7 +400,7 @@ namespace RenbeTra.SmartPropertyGrid
                         chkRect.Height = 13;
                         chkRect.Width = 13;
 
-                        if (mIsRadio)
+                        if (mHasMultipleValues)
                             PG.DrawManager.DrawCheckBoxIndeterminate(e.Graphics, this, PG.TransformRectIfRTL(chkRect, ClientSize.Width),
                                 mPropertyEnumerator.Property.Enabled, PropertyValue.DrawValueIn.InPlaceCtrl);
                         else
@@ -424,14 +424,14 @@ namespace RenbeTra.SmartPropertyGrid
                                     mPropertyEnumerator.Property.Enabled, PropertyValue.DrawValueIn.InPlaceCtrl);
                         }
 
-                        Rectangle textRect3 = boxrect;
-                        textRect3.X = chkRect.Right + margin;
-                        textRect3.Width = boxrect.Right - textRect3.Left;
-                        textRect3.Y += PG.PropertyVerticalMargin / 2 + PG.PropertyVerticalMargin % 2;
-                        textRect3.Height -= PG.PropertyVerticalMargin;
-                        textRect3 = PG.TransformRectIfRTL(textRect3, ClientSize.Width);
+                        Rectangle textRect = boxrect;
+                        textRect.X = chkRect.Right + margin;
+                        textRect.Width = boxrect.Right - textRect.Left;
+                        textRect.Y += PG.PropertyVerticalMargin / 2 + PG.PropertyVerticalMargin % 2;
+                        textRect.Height -= PG.PropertyVerticalMargin;
+                        textRect = PG.TransformRectIfRTL(textRect, ClientSize.Width);
 
-                        int textY = Win32Calls.DrawText(e.Graphics, values[i], ref textRect3, Font, foreColor,
+                        Win32Calls.DrawText(e.Graphics, values[i], ref textRect, Font, foreColor,
                             Win32Calls.DT.DT_WORD_ELLIPSIS | Win32Calls.DT.DT_NOPREFIX | Win32Calls.DT.DT_VCENTER | Win32Calls.DT.DT_SINGLELINE | (PG.RightToLeft == RightToLeft.Yes ? Win32Calls.DT.DT_RTLREADING | Win32Calls.DT.DT_RIGHT : 0));
 
                         if (Focused)
@@ -439,7 +439,7 @@ namespace RenbeTra.SmartPropertyGrid
                             // Find / Draw focus rectangle
                             if (mSelectedRow == i)
                             {
-                                Rectangle rectfocus = PG.TransformRectIfRTL(textRect3, ClientSize.Width);
+                                Rectangle rectfocus = PG.TransformRectIfRTL(textRect, ClientSize.Width);
                                 rectfocus.X -= 2;
                                 rectfocus.Width += 2;
                                 ControlPaint.DrawFocusRectangle(e.Graphics, PG.TransformRectIfRTL(rectfocus, ClientSize.Width));
@@ -450,7 +450,7 @@ namespace RenbeTra.SmartPropertyGrid
                     }
                 }
             }
-            else if (MemberIsBoolean)
+            else if (MemberHasTwoValues)
             {
                 Rectangle chkRect = rect;
                 chkRect.Y += PG.PropertyVerticalMargin / 2 + PG.PropertyVerticalMargin % 2;
@@ -463,7 +463,7 @@ namespace RenbeTra.SmartPropertyGrid
                 string displayedValue;
                 if (mTextValue == null)
                 {
-                    if (mIsRadio)
+                    if (mHasMultipleValues)
                         displayedValue = "";
                     else
                         displayedValue = pv.ConvertValueToDisplayedString(mValue);
@@ -471,7 +471,7 @@ namespace RenbeTra.SmartPropertyGrid
                 else
                     displayedValue = mTextValue;
                 
-                if (mIsRadio || mTextValue != null)
+                if (mHasMultipleValues || mTextValue != null)
                 {
                     PG.DrawManager.DrawCheckBoxIndeterminate(e.Graphics, PG.FocusedControl,
                         PG.TransformRectIfRTL(chkRect, ClientSize.Width), mPropertyEnumerator.Property.Enabled, PropertyValue.DrawValueIn.InPlaceCtrl);
@@ -484,22 +484,22 @@ namespace RenbeTra.SmartPropertyGrid
                     PG.DrawManager.DrawCheckBox(e.Graphics, this, PG.TransformRectIfRTL(chkRect, ClientSize.Width), isChecked, mPropertyEnumerator.Property.Enabled, PropertyValue.DrawValueIn.InPlaceCtrl);
                 }
 
-                Rectangle textRect1 = rect;
-                textRect1.X = chkRect.Right + margin;
-                textRect1.Width = rect.Right - textRect1.Left;
+                Rectangle textRect = rect;
+                textRect.X = chkRect.Right + margin;
+                textRect.Width = rect.Right - textRect.Left;
 
-                textRect1.Y += PG.PropertyVerticalMargin / 2 + PG.PropertyVerticalMargin % 2;
-                textRect1.Height -= PG.PropertyVerticalMargin;
-                textRect1 = PG.TransformRectIfRTL(textRect1, ClientSize.Width);
+                textRect.Y += PG.PropertyVerticalMargin / 2 + PG.PropertyVerticalMargin % 2;
+                textRect.Height -= PG.PropertyVerticalMargin;
+                textRect = PG.TransformRectIfRTL(textRect, ClientSize.Width);
 
-                Win32Calls.DrawText(e.Graphics, displayedValue, ref textRect1, Font, foreColor,
+                Win32Calls.DrawText(e.Graphics, displayedValue, ref textRect, Font, foreColor,
                     Win32Calls.DT.DT_WORD_ELLIPSIS | Win32Calls.DT.DT_NOPREFIX | Win32Calls.DT.DT_VCENTER | Win32Calls.DT.DT_SINGLELINE | (PG.RightToLeft == RightToLeft.Yes ? Win32Calls.DT.DT_RTLREADING | Win32Calls.DT.DT_RIGHT : 0));
 
                 if (Focused)
                 {
                     if (displayedValue.Length > 0)
                     {
-                        Rectangle rectfocus = PG.TransformRectIfRTL(textRect1, ClientSize.Width);
+                        Rectangle rectfocus = PG.TransformRectIfRTL(textRect, ClientSize.Width);
                         rectfocus.X -= 2;
                         rectfocus.Width += 2;
                         rectfocus.Y += 1;
@@ -519,7 +519,7 @@ namespace RenbeTra.SmartPropertyGrid
                 {
                     // Focus is taken before the hit test so the focus rectangle and keyboard state
                     // belong to this control when the value changes.
-                    bool b = Focus();
+                    Focus();
                 }
 
                 PropertyValue pv = mPropertyEnumerator.Property.Value;
@@ -647,7 +647,7 @@ namespace RenbeTra.SmartPropertyGrid
                         string s = "";
                         if (MemberIsBool)
                         {
-                            if (mIsRadio || mNullableBoolValueChecked == null || mNullableBoolValueChecked.IsNull)
+                            if (mHasMultipleValues || mNullableBoolValueChecked == null || mNullableBoolValueChecked.IsNull)
                             {
                                 if (mNullableBoolValueChecked == null)
                                     s = mTextValue;
@@ -655,13 +655,13 @@ namespace RenbeTra.SmartPropertyGrid
                                     s = pv.ConvertValueToDisplayedString(null);
                             }
                             else
-                                s = pv.ConvertValueToDisplayedString((bool)mNullableBoolValueChecked.Value);
+                                s = pv.ConvertValueToDisplayedString(mNullableBoolValueChecked.Value);
                         }
-                        else if (MemberIsBoolean)
+                        else if (MemberHasTwoValues)
                         {
                             if (mTextValue == null)
                             {
-                                if (mIsRadio)
+                                if (mHasMultipleValues)
                                     s = "";
                                 else
                                     s = pv.ConvertValueToDisplayedString(mValue);
@@ -699,7 +699,7 @@ namespace RenbeTra.SmartPropertyGrid
                 }
                 if (!Focused)
                 {
-                    bool b = Focus();
+                    Focus();
                 }
 #pragma warning restore 1717
             }
@@ -763,7 +763,7 @@ namespace RenbeTra.SmartPropertyGrid
 
             if (!Focused)
             {
-                bool b = Focus();
+                Focus();
             }
 
             base.OnKeyDown(e);
@@ -850,7 +850,7 @@ namespace RenbeTra.SmartPropertyGrid
         #region IInPlaceControl
         public void OnF4()
         {
-            bool b = Focus();
+            Focus();
         }
 
         public bool OnParentKeyDown(KeyEventArgs e)
@@ -865,7 +865,7 @@ namespace RenbeTra.SmartPropertyGrid
         /// </summary>
         private bool IsChecked(long value)
         {
-            if (mIsRadio)
+            if (mHasMultipleValues)
             {
                 if (mEnumValueChecked.Equals(Enum.ToObject(mPropertyEnumerator.Property.Value.UnderlyingType, 0)))
                 {
@@ -916,12 +916,12 @@ namespace RenbeTra.SmartPropertyGrid
                             Convert.ToInt64(mEnumValueChecked) | power);
                 }
 
-                mIsRadio = false;
+                mHasMultipleValues = false;
                 Invalidate();
 
                 if (mRealtimeChange)
                 {
-                    PropertyValue.ValueValidationResult v = CommitChanges(false);
+                    CommitChanges(false);
                 }
             }
             else if (MemberIsBool)
@@ -961,7 +961,7 @@ namespace RenbeTra.SmartPropertyGrid
                         mNullableBoolValueChecked.Value = true;
                 }
 
-                mIsRadio = false;
+                mHasMultipleValues = false;
                 Invalidate();
 
                 if (mRealtimeChange || internalCall)
@@ -999,23 +999,23 @@ namespace RenbeTra.SmartPropertyGrid
                         mCollectionValueChecked.Insert(indexofclosest + 1, names[index]);
                     }
 
-                    mIsRadio = false;
+                    mHasMultipleValues = false;
                     Invalidate();
 
                     if (mRealtimeChange)
                     {
-                        PropertyValue.ValueValidationResult v = CommitChanges(false);
+                        CommitChanges(false);
                     }
                 }
             }
-            else if (MemberIsBoolean)
+            else if (MemberHasTwoValues)
             {
                 // On a une property avec deux valeurs possibles
 
                 PropertyValue pv = mPropertyEnumerator.Property.Value;
                 string[] values = pv.GetDisplayedValues();
                 string displayedValue;
-                if (mIsRadio)
+                if (mHasMultipleValues)
                     displayedValue = "";
                 else if (mValue != null)
                     displayedValue = pv.ConvertValueToDisplayedString(mValue);
@@ -1028,18 +1028,18 @@ namespace RenbeTra.SmartPropertyGrid
                 else
                     mValue = pv.ConvertDisplayedStringToValue(values[0]);
 
-                mIsRadio = false;
+                mHasMultipleValues = false;
 
                 if (mRealtimeChange || internalCall)
                 {
-                    PropertyValue.ValueValidationResult v = CommitChanges(false);
+                    CommitChanges(false);
                 }
             }
         }
 
         private bool OnMouseWheelMessage(MouseEventArgs e)
         {
-            if (!MemberIsBool && !MemberIsBoolean)
+            if (!MemberIsBool && !MemberHasTwoValues)
             {
                 if (e.Delta > 0)
                     ProcessArrowKey(Keys.Up);
@@ -1071,7 +1071,7 @@ namespace RenbeTra.SmartPropertyGrid
         {
             // A double click toggles only single-box kinds. A two-value enum or collection still
             // has one box per row, so it is left alone.
-            if (MemberIsBool || (!MemberIsEnum && !MemberIsCollection && MemberIsBoolean))
+            if (MemberIsBool || (!MemberIsEnum && !MemberIsCollection && MemberHasTwoValues))
             {
                 CheckBoxValue(0, true);
                 return true;
@@ -1116,7 +1116,7 @@ namespace RenbeTra.SmartPropertyGrid
             {
                 if (mPropertyEnumerator.Property.Value.HasMultipleValues)
                 {
-                    if (!mIsRadio) // Check box unchekced -> valeurs différentes à l'affichage
+                    if (!mHasMultipleValues) // Check box unchekced -> valeurs différentes à l'affichage
                         isDirty = true;
                 }
                 else if (!mEnumValueChecked.Equals(currentValue))
@@ -1128,7 +1128,7 @@ namespace RenbeTra.SmartPropertyGrid
             {
                 if (mPropertyEnumerator.Property.Value.HasMultipleValues)
                 {
-                    if (!mIsRadio) // Check box unchekced -> valeurs différentes à l'affichage
+                    if (!mHasMultipleValues) // Check box unchekced -> valeurs différentes à l'affichage
                         isDirty = true;
                 }
                 else
@@ -1146,11 +1146,11 @@ namespace RenbeTra.SmartPropertyGrid
                     }
                 }
             }
-            else if (MemberIsBoolean)
+            else if (MemberHasTwoValues)
             {
                 if (mPropertyEnumerator.Property.Value.HasMultipleValues)
                 {
-                    if (!mIsRadio) // Check box unchekced -> valeurs différentes à l'affichage
+                    if (!mHasMultipleValues) // Check box unchekced -> valeurs différentes à l'affichage
                         isDirty = true;
                 }
                 else if (mValue == null)
@@ -1188,7 +1188,7 @@ namespace RenbeTra.SmartPropertyGrid
                 newValue = Activator.CreateInstance(mPropertyEnumerator.Property.Value.UnderlyingType);
                 (newValue as ArrayList).AddRange(mCollectionValueChecked);
             }
-            else if (MemberIsBoolean)
+            else if (MemberHasTwoValues)
             {
                 newValue = mValue;
             }
@@ -1247,18 +1247,18 @@ namespace RenbeTra.SmartPropertyGrid
                     //   assigne à nouveau la valeur à l'objet dont le control reflète les SmartProperties
                     //   Cela peut s'avérer nécessaire si la valeur a été reformattée entretemps.
                     //
-                    if ((int)pePG.Property.ParentGrid.ValueNotValidBehaviorMode == 0 ||
+                    if (pePG.Property.ParentGrid.ValueNotValidBehaviorMode == PropertyGrid.ValueNotValidBehaviorModes.IgnoreAndRestore ||
                         setvalue == PropertyValue.ValueValidationResult.Validated ||
                         setvalue == PropertyValue.ValueValidationResult.PreviousValueRestored)
 
                         // Reset value
                         InitializeMemberType();
 
-                    if ((int)pePG.Property.ParentGrid.ValueNotValidBehaviorMode == 0)
+                    if (pePG.Property.ParentGrid.ValueNotValidBehaviorMode == PropertyGrid.ValueNotValidBehaviorModes.IgnoreAndRestore)
                     {
                         if (PropertyValue.IsErrorCode(setvalue))
                         {
-                            // In mode 0 a failure is reported a second time as restored, together
+                            // In IgnoreAndRestore mode a failure is reported a second time as restored, together
                             // with the value now read back or the exception from reading it.
                             setvalue = PropertyValue.ValueValidationResult.PreviousValueRestored;
                             object v;

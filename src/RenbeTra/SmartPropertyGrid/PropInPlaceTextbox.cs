@@ -143,7 +143,7 @@ namespace RenbeTra.SmartPropertyGrid
 					}
 
 					// A realtime commit leaves the text being typed alone.
-					bool restore = (int)grid.ValueNotValidBehaviorMode == 0;
+					bool restore = grid.ValueNotValidBehaviorMode == PropertyGrid.ValueNotValidBehaviorModes.IgnoreAndRestore;
 					if (final && (restore || !PropertyValue.IsErrorCode(setvalue)))
 						reset(ctrl);
 
