@@ -35,7 +35,7 @@ namespace App {
             textbox.Font = propEnum.Property.Value.Font;
             // The control is positioned before the base class shows it.
             MoveControl(valueRect, propEnum);
-            var shownControl = base.ShowControl(valueRect, propEnum);
+            base.ShowControl(valueRect, propEnum);
             return textbox;
         }
         public override void MoveControl(Rectangle valueRect, PropertyEnumerator propEnum) {

@@ -17,8 +17,7 @@ namespace RenbeTra.SmartPropertyGrid {
             PropertyGrid grid = propEnum.Property.ParentGrid;
             int clientWidth = 0;
             if (drawValueIn == PropertyValue.DrawValueIn.Grid) {
-                Size clientSize = grid.InternalGrid.ClientSize;
-                clientWidth = clientSize.Width;
+                clientWidth = grid.InternalGrid.ClientSize.Width;
             } else if (drawValueIn == PropertyValue.DrawValueIn.InPlaceCtrl) {
                 clientWidth = grid.InPlaceControl.ClientSize.Width;
             }

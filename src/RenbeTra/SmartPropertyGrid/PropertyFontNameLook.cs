@@ -54,19 +54,18 @@ namespace RenbeTra.SmartPropertyGrid
 		{
 			// Width used to mirror rectangles when the grid is right-to-left; it depends on where
 			// the value is being drawn.
-			int decPortionWidth = 0;
+			int clientWidth = 0;
 			if (drawValueIn == PropertyValue.DrawValueIn.Grid)
 			{
-				Size size = Value.Grid.InternalGrid.ClientSize;
-				decPortionWidth = size.Width;
+				clientWidth = Value.Grid.InternalGrid.ClientSize.Width;
 			}
 			else if (drawValueIn == PropertyValue.DrawValueIn.InPlaceCtrl)
 			{
-				decPortionWidth = Value.Grid.InPlaceControl.ClientSize.Width;
+				clientWidth = Value.Grid.InPlaceControl.ClientSize.Width;
 			}
 			else
 			{
-				decPortionWidth = valueRect.Width;
+				clientWidth = valueRect.Width;
 			}
 
 			Rectangle iconRect = Value.DrawIcon(graphics, valueRect, drawValueIn);
@@ -84,7 +83,7 @@ namespace RenbeTra.SmartPropertyGrid
 			valueRect.Height += 1;
 			Rectangle fullStringBounds = OnGetDisplayStringRect(graphics, valueRect, Point.Empty, drawAnotherString);
 			valueRect.Height -= 1;
-			fullStringBounds = Value.Grid.TransformRectIfRTL(fullStringBounds, decPortionWidth);
+			fullStringBounds = Value.Grid.TransformRectIfRTL(fullStringBounds, clientWidth);
 
 			// I center this bounding rect around the location where the string will be drawn
 			valueRect.Y += (Value.Grid.PropertyVerticalMargin / 2) + (Value.Grid.PropertyVerticalMargin % 2);
@@ -100,7 +99,7 @@ namespace RenbeTra.SmartPropertyGrid
 
 			// This variable holds the height (in pixels) the new GDI+ font (which is
 			// the one whose name is the PropertyValue underlying value) will have
-			float tempSize = (float)(valueRect.Height / 1d);
+			float tempSize = valueRect.Height;
 			Font newFont = this.CreateFont(displayString, tempSize);
 			bool unknownFont = (newFont == null);
 			// An unknown family falls back to the grid font. That font is not owned here, so it
@@ -125,14 +124,14 @@ namespace RenbeTra.SmartPropertyGrid
 				}
 				// The label keeps the rect after the margin and icon shifts; its X and width are
 				// moved past the sample box below.
-				Rectangle stringBDrawingRect = valueRect;
+				Rectangle nameRect = valueRect;
 
-				string bString = this.GetMbStringOfRepresetativeLength(graphics, newFont);
+				string sampleString = this.GetSampleString(graphics, newFont);
 				if ((displayString == null) || displayString.Length == 0)
 				{
 					// With no value there is no font to show, so a fixed placeholder sample is
 					// used.
-					bString = PropertyFontNameLook.UnknownFontSample;
+					sampleString = PropertyFontNameLook.UnknownFontSample;
 				}
 
 				// I get the rect of the representative string
@@ -142,15 +141,15 @@ namespace RenbeTra.SmartPropertyGrid
 				tempRect.Width = cMinBoxWidth;
 				tempRect.Height -= 1;
 				// The name text starts one text margin to the right of the sample box.
-				stringBDrawingRect.X = tempRect.Right + Value.Grid.GlobalTextMargin;
-				stringBDrawingRect.Width = valueRect.Right - stringBDrawingRect.Left;
-				tempRect = Value.Grid.TransformRectIfRTL(tempRect, decPortionWidth);
+				nameRect.X = tempRect.Right + Value.Grid.GlobalTextMargin;
+				nameRect.Width = valueRect.Right - nameRect.Left;
+				tempRect = Value.Grid.TransformRectIfRTL(tempRect, clientWidth);
 
 				// I draw this representative string using the proper font and inside a highlighted rect
 				graphics.FillRectangle(SystemBrushes.Highlight, tempRect);
 				tempRect.Inflate((-halfGlobalTextMargin), 0);
-				int rv = Win32Calls.DrawText(graphics, bString, ref tempRect, newFont, SystemColors.HighlightText, 
-					(int) (Win32Calls.DT.DT_VCENTER | Win32Calls.DT.DT_SINGLELINE));
+				Win32Calls.DrawText(graphics, sampleString, ref tempRect, newFont, SystemColors.HighlightText, 
+					Win32Calls.DT.DT_VCENTER | Win32Calls.DT.DT_SINGLELINE);
 				// Only a font created by CreateFont is disposed; the fallback belongs to Value.
 				if (unknownFont == false)
 				{
@@ -158,39 +157,39 @@ namespace RenbeTra.SmartPropertyGrid
 				}
 
 				// We need to take care of the RTL case
-				stringBDrawingRect = Value.Grid.TransformRectIfRTL(stringBDrawingRect, decPortionWidth);
+				nameRect = Value.Grid.TransformRectIfRTL(nameRect, clientWidth);
 				
 				// The name itself is drawn in the grid font, not the sample font, so it stays
 				// readable.
-				rv = Win32Calls.DrawText(graphics, displayString, ref stringBDrawingRect, Value.Font, textColor,
-					(int) (Win32Calls.DT.DT_VCENTER | Win32Calls.DT.DT_SINGLELINE | Win32Calls.DT.DT_NOPREFIX | Win32Calls.DT.DT_EDITCONTROL | (((Value.Grid.EllipsisMode & PropertyGrid.EllipsisModes.EllipsisOnValues) != 0) ? Win32Calls.DT.DT_WORD_ELLIPSIS : 0) | ((Value.Grid.RightToLeft == RightToLeft.Yes) ? Win32Calls.DT.DT_RTLREADING | Win32Calls.DT.DT_RIGHT : 0)));
+				Win32Calls.DrawText(graphics, displayString, ref nameRect, Value.Font, textColor,
+					Win32Calls.DT.DT_VCENTER | Win32Calls.DT.DT_SINGLELINE | Win32Calls.DT.DT_NOPREFIX | Win32Calls.DT.DT_EDITCONTROL | (((Value.Grid.EllipsisMode & PropertyGrid.EllipsisModes.EllipsisOnValues) != 0) ? Win32Calls.DT.DT_WORD_ELLIPSIS : 0) | ((Value.Grid.RightToLeft == RightToLeft.Yes) ? Win32Calls.DT.DT_RTLREADING | Win32Calls.DT.DT_RIGHT : 0));
 			}
 
 		}
 
 		// Returns the sample string that fits in the font sample box
-		private string GetMbStringOfRepresetativeLength(Graphics g, Font f)
+		private string GetSampleString(Graphics g, Font f)
 		{
 			// Candidates are tried in order and the first that fits the box's inner width wins.
 			// With margin 4 that width is 20 - 2*2 = 16 pixels.
-			int mbMargin = Value.Grid.GlobalTextMargin / 2;
-			Size rect = Win32Calls.GetTextExtent(g, StringTable.GetString(203), f);
-			if (rect.Width <= cMinBoxWidth - 2 * mbMargin)
+			int halfMargin = Value.Grid.GlobalTextMargin / 2;
+			Size extent = Win32Calls.GetTextExtent(g, StringTable.GetString(203), f);
+			if (extent.Width <= cMinBoxWidth - 2 * halfMargin)
 			{
 				return StringTable.GetString(203);
 			}
-			rect = Win32Calls.GetTextExtent(g, StringTable.GetString(212), f);
-			if (rect.Width <= cMinBoxWidth - 2 * mbMargin)
+			extent = Win32Calls.GetTextExtent(g, StringTable.GetString(212), f);
+			if (extent.Width <= cMinBoxWidth - 2 * halfMargin)
 			{
 				return StringTable.GetString(212);
 			}
-			rect = Win32Calls.GetTextExtent(g, StringTable.GetString(219), f);
-			if (rect.Width <= cMinBoxWidth - 2 * mbMargin)
+			extent = Win32Calls.GetTextExtent(g, StringTable.GetString(219), f);
+			if (extent.Width <= cMinBoxWidth - 2 * halfMargin)
 			{
 				return StringTable.GetString(219);
 			}
-			rect = Win32Calls.GetTextExtent(g, StringTable.GetString(224), f);
-			if (rect.Width <= cMinBoxWidth - 2 * mbMargin)
+			extent = Win32Calls.GetTextExtent(g, StringTable.GetString(224), f);
+			if (extent.Width <= cMinBoxWidth - 2 * halfMargin)
 			{
 				return StringTable.GetString(224);
 			}
@@ -285,18 +284,18 @@ namespace RenbeTra.SmartPropertyGrid
 				// The extent is measured with the grid font, because that is the font the name is
 				// drawn in by OnDraw.
 				Size te = Win32Calls.GetTextExtent(graphics, drawAnotherString, Value.Font);
-				Rectangle nRect = Value.DrawIcon(null, valueRect, PropertyValue.DrawValueIn.None);
+				Rectangle iconRect = Value.DrawIcon(null, valueRect, PropertyValue.DrawValueIn.None);
 				int fullGlobalTextMargin = Value.Grid.GlobalTextMargin;
 				int halfGlobalTextMargin = fullGlobalTextMargin / 2;
 				// The text starts past the sample box and its margins. With margin 4 that is 8 - 2
 				// + 20 = 26 pixels.
-				int tempSinGapWidth =  (2 * fullGlobalTextMargin) - halfGlobalTextMargin + PropertyFontNameLook.cMinBoxWidth;
-				valueRect.X += tempSinGapWidth;
+				int textOffset =  (2 * fullGlobalTextMargin) - halfGlobalTextMargin + PropertyFontNameLook.cMinBoxWidth;
+				valueRect.X += textOffset;
 				valueRect.Width = te.Width;
-				if (nRect.Width > 0)
+				if (iconRect.Width > 0)
 				{
-					nRect.Width += Value.Grid.GlobalTextMargin;
-					valueRect.X += nRect.Width;
+					iconRect.Width += Value.Grid.GlobalTextMargin;
+					valueRect.X += iconRect.Width;
 				}
 
 				// Next I center this rect around the location where the string will be drawn
@@ -356,28 +355,28 @@ namespace App
 		/// </remarks>
 		public override Control ShowControl(System.Drawing.Rectangle valueRect, RenbeTra.SmartPropertyGrid.PropertyEnumerator propEnum)
 		{
-			RenbeTra.SmartPropertyGrid.PropInPlaceFontButton cpt = null;
+			RenbeTra.SmartPropertyGrid.PropInPlaceFontButton fontButton = null;
 
 			// A single button is created lazily and reused for every property this feel shows.
 			if (mInPlaceCtrl == null)
 			{
-				cpt = new RenbeTra.SmartPropertyGrid.PropInPlaceFontButton();
-				cpt.Visible = false;
-				cpt.Parent = mParentWnd;
+				fontButton = new RenbeTra.SmartPropertyGrid.PropInPlaceFontButton();
+				fontButton.Visible = false;
+				fontButton.Parent = mParentWnd;
 
-				mInPlaceCtrl = cpt;
+				mInPlaceCtrl = fontButton;
 			}
 			else
 			{
-				cpt = (RenbeTra.SmartPropertyGrid.PropInPlaceFontButton)mInPlaceCtrl;
+				fontButton = (RenbeTra.SmartPropertyGrid.PropInPlaceFontButton)mInPlaceCtrl;
 			}
 
 			// The grid is notified before the button is bound and moved, and the base call comes
 			// last.
 			NotifyInPlaceControlCreated(propEnum);	// internal grid management
-			cpt.Text = propEnum.Property.Value.DisplayString;
-			cpt.OwnerPropertyEnumerator = propEnum;
-			cpt.Font = propEnum.Property.Value.Font;
+			fontButton.Text = propEnum.Property.Value.DisplayString;
+			fontButton.OwnerPropertyEnumerator = propEnum;
+			fontButton.Font = propEnum.Property.Value.Font;
 			MoveControl(valueRect, propEnum);
 
 			return base.ShowControl (valueRect, propEnum);

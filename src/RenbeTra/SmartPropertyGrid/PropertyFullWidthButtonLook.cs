@@ -43,10 +43,10 @@ namespace RenbeTra.SmartPropertyGrid
         public override void AttachProperty(PropertyEnumerator propEnum)
         {
             // Sets a custom ButtonText if defined in the object via the ButtonSettings attribute
-            ButtonSettingsAttribute BSC = (ButtonSettingsAttribute)(propEnum.Property.Value.GetAttribute(typeof(ButtonSettingsAttribute)));
+            ButtonSettingsAttribute buttonSettings = (ButtonSettingsAttribute)(propEnum.Property.Value.GetAttribute(typeof(ButtonSettingsAttribute)));
             // Attributes declared on the property itself take priority over those on the parent;
             // the parent is searched only when none is found here.
-            if (BSC == null)
+            if (buttonSettings == null)
             {
                 // Look for a ButtonSetttings on the parent object with the ChildPropertyName set to this property name
                 if (propEnum.Parent.Property != null)
@@ -61,7 +61,7 @@ namespace RenbeTra.SmartPropertyGrid
                             ButtonSettingsAttribute at2 = (ButtonSettingsAttribute)at;
                             if (at2.ChildPropertyName == propEnum.Property.Name)
                             {
-                                BSC = at2;
+                                buttonSettings = at2;
                                 break;
                             }
                         }
@@ -70,9 +70,9 @@ namespace RenbeTra.SmartPropertyGrid
             }
             // With no attribute found, the caption given to the constructor or set through
             // ButtonText stays in use.
-            if (BSC != null)
+            if (buttonSettings != null)
             {
-                _buttonText = BSC.ButtonText;
+                _buttonText = buttonSettings.ButtonText;
             }
         }
 
@@ -91,7 +91,7 @@ namespace RenbeTra.SmartPropertyGrid
             {
                 // A null caption falls back to the value's display string, so a look built with
                 // null shows the current value on the button.
-                int ret = Win32Calls.DrawText(graphics, _buttonText == null ? pValue.DisplayString : _buttonText, ref valueRect, pValue.Font, pValue.Grid.DrawManager.GetButtonTextColor(), TextFormatFlags.SingleLine | TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter);
+                Win32Calls.DrawText(graphics, _buttonText == null ? pValue.DisplayString : _buttonText, ref valueRect, pValue.Font, pValue.Grid.DrawManager.GetButtonTextColor(), TextFormatFlags.SingleLine | TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter);
             }
             else
             {

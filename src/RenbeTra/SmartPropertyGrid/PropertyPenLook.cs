@@ -58,8 +58,8 @@ namespace RenbeTra.SmartPropertyGrid {
             textRect = Value.Grid.TransformRectIfRTL(textRect);
             // Ellipsis is added only when the grid shows ellipsis on values, and RTL reading and
             // right alignment only in right-to-left mode.
-            Win32Calls.DrawText(graphics, (drawAnotherString == null) ? metaValue.Text : drawAnotherString, ref textRect, Value.Font, textColor, Win32Calls.DT_VCENTER | Win32Calls.DT_SINGLELINE | 0x800 | ((((Value.Grid.EllipsisMode & 
-            PropertyGrid.EllipsisModes.EllipsisOnValues) != 0)) ? 0x40000 : 0) | ((Value.Grid.RightToLeft == RightToLeft.Yes) ? Win32Calls.DT_RTLREADING | 
+            Win32Calls.DrawText(graphics, (drawAnotherString == null) ? metaValue.Text : drawAnotherString, ref textRect, Value.Font, textColor, Win32Calls.DT_VCENTER | Win32Calls.DT_SINGLELINE | (int)Win32Calls.DT.DT_NOPREFIX | ((((Value.Grid.EllipsisMode & 
+            PropertyGrid.EllipsisModes.EllipsisOnValues) != 0)) ? (int)Win32Calls.DT.DT_WORD_ELLIPSIS : 0) | ((Value.Grid.RightToLeft == RightToLeft.Yes) ? Win32Calls.DT_RTLREADING | 
             Win32Calls.DT_RIGHT : 0));
         }
         public override Rectangle GetDisplayStringRect(Graphics graphics, Rectangle valueRect, Point point) {
