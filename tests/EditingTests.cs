@@ -47,7 +47,7 @@ namespace Tests
 	}
 
 	/// <summary>
-	/// Job 7: values edited in place through the feels, committed by Return, checked by validators.
+	/// Values edited in place through the feels, committed by Return, checked by validators.
 	/// </summary>
 	public class EditingTests : IDisposable
 	{

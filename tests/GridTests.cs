@@ -11,8 +11,7 @@ using PropertyGrid = RenbeTra.SmartPropertyGrid.PropertyGrid;
 namespace Tests
 {
 	/// <summary>
-	/// Issue 4: building the grid by hand (job 3), display modes (job 4), layout (job 9) and saving and
-	/// restoring the rows' state (job 10).
+	/// Building the grid by hand, display modes, layout, and saving and restoring the rows' state.
 	/// </summary>
 	public class GridTests : IDisposable
 	{
@@ -49,7 +48,7 @@ namespace Tests
 			grid.AddManagedProperty2(a, 5, "m", typeof(int), 3, null);
 		}
 
-		#region Job 3: building by hand
+		#region Building by hand
 		[Fact]
 		public void BuildByHand_RowsReadBackInTreeOrder_EachRaisesPropertyCreated()
 		{
@@ -129,7 +128,7 @@ namespace Tests
 		}
 		#endregion
 
-		#region Job 4: display modes
+		#region Display modes
 		[Fact]
 		public void DisplayMode_FlatSortedAndBack_KeepsTheSelection()
 		{
@@ -215,7 +214,7 @@ namespace Tests
 		}
 		#endregion
 
-		#region Job 9: layout
+		#region Layout
 		[Fact]
 		public void Layout_SplitRatioIsClampedAndColumnsKeepTheirMinimum()
 		{
@@ -271,7 +270,7 @@ namespace Tests
 		}
 		#endregion
 
-		#region Job 10: saving and restoring state
+		#region Saving and restoring state
 		[Fact]
 		public void State_CaptureChangeRestore()
 		{

@@ -11,7 +11,7 @@ using PropertyGrid = RenbeTra.SmartPropertyGrid.PropertyGrid;
 namespace Tests
 {
 	/// <summary>
-	/// Job 14. The stand-in user32 never calls a hook back, so the messages are handed to the hooks'
+	/// The stand-in user32 never calls a hook back, so the messages are handed to the hooks'
 	/// own callbacks (ProcessHook) or to the grid's handlers, as Windows would.
 	/// </summary>
 	public class HookTests : IDisposable
@@ -75,10 +75,10 @@ namespace Tests
 			Assert.Equal("abc", target.Name);
 			Win32Calls.MOUSEHOOKSTRUCT press = new Win32Calls.MOUSEHOOKSTRUCT { hwnd = outside.Handle, pt = outside.PointToScreen(new Point(5, 5)), wHitTestCode = 1 };
 			// The press only completes the commit: it is eaten, and the next one passes.
-			Assert.True(Callback(Hook("dragHandler"), (IntPtr)WM_LBUTTONDOWN, press));
+			Assert.True(Callback(Hook("mouseHook"), (IntPtr)WM_LBUTTONDOWN, press));
 			Assert.Equal("new", target.Name);
 			Assert.Equal(new[] { "Name" }, changed);
-			Assert.False(Callback(Hook("dragHandler"), (IntPtr)WM_LBUTTONDOWN, press));
+			Assert.False(Callback(Hook("mouseHook"), (IntPtr)WM_LBUTTONDOWN, press));
 			Assert.Single(changed);
 		}
 
@@ -138,7 +138,7 @@ namespace Tests
 		[Fact]
 		public void HooksAreSetWhileAnEditorIsShownOnly()
 		{
-			string[] hooks = { "editorState", "dragHandler", "messageHook" };
+			string[] hooks = { "keyboardHook", "mouseHook", "messageHook" };
 			InPlace.Select(grid, "Name");
 			foreach (string h in hooks)
 				Assert.True((bool)Hook(h).GetType().GetProperty("IsHooked").GetValue(Hook(h)), h);

@@ -38,7 +38,7 @@ namespace Tests
 	}
 
 	/// <summary>
-	/// Job 12. The grid tests run in a new AppDomain each: the grid's licence state and instance count are
+	/// The grid tests run in a new AppDomain each: the grid's licence state and instance count are
 	/// statics, so only there is a grid "the first grid of a process". XDG_DATA_HOME (Mono's local
 	/// application data) points at an empty folder, which makes a fresh profile.
 	/// </summary>

@@ -10,7 +10,7 @@ using PropertyGrid = RenbeTra.SmartPropertyGrid.PropertyGrid;
 namespace Tests
 {
 	/// <summary>
-	/// Job 8: the looks the value types and PropertyLook attributes call for, drawn by the grid.
+	/// The looks the value types and PropertyLook attributes call for, drawn by the grid.
 	/// </summary>
 	public class LookTests : IDisposable
 	{

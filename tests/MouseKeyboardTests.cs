@@ -10,8 +10,8 @@ using PropertyGrid = RenbeTra.SmartPropertyGrid.PropertyGrid;
 namespace Tests
 {
 	/// <summary>
-	/// Issue 9: the inner grid's own mouse and key handlers: select and navigate (job 5), expand and
-	/// collapse (job 6), the splitter (job 9) and tooltips (job 11).
+	/// The inner grid's own mouse and key handlers: select and navigate, expand and collapse, the
+	/// splitter and tooltips.
 	/// </summary>
 	public class MouseKeyboardTests : IDisposable
 	{
@@ -57,7 +57,7 @@ namespace Tests
 
 		private string Selected => grid.InternalGrid.SelectedEnumerator.Property?.DisplayName;
 
-		#region Job 5: select and navigate
+		#region Select and navigate
 		[Fact]
 		public void Select_PressSelectsTheRow_DownMoves_ACancellingHandlerStopsIt()
 		{
@@ -124,7 +124,7 @@ namespace Tests
 		}
 		#endregion
 
-		#region Job 6: expand and collapse
+		#region Expand and collapse
 		[Fact]
 		public void Expand_GlyphPressCollapses_LeftAndRightKeys()
 		{
@@ -173,7 +173,7 @@ namespace Tests
 		}
 		#endregion
 
-		#region Job 9: the splitter
+		#region The splitter
 		[Fact]
 		public void Splitter_DragChangesTheSplitRatio()
 		{
@@ -197,7 +197,7 @@ namespace Tests
 		}
 		#endregion
 
-		#region Job 11: tooltips
+		#region Tooltips
 		private string TipText()
 		{
 			object host = typeof(App.PropertyGridControl).GetField("toolTipHost", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(grid.InternalGrid);
@@ -225,22 +225,22 @@ namespace Tests
 		}
 		#endregion
 
-		#region Rules: hit tests and scrolling
+		#region Hit tests and scrolling
 		[Fact]
 		public void HitTest_AtTheColumnEdges()
 		{
 			List<PropertyGrid.HitTests> hits = new List<PropertyGrid.HitTests>();
 			List<string> rows = new List<string>();
 			grid.PropertyMouseDown += (s, e) => { hits.Add(e.HitTest); rows.Add(e.PropertyEnumerator?.Property.DisplayName); };
-			int y = Rect("z").Y + 2, s0 = Splitter;
+			int y = Rect("z").Y + 2, splitX = Splitter;
 			PropertyEnumerator b = Row("B");
 			Rectangle glyph = b.Property.GetGlyphRect(Rect("B"), b);
 			Point[] points =
 			{
-				new Point(s0 - 3, y), new Point(s0 - 2, y), new Point(s0 + 2, y), new Point(s0 + 3, y),
+				new Point(splitX - 3, y), new Point(splitX - 2, y), new Point(splitX + 2, y), new Point(splitX + 3, y),
 				new Point(grid.LabelWidth + 1, y), new Point(grid.InternalGrid.ClientRectangle.Width - 1, y),
-				new Point(glyph.X + 1, glyph.Y + 1), new Point(glyph.Right + 1, glyph.Y + 1), new Point(s0 + 3, Rect("B").Y + 1),
-				new Point(s0 + 3, Rect("m").Bottom + 1), new Point(s0, Rect("m").Bottom + 1),
+				new Point(glyph.X + 1, glyph.Y + 1), new Point(glyph.Right + 1, glyph.Y + 1), new Point(splitX + 3, Rect("B").Y + 1),
+				new Point(splitX + 3, Rect("m").Bottom + 1), new Point(splitX, Rect("m").Bottom + 1),
 			};
 			foreach (Point p in points)
 			{

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Tests
 {
-	/// <summary> Job 13: a CSP private key blob to RsaKeyBlob's private and public layouts and back. </summary>
+	/// <summary> A CSP private key blob to RsaKeyBlob's private and public layouts and back. </summary>
 	public class RsaKeyBlobTests
 	{
 		private static byte[][] Fields(byte[] blob, int count)

@@ -11,7 +11,7 @@ using PropertyGrid = RenbeTra.SmartPropertyGrid.PropertyGrid;
 namespace Tests
 {
 	/// <summary>
-	/// Job 2: SelectedObject / SelectedObjects fill the grid from the objects' properties.
+	/// SelectedObject / SelectedObjects fill the grid from the objects' properties.
 	/// </summary>
 	public class ShowObjectTests
 	{

@@ -11,7 +11,7 @@ using PropertyGrid = RenbeTra.SmartPropertyGrid.PropertyGrid;
 namespace Tests
 {
 	/// <summary>
-	/// Job 1: the example's window, a grid showing the example's own Sample object.
+	/// The example's window, a grid showing the example's own Sample object.
 	/// </summary>
 	public class StartTests
 	{

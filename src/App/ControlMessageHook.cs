@@ -14,7 +14,7 @@ namespace App {
         private bool hookBlocked;
         private GCHandle hookProcHandle;
         private bool isProcessing;
-        internal int ownerThreadId;
+        internal int ownerProcessId;
         protected IntPtr hookHandle = IntPtr.Zero;
         public ControlMessageHook(Control control, IMessageHookHandler handler) {
             this.control = control;
@@ -29,8 +29,8 @@ namespace App {
                 if (hookHandle != IntPtr.Zero) {
                     return;
                 }
-                if (ownerThreadId == 0) {
-                    Win32Calls.GetWindowThreadProcessId(new HandleRef(control, control.Handle), out ownerThreadId);
+                if (ownerProcessId == 0) {
+                    Win32Calls.GetWindowThreadProcessId(new HandleRef(control, control.Handle), out ownerProcessId);
                 }
                 // The callback goes through a weak proxy, so the installed hook does not by itself
                 // keep this object alive.
@@ -41,7 +41,7 @@ namespace App {
                 hookProcHandle = GCHandle.Alloc(hookProc);
                 // The hook of type HookType with a null module and the current thread id watches
                 // only the calling thread.
-                hookHandle = Win32Calls.SetWindowsHookEx(HookType, hookProc, (IntPtr)0, Win32Calls.GetCurrentThreadId());
+                hookHandle = Win32Calls.SetWindowsHookEx(HookType, hookProc, IntPtr.Zero, Win32Calls.GetCurrentThreadId());
             }
         }
 
@@ -67,10 +67,10 @@ namespace App {
             // through this hook.
             if (!isProcessing) {
                 int processId;
-                int threadId = Win32Calls.GetWindowThreadProcessId(new HandleRef(null, hwnd), out processId);
+                Win32Calls.GetWindowThreadProcessId(new HandleRef(null, hwnd), out processId);
                 // A window outside the owning process turns the hook off instead of passing its
                 // message to the handler.
-                if (processId != ownerThreadId) {
+                if (processId != ownerProcessId) {
                     IsHooked = false;
                     return false;
                 }
@@ -90,7 +90,7 @@ namespace App {
             GC.KeepAlive(this);
             lock (this) {
                 if (hookHandle != IntPtr.Zero) {
-                    bool unhooked = Win32Calls.UnhookWindowsHookEx(new HandleRef(this, hookHandle));
+                    Win32Calls.UnhookWindowsHookEx(new HandleRef(this, hookHandle));
                     hookProcHandle.Free();
                     hookHandle = IntPtr.Zero;
                 }
@@ -99,7 +99,7 @@ namespace App {
         /// <summary>
         /// True means hooking is blocked: setting it unhooks, and IsHooked then refuses to re-hook.
         /// </summary>
-        public bool HookEnabled {
+        public bool HookBlocked {
             get {
                 return hookBlocked;
             }
@@ -110,8 +110,8 @@ namespace App {
                 }
             }
         }
-        /// <summary>False unhooks and blocks hooking (HookEnabled); true hooks again.</summary>
-        public bool Enabled { set { HookEnabled = !value; IsHooked = value; } }
+        /// <summary>False unhooks and blocks hooking (HookBlocked); true hooks again.</summary>
+        public bool Enabled { set { HookBlocked = !value; IsHooked = value; } }
         /// <summary>The Windows hook type installed: 4 (WH_CALLWNDPROC) here.</summary>
         protected virtual int HookType { get { return 4; } }
         public virtual bool IsHooked {

@@ -3,7 +3,7 @@ using System.Windows.Forms;
 namespace App
 {
 	/// <summary>
-	/// Receives what the keyboard hook (EditorState) sees; returning true swallows the message.
+	/// Receives what the keyboard hook (KeyboardHook) sees; returning true swallows the message.
 	/// </summary>
 	internal interface IKeyboardHookHandler
 	{

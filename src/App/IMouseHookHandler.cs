@@ -4,7 +4,7 @@ using System.Drawing;
 namespace App
 {
 	/// <summary>
-	/// Receives what the mouse hook (DragHandler) sees; returning true swallows the message.
+	/// Receives what the mouse hook (MouseHook) sees; returning true swallows the message.
 	/// </summary>
 	internal interface IMouseHookHandler
 	{

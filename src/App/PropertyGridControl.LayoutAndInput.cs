@@ -439,8 +439,8 @@ namespace App
 			if (disposing)
 			{
 				messageHook.Release();
-				editorState.Release();
-				dragHandler.Release();
+				keyboardHook.Release();
+				mouseHook.Release();
 			}
 			base.Dispose(disposing);
 		}

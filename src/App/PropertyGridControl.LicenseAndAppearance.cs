@@ -430,8 +430,8 @@ namespace App
             // All three hooks are turned off before the handle goes away, so none of them receives
             // messages for a destroyed window.
             messageHook.IsHooked = false;
-            editorState.IsHooked = false;
-            dragHandler.IsHooked = false;
+            keyboardHook.IsHooked = false;
+            mouseHook.IsHooked = false;
             base.OnHandleDestroyed(e);
         }
     }

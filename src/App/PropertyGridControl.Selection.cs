@@ -159,8 +159,8 @@ namespace App {
         inPlaceControl.GotFocus -= new EventHandler(OnEditorGotFocus);
         this.propertyGrid.OnInPlaceCtrlHidden(new InPlaceCtrlVisibleEventArgs((inPlaceControl as IInPlaceControl).OwnerPropertyEnumerator, inPlaceControl));
         inPlaceControl = null;
-        this.editorState.IsHooked = false;
-        this.dragHandler.IsHooked = false;
+        this.keyboardHook.IsHooked = false;
+        this.mouseHook.IsHooked = false;
         this.messageHook.IsHooked = false;
       }
       hideInProgress = false;
@@ -198,8 +198,8 @@ namespace App {
             propertyRectValue.Width -= LabelWidth + 1 + this.ExtraWidth + 1;
 
             if ((propEnumerator.Property.Feel != null) && (propEnumerator.Property.Feel != PropertyFeel.Empty)) {
-              this.dragHandler.IsHooked  = true;
-              this.editorState.IsHooked  = true;
+              this.mouseHook.IsHooked  = true;
+              this.keyboardHook.IsHooked  = true;
               this.messageHook.IsHooked   = true;
               inPlaceControl = propEnumerator.Property.Feel.ShowControl(propertyRectValue, propEnumerator);
               if (inPlaceControl != null) {
@@ -208,8 +208,8 @@ namespace App {
               }
               else {
                 // The feel returned no control, so the hooks set just before are undone.
-                this.dragHandler.IsHooked  = false;
-                this.editorState.IsHooked  = false;
+                this.mouseHook.IsHooked  = false;
+                this.keyboardHook.IsHooked  = false;
                 this.messageHook.IsHooked   = false;
               }
               if (!this.keepsSelection) {

@@ -36,9 +36,9 @@ namespace App
 			currentEnumerator=propertyTree.GetVisibleEnumerator().RightBound.GetVisibleDeepEnumerator();			
 			TabStop=true;
 			BackColor=SystemColors.Window;
-			editorState=new EditorState(this,this);
+			keyboardHook=new KeyboardHook(this,this);
 			messageHook=new ControlMessageHook(this,this);
-			dragHandler=new DragHandler(this,this);
+			mouseHook=new MouseHook(this,this);
 		}
 		#endregion constructor
 
@@ -704,9 +704,9 @@ namespace App
 
 		private bool commitPending;
 		private int dragOffset;
-		private EditorState editorState;
+		private KeyboardHook keyboardHook;
 		private ControlMessageHook messageHook;
-		private DragHandler dragHandler;
+		private MouseHook mouseHook;
 		private Keys pendingKey;
 		private Control newFocusControl;
 		private Control focusedControl;

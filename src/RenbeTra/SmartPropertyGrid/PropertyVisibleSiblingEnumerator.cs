@@ -59,7 +59,7 @@ namespace RenbeTra.SmartPropertyGrid
             do
             {
                 this.Node = this.Node.Next;
-                if (!(this != RightBound))
+                if (this == RightBound)
                 {
                     break;
                 }
@@ -77,7 +77,7 @@ namespace RenbeTra.SmartPropertyGrid
             do
             {
                 this.Node = this.Node.Previous;
-                if (!(this != LeftBound))
+                if (this == LeftBound)
                 {
                     break;
                 }

@@ -9,11 +9,11 @@ namespace App
 	/// Thread mouse hook (WH_MOUSE) that hands each mouse message to an IMouseHookHandler before the
 	/// target window sees it. Hooking and unhooking work as in ControlMessageHook.
 	/// </summary>
-	internal class DragHandler : ControlMessageHook
+	internal class MouseHook : ControlMessageHook
 	{
 		private IMouseHookHandler handler;
 
-		public DragHandler(Control control, IMouseHookHandler handler) : base(control, null)
+		public MouseHook(Control control, IMouseHookHandler handler) : base(control, null)
 		{
 			this.handler = handler;
 		}

@@ -9,11 +9,11 @@ namespace App
 	/// Thread keyboard hook (WH_KEYBOARD) that hands each key to an IKeyboardHookHandler before the
 	/// focused window sees it. Hooking and unhooking work as in ControlMessageHook.
 	/// </summary>
-	internal class EditorState : ControlMessageHook
+	internal class KeyboardHook : ControlMessageHook
 	{
 		private IKeyboardHookHandler handler;
 
-		public EditorState(Control control, IKeyboardHookHandler handler) : base(control, null)
+		public KeyboardHook(Control control, IKeyboardHookHandler handler) : base(control, null)
 		{
 			this.handler = handler;
 		}
