@@ -63,20 +63,19 @@ namespace App
 			if (_parent.IsHandleCreated)
 			{
 				// Set the window to be topmost
-				int exStyle = (int)(long)Win32Calls.GetWindowLongPtr(this.Handle, -16);
-				// Index -16 is the window style, not the extended style, despite the variable
-				// name; WS_BORDER is cleared from it.
-				exStyle &= ~0x00800000; // remove WS_BORDER
-				IntPtr previousExStyle = Win32Calls.SetWindowLongPtr(this.Handle, -16, new System.IntPtr(exStyle));
+				int style = (int)(long)Win32Calls.GetWindowLongPtr(this.Handle, -16);
+				// Index -16 is the window style; WS_BORDER is cleared from it.
+				style &= ~0x00800000; // remove WS_BORDER
+				Win32Calls.SetWindowLongPtr(this.Handle, -16, new System.IntPtr(style));
 
                 // A handle of -1 is HWND_TOPMOST, so the tip stays above other windows without
                 // moving, resizing or taking focus.
-                bool result = Win32Calls.SetWindowPos(this.Handle, new System.IntPtr((int)-1), 0, 0, 0, 0, 0x0013); // SWP_NOSIZE | SWP_NOMOVE | SWP_NOACTIVATE
+                Win32Calls.SetWindowPos(this.Handle, new System.IntPtr(-1), 0, 0, 0, 0, 0x0013); // SWP_NOSIZE | SWP_NOMOVE | SWP_NOACTIVATE
 
-				IntPtr ret = Win32Calls.SendMessage(this.Handle, 1074, IntPtr.Zero, GetToolInfo()); // TTM_ADDTOOL
+				Win32Calls.SendMessage(this.Handle, 1074, IntPtr.Zero, GetToolInfo()); // TTM_ADDTOOL
 				// Setting the maximum width turns on multi-line tips, so long text wraps instead
 				// of being cut off.
-				IntPtr zero = Win32Calls.SendMessage(this.Handle, 1048, IntPtr.Zero, (IntPtr)SystemInformation.MaxWindowTrackSize.Width); // TTM_SETMAXTIPWIDTH
+				Win32Calls.SendMessage(this.Handle, 1048, IntPtr.Zero, (IntPtr)SystemInformation.MaxWindowTrackSize.Width); // TTM_SETMAXTIPWIDTH
 			}
 		}
 
@@ -91,14 +90,14 @@ namespace App
                 // window creation would fail.
                 CommonControlsInfo icc = new CommonControlsInfo();
                 icc.ClassFlags = 0x00000008; // ICC_TAB_CLASSES
-                bool ret = InitCommonControlsEx(icc);
+                InitCommonControlsEx(icc);
 
 				CreateParams cp = new CreateParams();
 				// A zero parent gives an unowned popup that is not clipped by the grid.
 				cp.Parent = IntPtr.Zero;
  				cp.ClassName = "tooltips_class32";
 				cp.Style |= 0x03; // TTS_ALWAYSTIP | TTS_NOPREFIX
-				cp.ExStyle = (int)(0);
+				cp.ExStyle = 0;
 	            // Right-to-left is read from the parent once, when the window is created, so a
 	            // later change does not apply until the handle is rebuilt.
 	            if(_parent != null && _parent.RightToLeft == RightToLeft.Yes)
@@ -119,9 +118,9 @@ namespace App
 				// Clears the text first and then sets the new text, so the tooltip drops its old
 				// size and content before the new text is measured.
 				this._tipText = "";
-                IntPtr ret = Win32Calls.SendMessage(this.Handle, 1081, IntPtr.Zero, GetToolInfo()); // TTM_UPDATETIPTEXT
+                Win32Calls.SendMessage(this.Handle, 1081, IntPtr.Zero, GetToolInfo()); // TTM_UPDATETIPTEXT
 				this._tipText = tipText;
-				IntPtr zero = Win32Calls.SendMessage(this.Handle, 1081, IntPtr.Zero, GetToolInfo());
+				Win32Calls.SendMessage(this.Handle, 1081, IntPtr.Zero, GetToolInfo());
 			}
 
 			// The enumerator is stored even when nothing changed, so the next call compares
@@ -205,7 +204,7 @@ namespace App
                     // EndPaint must follow every BeginPaint, even if drawing throws, or the update
                     // region stays invalid.
                     g.Dispose();
-                    bool result1 = Win32Calls.EndPaint(new HandleRef(this, this.Handle), ref ps);
+                    Win32Calls.EndPaint(new HandleRef(this, this.Handle), ref ps);
                 }
 			}
 			else
