@@ -202,7 +202,7 @@ namespace App
 		/// <summary>
 		/// The current list's layout after the tree of a display mode was switched or rebuilt.
 		/// </summary>
-		private void CreateFlatList()
+		private void UpdateListLayout()
 		{
 			UpdateVisibleItems();
 			RefreshLayout();
@@ -357,7 +357,7 @@ namespace App
 		/// Scrolls so the row stands offset basic rows below the top (as GetPropertyOffset counts).
 		/// The one caller passes the selected row and false for select, so nothing is selected here.
 		/// </summary>
-		private void SelectPropertyRow(PropertyEnumerator propEnum, int offset, bool select)
+		private void ScrollRowToOffset(PropertyEnumerator propEnum, int offset, bool select)
 		{
 			int index=UnitIndexOf(propEnum);
 			if (index>=0)
@@ -516,7 +516,7 @@ namespace App
 			EnableProperty(propEnum,readOnlyFeel);
 		}
 
-		private void AffectVisibleToItems(PropertyEnumerator propEnum, bool visible)
+		private void SetFlatItemVisible(PropertyEnumerator propEnum, bool visible)
 		{
 			Property p=propEnum.Property;
 			if (p.Visible!=visible)
@@ -532,7 +532,7 @@ namespace App
 		/// <summary>
 		/// Gives back their visibility to the properties hidden for the flat list.
 		/// </summary>
-		private void FillListTrueList()
+		private void RestoreFlatHiddenItems()
 		{
 			foreach (Property p in flatHiddenItems)
 			{

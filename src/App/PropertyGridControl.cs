@@ -458,7 +458,7 @@ namespace App
 
 				if (displayMode==PropertyGrid.DisplayModes.Tree)
 				{
-					FillListTrueList();
+					RestoreFlatHiddenItems();
 					
 					propertyTree=categoryRoot;							
 					
@@ -523,9 +523,9 @@ namespace App
 					firstVisibleEnumerator=propertyTree.GetVisibleEnumerator().RightBound.GetVisibleDeepEnumerator();
 					currentEnumerator=firstVisibleEnumerator;
 
-					FillListTrueList();										
+					RestoreFlatHiddenItems();										
 
-					CreateFlatList();
+					UpdateListLayout();
 					
 					isRebuilding=true;						
 					
@@ -551,7 +551,7 @@ namespace App
 								// well.
 								if (!flatListenum.Parent.Property.Visible)
 								{
-									AffectVisibleToItems(flatEnum,false);
+									SetFlatItemVisible(flatEnum,false);
 								}
 
 								flatListenum=AddChildEnumerators(flatListenum,flatEnum,previouslySelectedProperty,ref newSelectedPropertyEnum);
@@ -611,7 +611,7 @@ namespace App
 
 				if (oldSelectedOffset!=-1)
 				{
-					SelectPropertyRow(SelectedEnumerator,oldSelectedOffset,false);
+					ScrollRowToOffset(SelectedEnumerator,oldSelectedOffset,false);
 				}
 				else
 				{
@@ -619,7 +619,7 @@ namespace App
 				}
 
 				ApplyDisableMode();
-				CreateFlatList();
+				UpdateListLayout();
 
 				propertyGrid.EndUpdate();
 				

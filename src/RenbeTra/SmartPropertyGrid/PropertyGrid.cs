@@ -507,11 +507,11 @@ namespace RenbeTra.SmartPropertyGrid
 		{
 			if (category)
 			{
-				SortedCategoryAttribute a = pd.Attributes[typeof(SortedCategoryAttribute)] as SortedCategoryAttribute;
-				return a == null ? int.MaxValue : a.SortedIndex;
+				SortedCategoryAttribute categoryAttribute = pd.Attributes[typeof(SortedCategoryAttribute)] as SortedCategoryAttribute;
+				return categoryAttribute == null ? int.MaxValue : categoryAttribute.SortedIndex;
 			}
-			SortedPropertyAttribute b = pd.Attributes[typeof(SortedPropertyAttribute)] as SortedPropertyAttribute;
-			return b == null ? int.MaxValue : b.SortedIndex;
+			SortedPropertyAttribute propertyAttribute = pd.Attributes[typeof(SortedPropertyAttribute)] as SortedPropertyAttribute;
+			return propertyAttribute == null ? int.MaxValue : propertyAttribute.SortedIndex;
 		}
 		#endregion
 
