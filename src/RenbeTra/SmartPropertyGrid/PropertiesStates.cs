@@ -83,8 +83,8 @@ namespace RenbeTra.SmartPropertyGrid
 			public string BindingMember;
 			
 			/// <summary>
-			/// Only these six fields are set here; colors, fonts, images, the manual switch and its binding keep
-			/// their defaults (Color.Empty, null or 0) until assigned.
+			/// Only these six fields are set here; colors, fonts, images, the manual switch and its
+			/// binding keep their defaults (Color.Empty, null or 0) until assigned.
 			/// </summary>
 			public PropertyStyle(bool selected, bool visible, bool expanded, int heightMultiplier, object propertyTag, object valueTag)
 			{
